@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ReferenciaInstalacion : MonoBehaviour
+{
+    void Start()
+    {
+       
+    }
+
+    void Update()
+    {
+        
+    }
+}
