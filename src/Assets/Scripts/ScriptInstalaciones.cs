@@ -30,7 +30,7 @@ public class ScriptInstalaciones : MonoBehaviour
     public ConsultasAPI ConsultaActualizaImagen;
     #endregion
 
-    private BuscadorInstaladores ScriptBuscadorinstaladores;
+    private ScriptInstalador ScriptBuscadorinstaladores;
     private ScriptRegistro scriptRegistro;
 
     public Color ColorSeleccionado;
@@ -150,7 +150,7 @@ public class ScriptInstalaciones : MonoBehaviour
 
     void Start()
     {
-        ScriptBuscadorinstaladores = FindObjectOfType<BuscadorInstaladores>();
+        ScriptBuscadorinstaladores = FindObjectOfType<ScriptInstalador>();
         scriptRegistro = FindObjectOfType<ScriptRegistro>();
         Admin = FindObjectOfType<Administrador>();
         V = FindObjectOfType<View>();
@@ -169,7 +169,7 @@ public class ScriptInstalaciones : MonoBehaviour
     public void CrearInstalacionPendiente()
     {
         BodyPeticionInstalacion _body = new BodyPeticionInstalacion();
-        _body.usuclave = ScriptBuscadorinstaladores.ObjetoInstaladorSeleccionado.ReferenciaInstalaciones.USUCLAVE;
+        _body.usuclave = ScriptBuscadorinstaladores.InstanciaGuardada.ReferenciaInstalaciones.USUCLAVE;
         _body.direccion = Admin.BusquedaDirecciones.text;
         _body.coordenadas = Admin.LatitudObjetivo + "," + Admin.LongitudObjetivo;
         _body.contacto_id = scriptRegistro.Id_User;
@@ -188,17 +188,17 @@ public class ScriptInstalaciones : MonoBehaviour
 
         CargarImagen(Resultado.INSTALACION_ID.ToString());
 
-        LayoutElement[] Hijos = ScriptBuscadorinstaladores.PadrInstalaciones.GetComponentsInChildren<LayoutElement>();
+        LayoutElement[] Hijos = ScriptBuscadorinstaladores.PadreInstalacionConProductos.GetComponentsInChildren<LayoutElement>();
 
-        ScriptBuscadorinstaladores.ObjetoInstaladorSeleccionado.GetComponent<Image>().color = ColorSeleccionado;
+        ScriptBuscadorinstaladores.InstanciaGuardada.GetComponent<Image>().color = ColorSeleccionado;
         for (int i = 0; i < Hijos.Length; i++)
         {
             InstanciaElementosInstaladores Target = Hijos[i].GetComponent<InstanciaElementosInstaladores>();
             if (Target != null)
             {
-                if (Hijos[i].name.Equals(ScriptBuscadorinstaladores.ObjetoInstaladorSeleccionado.name))
+                if (Hijos[i].name.Equals(ScriptBuscadorinstaladores.InstanciaGuardada.name))
                 {
-                    if (!Target.ReferenciaInstalaciones.USUCLAVE.Equals(ScriptBuscadorinstaladores.ObjetoInstaladorSeleccionado.ReferenciaInstalaciones.USUCLAVE))
+                    if (!Target.ReferenciaInstalaciones.USUCLAVE.Equals(ScriptBuscadorinstaladores.InstanciaGuardada.ReferenciaInstalaciones.USUCLAVE))
                     {
                         Destroy(Hijos[i].gameObject);
                         continue;
@@ -223,7 +223,7 @@ public class ScriptInstalaciones : MonoBehaviour
 
     public void ComprobarInstalacionesDesdePendientes()
     {
-        LayoutElement[] Hijos = ScriptBuscadorinstaladores.PadrInstalaciones.GetComponentsInChildren<LayoutElement>();
+        LayoutElement[] Hijos = ScriptBuscadorinstaladores.PadreInstalacionConProductos.GetComponentsInChildren<LayoutElement>();
 
         for (int i = 0; i < Hijos.Length; i++)
         {
