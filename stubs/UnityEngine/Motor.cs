@@ -108,7 +108,7 @@ namespace UnityEngine
         static IEnumerable<GameObject> Raices() => objetos.Where(g => g.transform.parent == null && !g.esPrefab && !g.destruido);
 
         /// <summary>Los objetos de la escena en orden de jerarquía.</summary>
-        internal static List<GameObject> ObjetosEnOrden()
+        public static List<GameObject> ObjetosEnOrden()
         {
             var lista = new List<GameObject>();
             foreach (var r in Raices().ToList()) r.transform.Recorrer(t => lista.Add(t.gameObject));
@@ -118,7 +118,7 @@ namespace UnityEngine
         static List<Behaviour> Comportamientos() =>
             ObjetosEnOrden().SelectMany(g => g.componentes.OfType<Behaviour>()).ToList();
 
-        internal static IEnumerable<T> Buscar<T>(bool inactivos) =>
+        public static IEnumerable<T> Buscar<T>(bool inactivos) =>
             ObjetosEnOrden().Where(g => inactivos || g.activeInHierarchy).SelectMany(g => g.componentes.OfType<T>());
 
         /// <summary>Llama Awake / OnEnable / OnDisable de los componentes del objeto y sus hijos según su estado.</summary>

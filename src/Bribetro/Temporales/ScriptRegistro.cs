@@ -862,7 +862,7 @@ public class ScriptRegistro : MonoBehaviour
             VM.showPopUp(15);
             return;
         }
-        switch (Registrar.CasoDeError)
+        switch (Editar.CasoDeError)
         {
             case 0:
                 LabelErrores.text = "El email no puede ser nulo.";
@@ -968,7 +968,7 @@ public class ScriptRegistro : MonoBehaviour
             VM.showPopUp(15);
             return;
         }
-        switch (Registrar.CasoDeError)
+        switch (ConsultaLogin.CasoDeError)
         {
             case 0:
                 LabelErrores.text = "El usuario no existe. \nVerifique Usuario y/o contraseña";
@@ -1135,7 +1135,7 @@ public class ScriptRegistro : MonoBehaviour
             return;
         }
         NotificacionEmergenteOlvidada.SetActive(true);
-        switch (Registrar.CasoDeError)
+        switch (ConsultaRecuperaPass.CasoDeError)
         {
             case 0:
                 TextoNotificacionOlvidado.text = "El usuario no existe verifique correo";
