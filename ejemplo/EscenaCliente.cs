@@ -32,6 +32,14 @@ namespace Ejemplo
             Ubicar(menu, "TextoInstalacionesSolicitadas", "TextoInstalacionesCurso", "TextoInstalacionesTerminadas",
                 "imagenPendientes", "calificacionesPendientes", "BotonesMenuPrincipal", "BotonPerfil", "BotonCentral", "BotonCalendario");
             Enmarcar.UnionWith(new[] { "TextoInstalacionesSolicitadas", "TextoInstalacionesCurso", "TextoInstalacionesTerminadas" });
+            // Registro (pantalla 1), perfil (13) y edición de la cuenta (14); recuperar la contraseña desde el inicio de sesión
+            Ubicar(Pantalla(1), "InputRegistroNombreUsuario", "InputRegistroApellidoUsuario", "TextoNombreCompleto", "InputRegistroCorreoUsuario",
+                "InputRegistroContrasenia", "InputRegistroConfirmaContrasenia", "InputRegistroTelefono", "Dia", "Mes", "Anio", "TextoFechaNacimiento",
+                "DropPaises", "DropEstados", "DropCiudades", "DropColonias", "CodigoPostalRegistro", "ToggleRecibirPorMail", "ToggleRecibirPorSMS", "TogTerminos", "TogPrivacidad");
+            Ubicar(Pantalla(14), "InputMail", "InputTelefono", "InputNombre", "InputApellidos", "EditorDia", "EditorMes", "EditorAnio",
+                "EditorPais", "EditorEstado", "EditorCiudad", "InputCP", "EditorColonia", "EditorAceptarMail", "EditorAceptarSMS", "InputPassw");
+            Ubicar(login, "InputCorreoOlvidado");
+            Ubicar(Contenedor("NotificacionEmergenteOlvidada", login), "TextoNotificacionOlvidado");
             Ubicar(PopUp(15), "LabelErrores");
             Ubicar(PopUp(29), "labelError");
             Tamanios["BotonesMenuPrincipal"] = 3;
@@ -44,9 +52,96 @@ namespace Ejemplo
                 Script<Administrador>(), Script<ManagerFotos>(), Script<ErroresYUtilidades>(), Script<ScannerQR>(), Script<AppQR>(),
             };
             Omitir.UnionWith(new[] { "InstanciaGuardada", "ListaPosiblesInstaladores" });
+            var registro = Componente<ScriptRegistro>();
+            registro.CampoEntradaCP = registro.CodigoPostalRegistro = Entrada("CodigoPostalRegistro", Pantalla(1));
+            registro.PantallaEdicion = Pantalla(13).gameObject;
+            registro.PantallaCalendario = Pantalla(11).gameObject;
             foreach (var s in scripts) Llenar(s);
+            registro.NotificacionEmergenteOlvidada.SetActive(false);
 
             ConsultasDeSesion();
+        }
+
+        /// <summary>Países, estados, ciudades y colonias: cada nivel se pide con las claves elegidas arriba de él.</summary>
+        void ConsultasDeLugares(ScriptRegistro r)
+        {
+            var paises = Consulta("ConsultaPaises", "/api/paises");
+            var estados = Consulta("ConsultaEstados", "/api/estados");
+            var ciudades = Consulta("ConsultaCiudades", "/api/ciudades");
+            var colonias = Consulta("ConsultaColonias", "/api/colonias");
+            Conectar(paises.EventoExito, r, "ConsultarPaises");
+            Conectar(paises.EventoExito, estados, "ConsultaConHeaders");
+            Conectar(estados.EventoExito, r, "ConsultarEstados");
+            Conectar(ciudades.EventoExito, r, "ConsultarCiudades");
+            Conectar(colonias.EventoExito, r, "ConsultarColonias");
+            foreach (var (lista, manejador, consulta) in new[] { (r.DropPaises, "CambiandoPais", estados), (r.EditorPais, "CambiandoPais", estados),
+                (r.DropEstados, "CambiandoEstado", ciudades), (r.EditorEstado, "CambiandoEstado", ciudades),
+                (r.DropCiudades, "CambiandoCiudad", colonias), (r.EditorCiudad, "CambiandoCiudad", colonias) })
+            {
+                Conectar(lista.onValueChanged, r, manejador);
+                Conectar(lista.onValueChanged, consulta, "ConsultaConHeaders");
+            }
+            Conectar(r.CampoEntradaCP.onEndEdit, r, "CambiandoCiudad");
+            Conectar(r.CampoEntradaCP.onEndEdit, colonias, "ConsultaConHeaders");
+
+            // Registro: nombre completo a la vista; el botón pasa los lugares y la fecha de nacimiento a la consulta y valida
+            Conectar(r.InputRegistroNombreUsuario.onEndEdit, r, "LlenarNombreCompleto");
+            Conectar(r.InputRegistroApellidoUsuario.onEndEdit, r, "LlenarNombreCompleto");
+            foreach (var lista in new[] { r.Mes, r.Anio }) Conectar(lista.onValueChanged, r, "RecalcularFecha");
+            var registrarse = Boton("BotonRegistrarse", r.PantallaLogin.transform, "Regístrate");
+            ConectarActivar(registrarse.onClick, r.PantallaLogin, false);
+            Conectar(registrarse.onClick, Emergentes, "hidePopUp");
+            Conectar(registrarse.onClick, Vista, "goToIndexNoMov", 1);
+            Conectar(registrarse.onClick, paises, "ConsultaConHeaders");
+            var registrar = Boton("BotonRegistrar", Pantalla(1), "Registrarme");
+            Conectar(registrar.onClick, r, "ReemplazarLugaresConID");
+            Conectar(registrar.onClick, r, "LlenarFechaNacimiento", r.TextoFechaNacimiento);
+            Conectar(registrar.onClick, r, "ComprobarFormatosCorrectos");
+            Conectar(Boton("BotonTerminarRegistro", Pantalla(1), "Terminar").onClick, r, "TerminarRegistroFB");
+            Conectar(r.Registrar.EventoExito, Vista, "DesactivarPantallaBloqueo");
+            Conectar(r.Registrar.EventoExito, r, "GuardarUsuarioEnLocal");
+            Conectar(r.Registrar.EventoExito, r, "LimpiarCamposRegistro");
+            Conectar(r.Registrar.EventoError, Vista, "DesactivarPantallaBloqueo");
+            Conectar(r.Registrar.EventoError, r, "InterpretarErrores");
+            r.Registrar.CasosDeError.AddRange(new[] { "El email ya se encuentra registrado", "Email y/o contraseña no pueden ser nulos" });
+
+            // Facebook: el correo que ya existe entra con Facebook; uno nuevo pasa al registro con los datos de Facebook
+            Conectar(Boton("BotonFacebook", r.PantallaLogin.transform, "Facebook").onClick, r, "LoginFB");
+            var correo = Consulta("ConsultaCorreo", "/api/usuarios/correo", "pEmail");
+            Conectar(correo.EventoExito, r, "LoginFaceBook");
+            Conectar(correo.EventoExito, r.ConsultaLogin, "ConsultaHeadersPost");
+            Conectar(correo.EventoError, r, "GuardarRegistroFB", true);
+            Conectar(correo.EventoError, r, "PreguntaGuardarFB");
+            ConectarActivar(correo.EventoError, r.PantallaLogin, false);
+            Conectar(correo.EventoError, Vista, "goToIndexNoMov", 1);
+            Conectar(correo.EventoError, paises, "ConsultaConHeaders");
+
+            // Perfil (13): editar la cuenta y cerrar sesión; edición (14): guardar
+            var editarCuenta = Interruptor("TogEditarCuenta", Pantalla(13));
+            Conectar(editarCuenta.onValueChanged, r, "IrAEditarCuenta", editarCuenta);
+            Conectar(editarCuenta.onValueChanged, paises, "ConsultaConHeaders");
+            var cerrar = Boton("BotonCerrarSesion", Pantalla(13), "Cerrar sesión");
+            Conectar(cerrar.onClick, r, "CerrarSesion");
+            ConectarActivar(cerrar.onClick, r.PantallaLogin, true);
+            var guardar = Boton("BotonGuardarEdicion", Pantalla(14), "Guardar");
+            Conectar(guardar.onClick, r, "ReemplazarLugaresConID");
+            Conectar(guardar.onClick, r, "LlenarFechaNacimiento", r.Editar.Elementos[6].TextoFijo);
+            Conectar(guardar.onClick, r.Editar, "ConsultaHeadersPost");
+            Conectar(r.Editar.EventoExito, r, "ActualizarUsuarioEnLocal");
+            Conectar(r.Editar.EventoError, r, "InterpretarErroresEdicion");
+            r.Editar.CasosDeError.Add("El email no puede ser nulo");
+
+            // Contraseña olvidada: el correo escrito va en la cabecera pEmail
+            var recupera = (ConsultasAPI)Fabricar("ConsultaRecuperaPass", typeof(ConsultasAPI), Consultas);
+            recupera.DireccionAPI = Api + "/api/usuarios/recuperar";
+            recupera.AgregarCabecera("pEmail", "");
+            recupera.CasosDeError.Add("El usuario no existe");
+            var recuperar = Boton("BotonRecuperarContrasenia", r.PantallaLogin.transform, "¿Olvidaste tu contraseña?");
+            Conectar(recuperar.onClick, r, "ColocarCorreoRecuperacion", recupera);
+            Conectar(recuperar.onClick, recupera, "ConsultaConHeaders");
+            Conectar(recupera.EventoError, r, "InterpretarErroresOlvidada", recupera);
+            ConectarActivar(recupera.EventoExito, r.NotificacionEmergenteOlvidada, true);
+            Conectar(recupera.EventoExito, r.TextoNotificacionOlvidado, "set_text", "Te enviamos un correo para recuperar tu contraseña.");
         }
 
         /// <summary>Los elementos del cuerpo de las consultas de registro y de edición, en los índices que usa ScriptRegistro.</summary>
@@ -80,6 +175,7 @@ namespace Ejemplo
             var errores = Componente<ErroresYUtilidades>();
 
             ConsultasDeCuenta(registro);
+            ConsultasDeLugares(registro);
 
             var login = Consulta("ConsultaLogin", "/api/usuarios/login");
             login.Elementos = new[]

@@ -15,10 +15,8 @@ namespace ServidorAPI
             Ruta("GET /api/token", Token);
             Ruta("GET /api/instalaciones", InstalacionesCliente);
             Ruta("GET /api/instaladores/instalaciones", InstalacionesInstalador);
-            RegistrarRutasRestantes();
+            RegistrarRutasCuenta();
         }
-
-        partial void RegistrarRutasRestantes();
 
         static string Texto(JObject cuerpo, string campo) => ((string)cuerpo[campo] ?? "").Trim();
 

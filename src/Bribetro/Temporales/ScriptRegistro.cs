@@ -422,8 +422,8 @@ public class ScriptRegistro : MonoBehaviour
         }
         //Caso de registro de usuario
         DropCiudades.value = 0;
-        ConsultaCiudades.ReemplazarCabecera("pPaisClave", Registrado ? ListaPaises[EditorPais.value] : ListaPaises[DropPaises.value]);
-        ConsultaCiudades.ReemplazarCabecera("pEntFedNum", Registrado ? ListaEstados[EditorEstado.value] : ListaEstados[DropEstados.value]);
+        ConsultaColonias.ReemplazarCabecera("pPaisClave", Registrado ? ListaPaises[EditorPais.value] : ListaPaises[DropPaises.value]);
+        ConsultaColonias.ReemplazarCabecera("pEntFedNum", Registrado ? ListaEstados[EditorEstado.value] : ListaEstados[DropEstados.value]);
         ConsultaColonias.ReemplazarCabecera("pMpoNum", Registrado ? ListaCiudades[EditorCiudad.value] : ListaCiudades[DropCiudades.value]);
     }
 
@@ -501,8 +501,8 @@ public class ScriptRegistro : MonoBehaviour
     /// </summary>
     public void CambiandoCiudad()
     {
-        ConsultaCiudades.ReemplazarCabecera("pPaisClave", Registrado ? ListaPaises[EditorPais.value] : ListaPaises[DropPaises.value]);
-        ConsultaCiudades.ReemplazarCabecera("pEntFedNum", Registrado ? ListaEstados[EditorEstado.value] : ListaEstados[DropEstados.value]);
+        ConsultaColonias.ReemplazarCabecera("pPaisClave", Registrado ? ListaPaises[EditorPais.value] : ListaPaises[DropPaises.value]);
+        ConsultaColonias.ReemplazarCabecera("pEntFedNum", Registrado ? ListaEstados[EditorEstado.value] : ListaEstados[DropEstados.value]);
         ConsultaColonias.ReemplazarCabecera("pMpoNum", Registrado ? ListaCiudades[EditorCiudad.value] : ListaCiudades[DropCiudades.value]);
         ConsultaColonias.ReemplazarCabecera("pCp", CampoEntradaCP.text);
     }
