@@ -23,7 +23,8 @@ namespace Ejemplo
             Escena = escena;
         }
 
-        /// <summary>Abre la app: ajusta su carpeta de datos, arma la escena y corre hasta que no quede nada en curso.</summary>
+        /// <summary>Abre la app: ajusta su carpeta de datos, arma la escena y corre su primer segundo (lo que tarda en
+        /// abrir antes de que el usuario toque algo, p. ej. la prueba de la cámara de ScannerQR).</summary>
         public static Anfitrion Abrir(string app, string api, string carpetaDatos)
         {
             Motor.DescargarEscena();
@@ -37,6 +38,7 @@ namespace Ejemplo
             escena.Armar();
             var anfitrion = new Anfitrion(escena);
             anfitrion.Correr(null);
+            anfitrion.Esperar(1);
             return anfitrion;
         }
 
@@ -119,7 +121,7 @@ namespace Ejemplo
                     ?? throw new ArgumentException("No hay un objeto llamado " + partes[0]);
             foreach (var p in partes.Skip(1))
             {
-                var t = int.TryParse(p, out int i) ? g.transform.GetChild(i) : g.transform.Find(p);
+                var t = int.TryParse(p, out int i) ? (i < g.transform.childCount ? g.transform.GetChild(i) : null) : g.transform.Find(p);
                 g = t?.gameObject ?? throw new ArgumentException("No hay " + p + " en " + g.name);
             }
             return g;

@@ -81,6 +81,17 @@ namespace Ejemplo
             foreach (var c in campos) Lugares[c] = lugar;
         }
 
+        /// <summary>Un prefab (fuera de la escena; Instantiate lo copia): los componentes dados y el script en la raíz, y el
+        /// inspector del script lleno con hijos nombrados como sus campos (o con el componente de la raíz de ese tipo).</summary>
+        protected T Prefab<T>(string nombre, params Type[] enLaRaiz) where T : Component
+        {
+            var g = Motor.Prefab(nombre);
+            foreach (var t in enLaRaiz) g.AddComponent(t);
+            var c = g.GetComponent<T>() ?? g.AddComponent<T>();
+            if (c is MonoBehaviour script) Llenar(script, g.transform);
+            return c;
+        }
+
         /// <summary>Agrega un script de la escena en su propio objeto.</summary>
         protected T Script<T>() where T : MonoBehaviour => Nuevo(typeof(T).Name, Scripts).AddComponent<T>();
 
@@ -204,6 +215,7 @@ namespace Ejemplo
             if (tipo == typeof(Texture2D) || tipo == typeof(Texture))
                 return campo.Contains("Default") || campo.Contains("Placeholder") ? Blanca(campo) : null;
             if (tipo == typeof(Sprite)) return Sprite.Create(Blanca(campo), new Rect(0, 0, 4, 4), Vector2.zero);
+            if (propio != null && tipo != typeof(Transform) && typeof(Component).IsAssignableFrom(tipo) && propio.GetComponent(tipo) is Component enLaRaiz) return enLaRaiz;
             var padre = propio ?? (tipo == typeof(ConsultasAPI) ? Consultas : Lugar(campo));
             var nuevo = Fabricar(campo, tipo, padre);
             if (propio == null && nuevo != null) creados[campo] = nuevo;

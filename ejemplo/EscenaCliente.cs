@@ -6,12 +6,13 @@ using UnityEngine.EventSystems;
 
 namespace Ejemplo
 {
-    public class EscenaCliente : Escena
+    public partial class EscenaCliente : Escena
     {
         public EscenaCliente(string api) : base(api) { }
 
         static readonly Dictionary<int, string> Mensajes = new Dictionary<int, string>
         {
+            [2] = "Marca al menos un producto para continuar.",
             [16] = "¡Registro exitoso! Revisa tu correo para confirmar tu cuenta.",
             [39] = "Bienvenido a Syrorel. Inicia sesión o regístrate para continuar.",
             [44] = "No se pudo iniciar sesión con Facebook.",
@@ -56,8 +57,10 @@ namespace Ejemplo
             registro.CampoEntradaCP = registro.CodigoPostalRegistro = Entrada("CodigoPostalRegistro", Pantalla(1));
             registro.PantallaEdicion = Pantalla(13).gameObject;
             registro.PantallaCalendario = Pantalla(11).gameObject;
+            LugaresDeProductos();
             foreach (var s in scripts) Llenar(s);
             registro.NotificacionEmergenteOlvidada.SetActive(false);
+            ConsultasDeProductos();
 
             ConsultasDeSesion();
         }

@@ -64,5 +64,6 @@ public abstract class PruebaDeApp : PruebaConEscena
     {
         base.Dispose();
         Servidor.Detener();
+        Environment.SetEnvironmentVariable("UNITY_CAMARA", null);
     }
 }

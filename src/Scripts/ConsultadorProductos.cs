@@ -806,10 +806,10 @@ public class ConsultadorProductos : MonoBehaviour
     public void EliminarElementoEnListaProductos(GameObject Linea, GameObject Titulo, GameObject Descripcion)
     {
         //Eliminar de la lista Productos a Facturar
-        int Indice = CantidadProductosEnCarrito.IndexOf(Titulo.GetComponentInChildren<Text>().text);
-        ListaProductosFactura.RemoveAt(Indice);
+        int Indice = ListaProductosFactura.FindIndex(Partida => Partida.DESCRIPCION == Titulo.GetComponentInChildren<Text>().text);
         //Eliminar de la Lista de antes de la consulta
-        CantidadProductosEnCarrito.Remove(Titulo.GetComponentInChildren<Text>().text);
+        CantidadProductosEnCarrito.Remove(ListaProductosFactura[Indice].ARTCLAVE);
+        ListaProductosFactura.RemoveAt(Indice);
         Destroy(Linea);
         Destroy(Titulo);
         Destroy(Descripcion);

@@ -13,10 +13,10 @@ namespace ServidorAPI
             Ruta("POST /api/usuarios/editar", EditarCliente);
             Ruta("GET /api/usuarios/correo", CorreoRegistrado);
             Ruta("GET /api/usuarios/recuperar", RecuperarContrasenia);
-            Ruta("GET /api/paises", p => Lugares("PAISES", p));
-            Ruta("GET /api/estados", p => Lugares("ESTADOS", p, ("PAIS", "pPaisClave")));
-            Ruta("GET /api/ciudades", p => Lugares("CIUDADES", p, ("PAIS", "pPaisClave"), ("ESTADO", "pEntFedNum")));
-            Ruta("GET /api/colonias", p => Lugares("COLONIAS", p, ("PAIS", "pPaisClave"), ("ESTADO", "pEntFedNum"), ("CIUDAD", "pMpoNum"), ("CP", "pCp")));
+            Ruta("GET /api/paises", p => Catalogo("PAISES", p));
+            Ruta("GET /api/estados", p => Catalogo("ESTADOS", p, ("PAIS", "pPaisClave")));
+            Ruta("GET /api/ciudades", p => Catalogo("CIUDADES", p, ("PAIS", "pPaisClave"), ("ESTADO", "pEntFedNum")));
+            Ruta("GET /api/colonias", p => Catalogo("COLONIAS", p, ("PAIS", "pPaisClave"), ("ESTADO", "pEntFedNum"), ("CIUDAD", "pMpoNum"), ("CP", "pCp")));
         }
 
         Cliente ClientePorCorreo(string email) =>
@@ -83,12 +83,12 @@ namespace ServidorAPI
             return new JObject { ["RESULTADO"] = "OK", ["MENSAJE"] = "Se enviaron las instrucciones a " + cliente.EMAIL };
         }
 
-        /// <summary>Un catálogo de lugares filtrado por las claves que llegan en las cabeceras (una cabecera vacía no filtra).</summary>
-        object Lugares(string catalogo, Peticion p, params (string campo, string cabecera)[] filtros)
+        /// <summary>Un catálogo filtrado por las claves que llegan en las cabeceras (una cabecera vacía no filtra).</summary>
+        object Catalogo(string catalogo, Peticion p, params (string campo, string cabecera)[] filtros)
         {
             var lista = ((JArray)Datos.CATALOGOS[catalogo]).Children<JObject>()
                 .Where(l => filtros.All(f => string.IsNullOrEmpty(p.Cabecera(f.cabecera)) || (string)l[f.campo] == p.Cabecera(f.cabecera).Trim()));
-            return new JObject { [catalogo] = new JArray(lista) };
+            return new JObject { ["RESULTADO"] = "OK", [catalogo] = new JArray(lista) };
         }
     }
 }

@@ -16,6 +16,7 @@ namespace ServidorAPI
             Ruta("GET /api/instalaciones", InstalacionesCliente);
             Ruta("GET /api/instaladores/instalaciones", InstalacionesInstalador);
             RegistrarRutasCuenta();
+            RegistrarRutasProductos();
         }
 
         static string Texto(JObject cuerpo, string campo) => ((string)cuerpo[campo] ?? "").Trim();

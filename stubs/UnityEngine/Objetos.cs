@@ -94,7 +94,9 @@ namespace UnityEngine
         public T GetComponent<T>() => componentes.OfType<T>().FirstOrDefault();
         public Component GetComponent(Type t) => componentes.FirstOrDefault(t.IsInstanceOfType);
         public T[] GetComponents<T>() => componentes.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        /// <summary>El objeto mismo se revisa siempre; los hijos inactivos solo con includeInactive (como en Unity).</summary>
+        public T GetComponentInChildren<T>(bool includeInactive = false) =>
+            componentes.OfType<T>().Concat(GetComponentsInChildren<T>(includeInactive)).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var lista = new List<T>();

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+/// <summary>C9–C13: los productos del cliente (factura, QR, catálogo, confirmar y ConsultadorProductos).</summary>
+public class ProductosTests : PruebaDeApp
+{
+    string AbrirEnProductos(params string[] lineas) => Abrir("cliente", new[] { "tocar Pantallas.goToIndexNoMov 2" }.Concat(lineas).ToArray());
+
+    [Fact]
+    public void C9_ProductosDeUnaFacturaYFacturaDesconocida()
+    {
+        var ver = AbrirEnProductos("escribir InputFactura 99999", "tocar BotonConsultarFactura");
+        Assert.Contains("PopUp: 1", ver);
+        Assert.Contains("textoErrorFactura: Las factura solicitada no existe", ver);
+
+        ver = Hacer("escribir InputFactura 70001", "tocar BotonConsultarFactura");
+        Assert.StartsWith("Pantalla: 4", ver);
+        Assert.Contains("PadreListadoProductos/0/Descripcion: Loseta Cerámica Gris 40x40", ver);
+        Assert.Contains("PadreListadoProductos/1/Descripcion: Ovalín Blanco de sobreponer", ver);
+    }
+
+    [Fact]
+    public void C10_ElQRDeLaFacturaLlenaSuNumeroYRegresa()
+    {
+        Environment.SetEnvironmentVariable("UNITY_CAMARA", Path.Combine(AppContext.BaseDirectory, "datos", "qr-factura-70001.png"));
+        var ver = AbrirEnProductos("tocar BotonEscanearQR", "esperar 1.5");
+        Assert.StartsWith("Pantalla: 2", ver);
+        Assert.Contains("InputFactura: [70001]", ver);
+
+        Hacer("tocar AppQR.ComenzarEscanerQR");
+        Assert.Contains("DECODED TEXT FROM QR: https://facturas.syrorel.mx/consulta?tipo=CO&id=70001", Registro.ToString());
+    }
+
+    [Fact]
+    public void C11_DelCatalogoTipoYMedidaAgreganElProducto()
+    {
+        var ver = AbrirEnProductos("tocar BotonCatalogo");
+        Assert.Contains("PadreCatalogoTipo/2/TextoToggle: Muebles de baño", ver);
+
+        ver = Hacer("tocar PadreCatalogoTipo/0", "escribir InputMedida1 6");
+        Assert.Contains("PadreCatalogoMedida/1/TextoToggle: 60x120", ver);
+        ver = Hacer("escribir InputMedida1 9");
+        Assert.DoesNotContain("PadreCatalogoMedida/0", ver);
+
+        ver = Hacer("escribir InputMedida1 6", "escribir InputMedida2 6", "tocar PadreCatalogoMedida/0");
+        Assert.StartsWith("Pantalla: 4", ver);
+        Assert.Contains("PadreListadoProductos/0/TextoTitulo: Loseta 60x60", ver);
+
+        ver = Hacer("tocar Pantallas.goToIndexNoMov 3", "tocar PadreCatalogoTipo/2");
+        Assert.Contains("PadreCatalogoGrupo/1/TextoToggle: Sanitarios", ver);
+    }
+
+    [Fact]
+    public void C12_ConfirmarSinMarcarDaElPopUp2YMarcadosPasanALaDireccion()
+    {
+        var ver = AbrirEnProductos("escribir InputFactura 70001", "tocar BotonConsultarFactura", "tocar ScriptProductos.ConfirmarProductos");
+        Assert.Contains("PopUp: 2", ver);
+
+        ver = Hacer("escribir PadreListadoProductos/1/Togle true", "tocar ScriptProductos.ConfirmarProductos");
+        Assert.StartsWith("Pantalla: 5", ver);
+        var confirmado = Assert.Single(UnityEngine.Object.FindObjectOfType<ScriptProductos>().ProductosConfirmados);
+        Assert.Equal((50110, "0003", "LAV"), (confirmado.artnum, confirmado.tipClave, confirmado.gpoClave));
+    }
+
+    [Fact]
+    public void C13_FacturasConFranquiciaFiltrosPorNivelYCarrito()
+    {
+        var ver = AbrirEnProductos("tocar BotonCatalogo", "tocar BotonAgregarFactura", "tocar BotonConsultarFacturas");
+        Assert.Contains("TextoNotificacion: Uno o mas de los campos estan vacíos", ver);
+        ver = Hacer("escribir PadreInputsFacturas/0/InputFolio 70001", "tocar BotonAgregarFactura", "escribir PadreInputsFacturas/1/InputFolio 70001", "tocar BotonConsultarFacturas");
+        Assert.Contains("TextoNotificacion: Uno o mas de los campos estan repetidos", ver);
+
+        ver = Hacer("escribir PadreInputsFacturas/1/InputFolio 70002", "escribir PadreInputsFacturas/1/DropdownFranquicias 1",
+            "escribir PadreInputsFacturas/1/DropdownFormaPago 1", "tocar BotonConsultarFacturas", "tocar OVB001");
+        Assert.Contains("PadreInstanciasProductoFactura/1/Descripcion: Porcelanato Marfil 60x60", ver);
+        Assert.Contains("LabelCantidadProductosEnCarrito: 1", ver);
+
+        ver = Hacer("tocar 0003", "tocar LAV", "tocar \"Ovalín Blanco\"", "tocar BotonAgregarProducto");
+        Assert.Contains("LabelCantidadProductosEnCarrito2: 2", ver);
+        ver = Hacer("tocar BotonAgregarProducto");
+        Assert.Contains("TextoNotificacion: El producto ya fue agregado", ver);
+
+        ver = Hacer("tocar BotonVerCarrito2", "tocar PadreInstanciaListadoProductos/1/BotonEliminar");
+        Assert.Contains("PadreInstanciaListadoProductos/0/InstanciaTituloListadoProductos/Text: Lavabos Ovalín Blanco", ver);
+        Assert.DoesNotContain("Ovalín Blanco de sobreponer", ver.Split("PadreInstanciaListadoProductos/0")[1]);
+    }
+}
