@@ -42,13 +42,19 @@ namespace Ejemplo
             return anfitrion;
         }
 
-        /// <summary>Corre un frame con la entrada y luego frames hasta que no quede petición web en curso.</summary>
+        /// <summary>Corre un frame con la entrada y luego frames hasta que no quede petición web en curso, ni la pida
+        /// en los dos frames siguientes una corrutina que sigue con otra (p. ej. una descarga tras otra).</summary>
         void Correr(Action entrada)
         {
             Motor.EjecutarFrame(entrada);
-            while (Motor.PeticionesEnCurso > 0)
+            for (int quietos = 0; quietos < 2; quietos++)
             {
-                Motor.EsperarRed();
+                while (Motor.PeticionesEnCurso > 0)
+                {
+                    quietos = 0;
+                    Motor.EsperarRed();
+                    Motor.EjecutarFrame();
+                }
                 Motor.EjecutarFrame();
             }
         }

@@ -178,6 +178,8 @@ namespace Ejemplo
             {
                 if (Omitir.Contains(f.Name) || Omitir.Contains(script.GetType().Name + "." + f.Name)) continue;
                 var tipo = f.FieldType;
+                // Unity crea al cargar la escena los eventos del inspector que el script no inicializa
+                if (typeof(UnityEventBase).IsAssignableFrom(tipo) && f.GetValue(script) == null) f.SetValue(script, Activator.CreateInstance(tipo));
                 if (typeof(Object).IsAssignableFrom(tipo))
                 {
                     if ((Object)f.GetValue(script)) continue;
@@ -256,6 +258,19 @@ namespace Ejemplo
                         dia.AddComponent<Button>();
                         dia.AddComponent<Text>();
                         Nuevo("Marca", dia.transform).AddComponent<Image>().gameObject.SetActive(false);
+                    }
+                    break;
+                case GalleryController galeria:
+                    // Cinco fotos (cada una en su marco, con su imagen de "cargando"), sus círculos y sus textos de avance
+                    galeria.ImagenesRaw = new RawImage[5];
+                    galeria.CirculosReferencia = new Image[5];
+                    galeria.imagenesCargando = new Text[5];
+                    for (int i = 0; i < 5; i++)
+                    {
+                        galeria.ImagenesRaw[i] = Nuevo("ImagenRaw" + i, Nuevo("Foto" + i, galeria.transform).transform).AddComponent<RawImage>();
+                        Nuevo("Cargando", galeria.ImagenesRaw[i].transform).AddComponent<Image>();
+                        galeria.CirculosReferencia[i] = Nuevo("Circulo" + i, galeria.transform).AddComponent<Image>();
+                        galeria.imagenesCargando[i] = Texto("Avance" + i, galeria.transform, "");
                     }
                     break;
                 case ScrollController sc:

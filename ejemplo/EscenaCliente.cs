@@ -13,6 +13,9 @@ namespace Ejemplo
         static readonly Dictionary<int, string> Mensajes = new Dictionary<int, string>
         {
             [2] = "Marca al menos un producto para continuar.",
+            [3] = "No hay instaladores de esos productos cerca de la dirección.",
+            [4] = "El instalador aún no tiene fotos.",
+            [11] = "¿Enviar la solicitud de instalación?",
             [16] = "¡Registro exitoso! Revisa tu correo para confirmar tu cuenta.",
             [39] = "Bienvenido a Syrorel. Inicia sesión o regístrate para continuar.",
             [44] = "No se pudo iniciar sesión con Facebook.",
@@ -58,9 +61,11 @@ namespace Ejemplo
             registro.PantallaEdicion = Pantalla(13).gameObject;
             registro.PantallaCalendario = Pantalla(11).gameObject;
             LugaresDeProductos();
+            LugaresDeSolicitud();
             foreach (var s in scripts) Llenar(s);
             registro.NotificacionEmergenteOlvidada.SetActive(false);
             ConsultasDeProductos();
+            ConsultasDeSolicitud();
 
             ConsultasDeSesion();
         }

@@ -17,6 +17,7 @@ namespace ServidorAPI
             Ruta("GET /api/instaladores/instalaciones", InstalacionesInstalador);
             RegistrarRutasCuenta();
             RegistrarRutasProductos();
+            RegistrarRutasSolicitudes();
         }
 
         static string Texto(JObject cuerpo, string campo) => ((string)cuerpo[campo] ?? "").Trim();

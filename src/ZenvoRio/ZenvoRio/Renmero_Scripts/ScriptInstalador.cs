@@ -436,7 +436,7 @@ public class ScriptInstalador : MonoBehaviour
             producto.artnum = InstanciaGuardada.ProductosDeEstaInstalacion[i].ARTNUM;
             producto.tipClave = InstanciaGuardada.ProductosDeEstaInstalacion[i].TIPCLAVE;
             producto.medClave = InstanciaGuardada.ProductosDeEstaInstalacion[i].MEDCLAVE;
-            producto.gpoClave = InstanciaGuardada.ProductosDeEstaInstalacion[i].LINCLAVE;
+            producto.gpoClave = InstanciaGuardada.ProductosDeEstaInstalacion[i].GPOCLAVE;
             producto.linClave = InstanciaGuardada.ProductosDeEstaInstalacion[i].LINCLAVE;
             arrayFinal[i] = producto;
         }
