@@ -184,7 +184,7 @@ namespace Ejemplo
 
         // ---------- Ver ----------
 
-        /// <summary>La pantalla activa, el pop up abierto y cada Text, InputField, Dropdown y Toggle activo con su valor.</summary>
+        /// <summary>La pantalla a la vista, el pop up abierto y cada Text, InputField, Dropdown y Toggle activo con su valor.</summary>
         public string Ver()
         {
             var s = new StringBuilder();
@@ -193,7 +193,8 @@ namespace Ejemplo
             int popup = Array.FindIndex(emergentes.PopUps, p => p.activeSelf);
             s.AppendLine("Pantalla: " + vista.activeView + (popup >= 0 ? "   PopUp: " + popup : ""));
             foreach (Transform hijo in Escena.Canvas)
-                if (hijo != Escena.General) Mostrar(hijo, "", s);
+                if (hijo == vista.transform) Mostrar(vista.childrenViews[vista.activeView].transform, "", s);
+                else if (hijo != Escena.General) Mostrar(hijo, "", s);
             return s.ToString();
         }
 

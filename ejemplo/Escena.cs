@@ -47,7 +47,6 @@ namespace Ejemplo
             var vistas = Nuevo("Pantallas", Canvas);
             Vista = vistas.AddComponent<View>();
             Vista.childrenViews = Enumerable.Range(0, pantallas).Select(i => Nuevo("Pantalla" + i, vistas.transform)).ToArray();
-            for (int i = 1; i < pantallas; i++) Vista.childrenViews[i].SetActive(false);
             Vista.BotonAtras = Nuevo("BotonAtras", Canvas).AddComponent<Button>();
             Vista.BotonAtras.gameObject.SetActive(false);
             Vista.BotonAtras.onClick.AgregarPersistente(Vista, "goBack");
@@ -276,7 +275,9 @@ namespace Ejemplo
                 case ScrollController sc:
                     sc.EsteScroll = Desplazable("Scroll", sc.transform);
                     int cuantos = sc.name.ToLower().Contains("hora") ? 24 : 60;
+                    Nuevo("Espacio", sc.EsteScroll.content);
                     for (int i = 0; i < cuantos; i++) Texto(i.ToString("00"), sc.EsteScroll.content, i.ToString("00"));
+                    Nuevo("Espacio", sc.EsteScroll.content);
                     break;
             }
         }

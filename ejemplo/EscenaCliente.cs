@@ -15,7 +15,11 @@ namespace Ejemplo
             [2] = "Marca al menos un producto para continuar.",
             [3] = "No hay instaladores de esos productos cerca de la dirección.",
             [4] = "El instalador aún no tiene fotos.",
+            [6] = "No tienes instalaciones en este estado.",
+            [8] = "¿Por qué cancelas la instalación?",
             [11] = "¿Enviar la solicitud de instalación?",
+            [18] = "El instalador subió fotos para que las autorices.",
+            [31] = "Califica al instalador.",
             [16] = "¡Registro exitoso! Revisa tu correo para confirmar tu cuenta.",
             [39] = "Bienvenido a Syrorel. Inicia sesión o regístrate para continuar.",
             [44] = "No se pudo iniciar sesión con Facebook.",
@@ -62,10 +66,12 @@ namespace Ejemplo
             registro.PantallaCalendario = Pantalla(11).gameObject;
             LugaresDeProductos();
             LugaresDeSolicitud();
+            LugaresDeInstalaciones();
             foreach (var s in scripts) Llenar(s);
             registro.NotificacionEmergenteOlvidada.SetActive(false);
             ConsultasDeProductos();
             ConsultasDeSolicitud();
+            ConsultasDeInstalaciones();
 
             ConsultasDeSesion();
         }
@@ -212,7 +218,6 @@ namespace Ejemplo
             Consulta("ConsultaAgenda", "/api/instalaciones", "pContacto_id", "pStatus=AGRE");
             Consulta("consultaUnicaInstalacion", "/api/instalaciones", "pContacto_id", "pInstalacion_id", "pStatus");
             Consulta("consultaInstalacionConFotos", "/api/instalaciones", "pContacto_id", "pInstalacion_id", "pStatus=CU");
-            Consulta("consultaTODAS", "/api/instalaciones", "pContacto_id");
         }
     }
 }

@@ -77,8 +77,6 @@ namespace Ejemplo
 
             var generar = Consulta("ConsultaGenerarInstalacion", "/api/instalaciones/generar", "pContacto_id");
             Conectar(generar.EventoExito, instalador, "InstalacionCreada");
-            Conectar(instalador.consultaTODAS.EventoExito, Emergentes, "hidePopUp");
-            Conectar(instalador.consultaTODAS.EventoExito, Vista, "goBackTo", 0);
             var pendiente = Consulta("ConsultaInstalacionPendiente", "/api/instalaciones/generar");
             Conectar(pendiente.EventoExito, instalaciones, "CrearInstalacionPendienteExitosa");
 

@@ -18,6 +18,7 @@ namespace ServidorAPI
             RegistrarRutasCuenta();
             RegistrarRutasProductos();
             RegistrarRutasSolicitudes();
+            RegistrarRutasEstados();
         }
 
         static string Texto(JObject cuerpo, string campo) => ((string)cuerpo[campo] ?? "").Trim();

@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Selector de hora o minuto: el hijo del contenido del scroll que queda seleccionado según su posición.
+/// Selector de hora o minuto: la opción que queda seleccionada según la posición del scroll. El contenido lleva
+/// un espacio antes y otro después de las opciones, así que la opción i es el hijo i + 1.
 /// </summary>
 public class ScrollController : MonoBehaviour
 {
@@ -11,9 +12,9 @@ public class ScrollController : MonoBehaviour
 
     void Update()
     {
-        int hijos = EsteScroll.content.childCount;
-        if (hijos == 0)
+        int opciones = EsteScroll.content.childCount - 2;
+        if (opciones <= 0)
             return;
-        IndiceHijoActivo = Mathf.Clamp((int)Mathf.Round((1 - EsteScroll.verticalNormalizedPosition) * (hijos - 1)), 0, hijos - 1);
+        IndiceHijoActivo = Mathf.Clamp((int)Mathf.Round((1 - EsteScroll.verticalNormalizedPosition) * (opciones - 1)), 0, opciones - 1);
     }
 }

@@ -3,8 +3,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Navegación entre pantallas: una pantalla hija activa a la vez, una pila de pantallas anteriores
-/// y una pantalla de bloqueo con mensaje mientras se espera una respuesta.
+/// Navegación entre pantallas: activeView es la pantalla hija a la vista (las demás siguen activas, fuera de la vista,
+/// salvo las que se quitan con RemoveIndex), una pila de pantallas anteriores y una pantalla de bloqueo con mensaje
+/// mientras se espera una respuesta.
 /// </summary>
 public class View : MonoBehaviour
 {
@@ -30,7 +31,7 @@ public class View : MonoBehaviour
     /// </summary>
     public void goToIndex(int indice)
     {
-        Avanzar(indice, true, false);
+        Avanzar(indice, true);
     }
 
     /// <summary>
@@ -38,7 +39,7 @@ public class View : MonoBehaviour
     /// </summary>
     public void goToIndexNoMov(int indice)
     {
-        Avanzar(indice, false, false);
+        Avanzar(indice, false);
     }
 
     /// <summary>
@@ -46,7 +47,7 @@ public class View : MonoBehaviour
     /// </summary>
     public void goToIndexOverlay(int indice)
     {
-        Avanzar(indice, false, true);
+        Avanzar(indice, false);
     }
 
     /// <summary>
@@ -54,16 +55,14 @@ public class View : MonoBehaviour
     /// </summary>
     public void goToIndex2Screens(int indice)
     {
-        Avanzar(indice, true, false);
+        Avanzar(indice, true);
     }
 
-    void Avanzar(int indice, bool conTransicion, bool encima)
+    void Avanzar(int indice, bool conTransicion)
     {
         if (indice == activeView)
             return;
         PantallasAtras.Add(activeView);
-        if (!encima)
-            childrenViews[activeView].SetActive(false);
         childrenViews[indice].SetActive(true);
         activeView = indice;
         if (conTransicion)
@@ -105,8 +104,6 @@ public class View : MonoBehaviour
             InicioRegreso();
         int posicion = PantallasAtras.LastIndexOf(indice);
         PantallasAtras.RemoveRange(posicion < 0 ? 0 : posicion, PantallasAtras.Count - (posicion < 0 ? 0 : posicion));
-        if (indice != activeView)
-            childrenViews[activeView].SetActive(false);
         childrenViews[indice].SetActive(true);
         activeView = indice;
         ActualizarBotonAtras();
