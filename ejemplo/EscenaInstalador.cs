@@ -6,23 +6,29 @@ using UnityEngine.EventSystems;
 
 namespace Ejemplo
 {
-    public class EscenaInstalador : Escena
+    public partial class EscenaInstalador : Escena
     {
         public EscenaInstalador(string api) : base(api) { }
+
+        Transform PantallaLogin;
 
         static readonly Dictionary<int, string> Mensajes = new Dictionary<int, string>
         {
             [1] = "Usuario y/o contraseña incorrectos.",
             [2] = "Ingresa tu usuario y tu contraseña.",
+            [7] = "Instalación agendada.",
+            [18] = "El cliente propone otra fecha.",
+            [21] = "No tienes instalaciones en este estado.",
             [24] = "Inicia sesión para ver tus instalaciones.",
+            [25] = "El cliente propone otra fecha.",
         };
 
         protected override void Construir()
         {
             Esqueleto(13, 37, Mensajes);
 
-            var login = Contenedor("PantallaLogin", Canvas);
-            Ubicar(login, "inputUser", "inputPassword");
+            PantallaLogin = Contenedor("PantallaLogin", Canvas);
+            Ubicar(PantallaLogin, "inputUser", "inputPassword");
             Ubicar(Pantalla(0), "textoNombreInstalador", "TextoInstalacionesSolicitadas", "TextoInstalacionesCurso", "TextoInstalacionesTerminadas", "togPerfil", "togMenu", "togCalendario");
             Enmarcar.UnionWith(new[] { "TextoInstalacionesSolicitadas", "TextoInstalacionesCurso", "TextoInstalacionesTerminadas" });
             Ubicar(Pantalla(5), "textoNombreInstalador1", "PassAnterior", "PassNueva", "PassConfirmar");
@@ -31,9 +37,11 @@ namespace Ejemplo
 
             Nuevo("EventSystem", null).AddComponent<EventSystem>().gameObject.AddComponent<DragCorrector>();
             var scripts = new List<MonoBehaviour> { Script<Notificador>(), Script<AdminInstalador>(), Script<ManagerFotos>(), Script<ErroresYUtilidades>() };
+            LugaresDeInstalaciones();
             foreach (var s in scripts) Llenar(s);
 
             ConsultasDeSesion();
+            ConsultasDeInstalaciones();
         }
 
         void ConsultasDeSesion()

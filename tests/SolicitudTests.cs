@@ -95,6 +95,8 @@ public class SolicitudTests : PruebaDeApp
         Assert.Contains("nueva solicitud de instalación", (string)aviso["contents"]["en"]);
         Assert.Equal(nueva.INSTALACION_ID.ToString(), (string)aviso["data"]["id"]);
 
-        Assert.Contains("TextoInstalacionesSolicitadas: 3", Abrir("instalador"));
+        ver = Abrir("instalador");
+        Assert.StartsWith("Pantalla: 9", ver);
+        Assert.Contains("Titulo: Cocina y baño", ver);
     }
 }

@@ -1,0 +1,144 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>I2–I6, I10, I11: la app del instalador contra el reemplazo de la API.</summary>
+public class InstaladorTests : PruebaDeApp
+{
+    string Entrar(params string[] lineas) => Abrir("instalador",
+        new[] { "escribir inputUser 501", "escribir inputPassword pedro123", "tocar AdminInstalador.ComprobarLogin" }.Concat(lineas).ToArray());
+
+    static bool Visible(string objeto) => Ejemplo.Anfitrion.Buscar(objeto).activeSelf;
+
+    [Fact]
+    public void I2_CambiarContraseniaCerrarSesionYRecuperar()
+    {
+        Entrar("tocar togPerfil");
+        var casos = new (string anterior, string nueva, string confirmar, string mensaje)[]
+        {
+            ("otra", "nueva123", "nueva123", "Tu contraseña anterior no coincide"),
+            ("pedro123", "corta", "corta", "La contraseña debe tener al menos 6 caracteres"),
+            ("pedro123", "nueva123", "nueva124", "La nueva contraseña no coincide con la confirmación"),
+        };
+        foreach (var (anterior, nueva, confirmar, mensaje) in casos)
+            Assert.Contains("TextoNotificacion: " + mensaje, Hacer("escribir PassAnterior " + anterior, "escribir PassNueva " + nueva, "escribir PassConfirmar " + confirmar, "tocar BotonCambiarContrasenia"));
+        Assert.Equal("pedro123", Servidor.Datos.InstaladorPorClave("501").PASS);
+
+        var ver = Hacer("escribir PassAnterior pedro123", "escribir PassNueva nueva123", "escribir PassConfirmar nueva123", "tocar BotonCambiarContrasenia");
+        Assert.Contains("TextoNotificacion: Tu contraseña se cambió.", ver);
+        Assert.Equal("nueva123", Servidor.Datos.InstaladorPorClave("501").PASS);
+
+        ver = Hacer("tocar BotonCerrarSesion", "escribir inputMailPass nadie@correo.mx", "tocar BotonRecuperarContrasenia");
+        Assert.False(File.Exists(Path.Combine(Datos("instalador"), "instalador.json")));
+        Assert.True(Visible("PantallaLogin"));
+        Assert.Contains("TextoNotificacion: El correo no es de ningún instalador.", ver);
+        Assert.Contains("TextoNotificacion: Te enviamos un correo", Hacer("escribir inputMailPass pedro.instala@correo.mx", "tocar BotonRecuperarContrasenia"));
+    }
+
+    [Fact]
+    public void I3_ListasPorEstado()
+    {
+        var ver = Entrar("tocar BotonSolicitadas");
+        Assert.StartsWith("Pantalla: 1", ver);
+        Assert.Contains("/Texto: Piso de la cocina", ver);
+        Assert.Contains("/Texto: Baño principal 18/01/2030 10:3...", ver);
+        Assert.Contains("PopUp: 21", Hacer("tocar Pantallas.goBack", "tocar BotonEnCurso"));
+    }
+
+    [Fact]
+    public void I4_DetalleConBotonesPorEstadoMapaYLlamada()
+    {
+        var ver = Entrar("tocar BotonSolicitadas", "tocar PadreInstalacionesSolicitadas/3", "tocar BotonMarcarCliente");
+        Assert.StartsWith("Pantalla: 9", ver);
+        Assert.Contains("Titulo: Baño principal", ver);
+        Assert.Contains("TextoFechaAgenda: 18/01/2030 10:30:00", ver);
+        Assert.Contains("NombreContactoInstalador: Ana López Ruiz", ver);
+        Assert.True(Visible("BotonIniciarInsalacion") && Visible("BotonReagendar") && !Visible("BotonAsignarFecha") && !Visible("BotonTerminarInstalacion"));
+        Assert.Equal(512, UnityEngine.Object.FindObjectOfType<AdminInstalador>().ImagenMapaInstalacion.texture.width);
+        Assert.Contains("[OpenURL] tel://5512345678", Registro.ToString());
+    }
+
+    [Fact]
+    public void I5_AgendarIniciarTerminarYCancelarConAvisoAlCliente()
+    {
+        Abrir("cliente", "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar ScriptRegistro.Login");
+        string cliente = Servidor.Datos.ClientePorId(1001).DISPCLAVE;
+
+        var ver = Entrar("tocar BotonSolicitadas", "tocar PadreInstalacionesSolicitadas/1", "tocar BotonAsignarFecha",
+            "escribir scrollHora/Scroll 0.5217", "escribir scrollMinuto/Scroll 0.5", "tocar BotonAgendar");
+        var i = Servidor.Datos.InstalacionPorId(3001);
+        Assert.Equal(("AG", DateTime.Today.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + " 12:30:00"), (i.STATUS, i.FECHAAGENDADA));
+        Assert.Contains("TextoAgendada: Se ha enviado la propuesta de fecha de la instalación Piso de la cocina", ver);
+        var aviso = Assert.Single(Servidor.Pendientes(cliente));
+        Assert.Equal(("3001", "AG"), ((string)aviso["data"]["id"], (string)aviso["data"]["tipo"]));
+
+        Hacer("tocar ViewsManager.hidePopUp", "tocar BotonIniciarInsalacion");
+        Assert.Equal("CU", i.STATUS);
+        Assert.True(Visible("BotonTerminarInstalacion"));
+        Hacer("tocar BotonTerminarInstalacion");
+        Assert.Equal("TE", i.STATUS);
+        Assert.Equal(3, Servidor.Pendientes(cliente).Count);
+
+        Hacer("tocar Pantallas.goBackTo 0", "tocar BotonSolicitadas", "tocar PadreInstalacionesSolicitadas/2", "tocar BotonCancelar",
+            "escribir CampoComentarios Sin material", "tocar BotonEnviarCancelacion");
+        var otra = Servidor.Datos.InstalacionPorId(3002);
+        Assert.Equal(("CA", "Sin material"), (otra.STATUS, otra.MOTIVO));
+
+        ver = Abrir("cliente", "tocar BotonesMenuPrincipal2");
+        Assert.Contains("/Texto: Pedro Sánchez", ver);
+        Assert.Contains(DateTime.Today.ToString("dd-MM-yyyy", CultureInfo.InvariantCulture) + " 12:30:00 Pedro Sánche...", ver);
+    }
+
+    [Fact]
+    public void I5_AceptarLaFechaQuePropusoElCliente()
+    {
+        var i = Servidor.Datos.InstalacionPorId(3002);
+        (i.FECHAREAGENDA, i.REAGENDO) = ("20/02/2030 09:00:00", "CTE");
+        var ver = Entrar("tocar BotonSolicitadas", "tocar PadreInstalacionesSolicitadas/4");
+        Assert.Contains("PopUp: 18", ver);
+        Assert.Contains("LabelFechaPropuesta: 20/02/2030 09:00:00", ver);
+        Hacer("tocar BotonAceptarPropuesta");
+        Assert.Equal("20/02/2030 09:00:00", i.FECHAAGENDADA);
+    }
+
+    [Fact]
+    public void I6_AgendaDelInstaladorYSuPopUpDelDia()
+    {
+        var siguiente = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 15).AddMonths(1);
+        Servidor.Datos.InstalacionPorId(3002).FECHAAGENDADA = siguiente.AddHours(10).ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+        Entrar("tocar togCalendario", "tocar AgendaInstalador/BotonAdelante");
+        var agenda = UnityEngine.Object.FindObjectOfType<AdminInstalador>().AgendaInstalador;
+        var dia = agenda.BotonesCalendario.SkipWhile(b => b.GetComponent<Text>().text != "1").First(b => b.GetComponent<Text>().text == "15");
+        Assert.True(dia.transform.GetChild(0).gameObject.activeSelf);
+        Assert.Equal(1, agenda.BotonesCalendario.Count(b => b.transform.GetChild(0).gameObject.activeSelf));
+
+        var ver = Hacer("tocar " + dia.name);
+        Assert.Contains("PopUp: 19", ver);
+        Assert.Contains("NombreInstaladorPopUp: Ana López Ruiz", ver);
+    }
+
+    [Fact]
+    public async System.Threading.Tasks.Task I10_UnaNotificacionAbiertaAbreSuInstalacion()
+    {
+        Entrar();
+        var aviso = "{\"include_player_ids\":[\"" + Servidor.Datos.InstaladorPorClave("501").DISPCLAVE + "\"],\"contents\":{\"en\":\"Nueva solicitud\"},\"data\":{\"id\":\"3001\",\"tipo\":\"PE\"}}";
+        using (var http = new HttpClient())
+            (await http.PostAsync(Servidor.DireccionBase + "/api/v1/notifications", new StringContent(aviso, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+        var ver = Hacer("esperar 2.5");
+        Assert.StartsWith("Pantalla: 9", ver);
+        Assert.Contains("Titulo: Piso de la cocina", ver);
+    }
+
+    [Fact]
+    public void I11_PerfilYRegresoAlMenu()
+    {
+        Assert.StartsWith("Pantalla: 5", Entrar("tocar togPerfil"));
+        Assert.False(Ejemplo.Anfitrion.Buscar("togPerfil").GetComponent<Toggle>().interactable);
+        Assert.StartsWith("Pantalla: 0", Hacer("tocar togMenu"));
+    }
+}
