@@ -91,6 +91,18 @@ namespace Ejemplo
             return c;
         }
 
+        /// <summary>Un renglón de las listas de instalaciones (etiqueta "Instancias"): su botón abre el detalle; el segundo
+        /// Image es el ícono de pendiente.</summary>
+        protected GameObject RenglonDeInstalacion(string nombre)
+        {
+            var renglon = Prefab<InstanciasInstalaciones>(nombre, typeof(LayoutElement), typeof(Image), typeof(Button));
+            renglon.gameObject.tag = "Instancias";
+            Texto("Texto", renglon.transform, "");
+            Nuevo("Icono", renglon.transform).AddComponent<Image>();
+            Conectar(renglon.GetComponent<Button>().onClick, renglon, "LlamarFuncionPrincipal");
+            return renglon.gameObject;
+        }
+
         /// <summary>Agrega un script de la escena en su propio objeto.</summary>
         protected T Script<T>() where T : MonoBehaviour => Nuevo(typeof(T).Name, Scripts).AddComponent<T>();
 

@@ -63,16 +63,7 @@ namespace Ejemplo
                 typeof(GestorInstalaciones).GetField("Descargadas" + m).SetValue(gestor, fotos);
             }
 
-            foreach (var nombre in Listas)
-            {
-                // Un renglón de lista: su botón abre el detalle; el segundo Image es el ícono de pendiente
-                var renglon = Prefab<InstanciasInstalaciones>(nombre, typeof(LayoutElement), typeof(Image), typeof(Button));
-                renglon.gameObject.tag = "Instancias";
-                Texto("Texto", renglon.transform, "");
-                Nuevo("Icono", renglon.transform).AddComponent<Image>();
-                Conectar(renglon.GetComponent<Button>().onClick, renglon, "LlamarFuncionPrincipal");
-                typeof(GestorInstalaciones).GetField(nombre).SetValue(gestor, renglon.gameObject);
-            }
+            foreach (var nombre in Listas) typeof(GestorInstalaciones).GetField(nombre).SetValue(gestor, RenglonDeInstalacion(nombre));
 
             // Una sola consulta de una instalación para los dos scripts (cabeceras pContacto_id, pInstalacion_id, pStatus), y una
             // de todas las del cliente: la que refresca el menú es la que piden ScriptInstalador al terminar y ScriptRegistro al entrar

@@ -17,6 +17,7 @@ namespace Ejemplo
             [1] = "Usuario y/o contraseña incorrectos.",
             [2] = "Ingresa tu usuario y tu contraseña.",
             [7] = "Instalación agendada.",
+            [12] = "Subiendo fotos…",
             [18] = "El cliente propone otra fecha.",
             [21] = "No tienes instalaciones en este estado.",
             [24] = "Inicia sesión para ver tus instalaciones.",
@@ -38,10 +39,12 @@ namespace Ejemplo
             Nuevo("EventSystem", null).AddComponent<EventSystem>().gameObject.AddComponent<DragCorrector>();
             var scripts = new List<MonoBehaviour> { Script<Notificador>(), Script<AdminInstalador>(), Script<ManagerFotos>(), Script<ErroresYUtilidades>() };
             LugaresDeInstalaciones();
+            LugaresDeFotos();
             foreach (var s in scripts) Llenar(s);
 
             ConsultasDeSesion();
             ConsultasDeInstalaciones();
+            ConsultasDeFotos();
         }
 
         void ConsultasDeSesion()

@@ -32,16 +32,7 @@ namespace Ejemplo
                 typeof(AdminInstalador).GetField(campo).SetValue(admin, Boton(campo, Pantalla(9), campo.Replace("Boton", "").Replace("boton", "")).gameObject.AddComponent<LayoutElement>());
             admin.PrefabProducto = Prefab<Text>("PrefabProducto").gameObject;
             admin.PrefabDocumento = Prefab<Text>("PrefabDocumento").gameObject;
-            foreach (var nombre in Listas)
-            {
-                // Un renglón de lista: su botón abre el detalle; el segundo Image es el ícono que la lista en curso quita
-                var renglon = Prefab<InstanciasInstalaciones>(nombre, typeof(LayoutElement), typeof(Image), typeof(Button));
-                renglon.gameObject.tag = "Instancias";
-                Texto("Texto", renglon.transform, "");
-                Nuevo("Icono", renglon.transform).AddComponent<Image>();
-                Conectar(renglon.GetComponent<Button>().onClick, renglon, "LlamarFuncionPrincipal");
-                typeof(AdminInstalador).GetField(nombre).SetValue(admin, renglon.gameObject);
-            }
+            foreach (var nombre in Listas) typeof(AdminInstalador).GetField(nombre).SetValue(admin, RenglonDeInstalacion(nombre));
 
             Ubicar(PopUp(10), "scrollHora", "scrollMinuto", "campoEntradaHora", "campoEntradaMinutos");
             Ubicar(PopUp(11), "CampoComentarios");

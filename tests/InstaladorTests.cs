@@ -141,4 +141,70 @@ public class InstaladorTests : PruebaDeApp
         Assert.False(Ejemplo.Anfitrion.Buscar("togPerfil").GetComponent<Toggle>().interactable);
         Assert.StartsWith("Pantalla: 0", Hacer("tocar togMenu"));
     }
+
+    /// <summary>La cámara reproduce la imagen en blanco del servidor; la 3002 está en curso y Pedro en su pantalla de fotos.</summary>
+    string EnLasFotos(params string[] lineas)
+    {
+        Environment.SetEnvironmentVariable("UNITY_CAMARA", Path.Combine(AppContext.BaseDirectory, "imagenes", "galeria.png"));
+        Servidor.Datos.InstalacionPorId(3002).STATUS = "CU";
+        return Entrar(new[] { "tocar BotonEnCurso", "tocar PadreInstalacionesEnCurso/0", "tocar BotonAgregarFotos" }.Concat(lineas).ToArray());
+    }
+
+    string[] FotosGuardadas(string momento) => Directory.GetFiles(Datos("instalador"), "foto_" + momento + "_*.jpg");
+
+    [Fact]
+    public void I7_TomarHastaCincoFotosVerlasYBorrarlas()
+    {
+        Assert.StartsWith("Pantalla: 8", EnLasFotos("tocar ImagenesAceptadas0"));
+        for (int i = 0; i < 6; i++) Hacer("tocar ScriptFotos/BotonCaptura");
+        Assert.Equal(5, FotosGuardadas("AN").Length);
+        Assert.False(Ejemplo.Anfitrion.Buscar("ScriptFotos/BotonCaptura").GetComponent<Button>().interactable);
+
+        var ver = Hacer("tocar BotonListoFotos", "tocar BotonBorrarAceptadas0");
+        Assert.StartsWith("Pantalla: 6", ver);
+        Assert.Equal(4, FotosGuardadas("AN").Length);
+        var admin = UnityEngine.Object.FindObjectOfType<AdminInstalador>();
+        Assert.Same(admin.ScriptFotos.TexturaAtlas, admin.ImagenesAceptadas[3].texture);
+        Assert.Same(admin.TexturaDefault, admin.ImagenesAceptadas[4].texture);
+
+        Assert.Contains("PopUp: 22", Hacer("tocar ImagenesAceptadas1"));
+        Hacer("tocar BotonEliminarFoto");
+        Assert.Equal(3, admin.ScriptFotos.FotosGuardadas.Count);
+    }
+
+    [Fact]
+    public void I8_SubirLasFotosLasDejaPorAutorizarYAvisaAlCliente()
+    {
+        Abrir("cliente", "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar ScriptRegistro.Login");
+        string cliente = Servidor.Datos.ClientePorId(1001).DISPCLAVE;
+        var ver = EnLasFotos("tocar BotonSubirFotos");
+        Assert.DoesNotContain("PopUp: 12", ver);
+
+        ver = Hacer("tocar ImagenesAceptadas0", "tocar ScriptFotos/BotonCaptura", "tocar BotonListoFotos",
+            "tocar ImagenesDespuesInstalacion0", "tocar ScriptFotosDespues/BotonCaptura", "tocar BotonListoFotos", "tocar BotonSubirFotos");
+        Assert.Contains("PopUp: 12", ver);
+        Assert.Equal(new[] { ("PA", "AN"), ("PA", "DE") }, Servidor.Datos.InstalacionPorId(3002).EVIDENCIA.Select(e => (e.STATUS, e.MOMENTO)));
+        Assert.Contains("te ha enviado fotos", (string)Assert.Single(Servidor.Pendientes(cliente))["contents"]["en"]);
+
+        Assert.Contains("PopUp: 18", Abrir("cliente", "tocar BotonesMenuPrincipal1", "tocar PadreInstalacionesEnCurso/0"));
+    }
+
+    [Fact]
+    public void I9_LasFotosSubidasSeDescarganPorMomento()
+    {
+        var imagen = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "imagenes", "galeria.png"));
+        Servidor.Datos.InstalacionPorId(3002).EVIDENCIA.AddRange(new[]
+        {
+            new ServidorAPI.Evidencia { IMAGEN_ID = "1", STATUS = "AU", MOMENTO = "AN", Datos = imagen },
+            new ServidorAPI.Evidencia { IMAGEN_ID = "2", STATUS = "PA", MOMENTO = "DU", Datos = imagen },
+        });
+        Assert.StartsWith("Pantalla: 6", EnLasFotos());
+        var admin = UnityEngine.Object.FindObjectOfType<AdminInstalador>();
+        Assert.Equal(200, admin.DescargadasAntes[0].texture.width);
+        Assert.Equal(200, admin.DescargadasDurante[0].texture.width);
+        Assert.Same(admin.TexturaDefault, admin.DescargadasDespues[0].texture);
+
+        Assert.Contains("PopUp: 20", Hacer("tocar DescargadasAntes0"));
+        Assert.Same(admin.DescargadasAntes[0].texture, admin.ImagenPreviewDescargadas.texture);
+    }
 }

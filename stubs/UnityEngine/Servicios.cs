@@ -36,7 +36,9 @@ namespace UnityEngine
         /// <summary>Adónde va lo que registran los scripts (la consola de Unity).</summary>
         public static TextWriter Salida = Console.Out;
 
-        public static void Log(object message) => Salida.WriteLine(message);
+        /// <summary>Como la consola de Unity, pero un texto con datos binarios (p. ej. una imagen leída como texto) se resume.</summary>
+        public static void Log(object message) =>
+            Salida.WriteLine(message is string s && s.IndexOf('\0') >= 0 ? "(" + s.Length + " caracteres de datos binarios)" : message);
         public static void LogWarning(object message) => Salida.WriteLine("[Aviso] " + message);
         public static void LogError(object message) => Salida.WriteLine("[Error] " + message);
         public static void LogException(Exception exception) => Salida.WriteLine("[Excepción] " + exception);
