@@ -304,9 +304,14 @@ namespace Ejemplo
         protected T Componente<T>() where T : Component => Motor.Buscar<T>(true).First();
 
         /// <summary>Da a la consulta su dirección (base de la API + ruta) y los nombres y valores iniciales de sus cabeceras.</summary>
-        protected ConsultasAPI Consulta(string campo, string ruta, params string[] cabeceras)
+        protected ConsultasAPI Consulta(string campo, string ruta, params string[] cabeceras) => Dirigir(Objeto<ConsultasAPI>(campo), ruta, cabeceras);
+
+        /// <summary>Una consulta de la escena que ningún campo del inspector nombra (la recibe un manejador como argumento).</summary>
+        protected ConsultasAPI ConsultaDeLaEscena(string nombre, string ruta, params string[] cabeceras) =>
+            Dirigir((ConsultasAPI)Fabricar(nombre, typeof(ConsultasAPI), Consultas), ruta, cabeceras);
+
+        ConsultasAPI Dirigir(ConsultasAPI c, string ruta, string[] cabeceras)
         {
-            var c = Objeto<ConsultasAPI>(campo);
             c.DireccionAPI = Api + ruta;
             foreach (var cab in cabeceras)
             {
@@ -326,6 +331,23 @@ namespace Ejemplo
             new ListaElementos { NombreCampo = campo, TiposComparacion = ListaElementos.FormasComparacion.TextField, TextoFijo = texto };
         protected static ListaElementos DeInterruptor(string campo, Toggle interruptor) =>
             new ListaElementos { NombreCampo = campo, TiposComparacion = ListaElementos.FormasComparacion.Toggle, Togleador = interruptor };
+
+        /// <summary>Los botones de un calendario: atrás y adelante cambian de mes (y con consultarMes vuelven a marcar su agenda);
+        /// cada día se marca y, con metodoDia, llama también a ese método del objetivo con su índice.</summary>
+        protected void ConectarCalendario(Calendario cal, string consultarMes = null, Component objetivo = null, string metodoDia = null)
+        {
+            var adelante = Boton("BotonAdelante", cal.transform, ">");
+            Conectar(cal.BotonAtras.onClick, cal, "MoverFechas", false);
+            Conectar(adelante.onClick, cal, "MoverFechas", true);
+            if (consultarMes != null)
+                foreach (var mover in new[] { cal.BotonAtras, adelante }) Conectar(mover.onClick, cal, consultarMes);
+            var dias = cal.Contenedor.GetComponentsInChildren<Button>(true);
+            for (int i = 0; i < dias.Length; i++)
+            {
+                Conectar(dias[i].onClick, cal, "ColocarAroEnDia", i);
+                if (metodoDia != null) Conectar(dias[i].onClick, objetivo, metodoDia, i);
+            }
+        }
 
         /// <summary>Conecta un evento a un método público de un componente, como en el inspector.</summary>
         protected static void Conectar(UnityEventBase evento, Component objetivo, string metodo, object argumento = null) =>

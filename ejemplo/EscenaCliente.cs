@@ -146,9 +146,7 @@ namespace Ejemplo
             r.Editar.CasosDeError.Add("El email no puede ser nulo");
 
             // Contraseña olvidada: el correo escrito va en la cabecera pEmail
-            var recupera = (ConsultasAPI)Fabricar("ConsultaRecuperaPass", typeof(ConsultasAPI), Consultas);
-            recupera.DireccionAPI = Api + "/api/usuarios/recuperar";
-            recupera.AgregarCabecera("pEmail", "");
+            var recupera = ConsultaDeLaEscena("ConsultaRecuperaPass", "/api/usuarios/recuperar", "pEmail");
             recupera.CasosDeError.Add("El usuario no existe");
             var recuperar = Boton("BotonRecuperarContrasenia", r.PantallaLogin.transform, "¿Olvidaste tu contraseña?");
             Conectar(recuperar.onClick, r, "ColocarCorreoRecuperacion", recupera);

@@ -164,20 +164,8 @@ namespace Ejemplo
             Conectar(alAgenda.onValueChanged, agenda, "PreguntarPorAgenda", alAgenda);
             Conectar(agenda.ConsultaAgenda.EventoExito, agenda, "ResultadoConsultaInstalacionesAGRE");
             Conectar(agenda.ConsultaAgenda.EventoExito, agenda, "ConsultarMesAgenda");
-            foreach (var cal in new[] { agenda, gestor.CalendarioReagendador })
-            {
-                var adelante = Boton("BotonAdelante", cal.transform, ">");
-                Conectar(cal.BotonAtras.onClick, cal, "MoverFechas", false);
-                Conectar(adelante.onClick, cal, "MoverFechas", true);
-                if (cal == agenda)
-                    foreach (var mover in new[] { cal.BotonAtras, adelante }) Conectar(mover.onClick, cal, "ConsultarMesAgenda");
-                var dias = cal.Contenedor.GetComponentsInChildren<Button>();
-                for (int i = 0; i < dias.Length; i++)
-                {
-                    Conectar(dias[i].onClick, cal, "ColocarAroEnDia", i);
-                    if (cal == agenda) Conectar(dias[i].onClick, instalaciones, "VerPopUpInstalacion", i);
-                }
-            }
+            ConectarCalendario(agenda, "ConsultarMesAgenda", instalaciones, "VerPopUpInstalacion");
+            ConectarCalendario(gestor.CalendarioReagendador);
             var verDia = Boton("BotonVerDia", PopUp(10), "Ver");
             Conectar(verDia.onClick, instalaciones, "ConsultarDia");
             Conectar(verDia.onClick, Emergentes, "hidePopUp");

@@ -108,8 +108,7 @@ namespace Ejemplo
             Conectar(qr.onClick, Vista, "goToIndexNoMov", 16);
             Conectar(qr.onClick, scanner, "EscanearQR");
 
-            var tipos = (ConsultasAPI)Fabricar("ConsultaTipoProducto", typeof(ConsultasAPI), Consultas);
-            tipos.DireccionAPI = Api + "/api/productos/tipos";
+            var tipos = ConsultaDeLaEscena("ConsultaTipoProducto", "/api/productos/tipos");
             Conectar(tipos.EventoExito, productos, "ResultadoTipos", tipos);
             var medidas = Consulta("ConsultaFiltroMedidas", "/api/productos/medidas", "pTipClave", "pMedida1", "pMedida2");
             Conectar(medidas.EventoExito, productos, "ResultadoMedidas");

@@ -72,10 +72,7 @@ namespace Ejemplo
             Conectar(Boton("BotonSubirFotos", Pantalla(6), "Subir fotos").onClick, admin, "SubirTodasLasFotos");
             var subir = Consulta("ConsultaSubirFotos", "/api/instaladores/fotos", "pInstalacion_id", "pMomento");
             Conectar(subir.EventoExito, admin, "SubirFotosPreviasInstalacion");
-            var fotos = (ConsultasAPI)Fabricar("consultaUnicaInstalacionFotos", typeof(ConsultasAPI), Consultas);
-            fotos.DireccionAPI = Api + "/api/instaladores/instalaciones";
-            fotos.AgregarCabecera("pUsuClave", "");
-            fotos.AgregarCabecera("pStatus", "CU");
+            var fotos = ConsultaDeLaEscena("consultaUnicaInstalacionFotos", "/api/instaladores/instalaciones", "pUsuClave", "pStatus=CU");
             Conectar(fotos.EventoExito, admin, "ActualizarInstalacionConFotos", fotos);
             var listo = Boton("BotonAceptarSubida", PopUp(12), "Aceptar");
             Conectar(listo.onClick, Emergentes, "hidePopUp");

@@ -61,16 +61,7 @@ namespace Ejemplo
             Conectar(admin.togCalendario.onValueChanged, agenda, "PreguntarPorAgendaInstalador", admin.togCalendario);
             Conectar(agenda.ConsultaAgenda.EventoExito, agenda, "ResultadoConsultaInstalacionesInstaladorAGRE");
             Conectar(agenda.ConsultaAgenda.EventoExito, agenda, "ConsultarMesAgendaInstalador");
-            var adelante = Boton("BotonAdelante", agenda.transform, ">");
-            Conectar(agenda.BotonAtras.onClick, agenda, "MoverFechas", false);
-            Conectar(adelante.onClick, agenda, "MoverFechas", true);
-            foreach (var mover in new[] { agenda.BotonAtras, adelante }) Conectar(mover.onClick, agenda, "ConsultarMesAgendaInstalador");
-            var dias = agenda.Contenedor.GetComponentsInChildren<Button>();
-            for (int i = 0; i < dias.Length; i++)
-            {
-                Conectar(dias[i].onClick, agenda, "ColocarAroEnDia", i);
-                Conectar(dias[i].onClick, admin, "VerPopUpInstalacion", i);
-            }
+            ConectarCalendario(agenda, "ConsultarMesAgendaInstalador", admin, "VerPopUpInstalacion");
 
             // Perfil: cambiar la contraseña y cerrar sesión; en el inicio de sesión, recuperar la contraseña
             Conectar(Boton("BotonCambiarContrasenia", Pantalla(5), "Cambiar contraseña").onClick, admin, "ComprobarCambioContrasenia");
@@ -91,6 +82,7 @@ namespace Ejemplo
             // Detalle: cada botón con su consulta; al responder el servidor se recarga el detalle en su nuevo estado
             Button B(string campo) => ((LayoutElement)typeof(AdminInstalador).GetField(campo).GetValue(admin)).GetComponent<Button>();
             var calendario = (Calendario)Fabricar("CalendarioInstalador", typeof(Calendario), PopUp(10));
+            ConectarCalendario(calendario);
             foreach (var boton in new[] { "BotonAsignarFecha", "BotonReagendar", "botonPoponerNuevaFecha" }) Conectar(B(boton).onClick, Emergentes, "showPopUp", 10);
             Conectar(Boton("BotonAgendar", PopUp(10), "Agendar").onClick, admin, "AgendarOReagendar", calendario);
             Conectar(admin.campoEntradaHora.onEndEdit, admin, "ArreglarFormatosHoras", admin.campoEntradaHora);
