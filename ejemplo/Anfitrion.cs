@@ -59,7 +59,8 @@ namespace Ejemplo
             }
         }
 
-        /// <summary>Ejecuta una línea de comando; devuelve lo que muestra (para ver) o null.</summary>
+        /// <summary>Ejecuta una línea de comando; devuelve lo que muestra (para ver), el aviso de un toque al que el control no
+        /// responde, o null.</summary>
         public string Ejecutar(string linea)
         {
             var partes = Partir(linea);
@@ -72,6 +73,9 @@ namespace Ejemplo
                     return null;
                 case "tocar":
                     if (partes.Count < 2) throw new ArgumentException("uso: tocar <Componente>.<Metodo> [argumentos]");
+                    // Un botón o toggle que no es interactuable o no está activo no responde al toque
+                    if (!partes[1].Contains('.') && Buscar(partes[1]).GetComponent<Selectable>() is Selectable control && !control.IsInteractable())
+                        return partes[1] + " no responde: está inactivo\n";
                     Correr(Tocar(partes[1], partes.Skip(2).ToList()));
                     return null;
                 case "ver":
@@ -184,7 +188,8 @@ namespace Ejemplo
 
         // ---------- Ver ----------
 
-        /// <summary>La pantalla a la vista, el pop up abierto y cada Text, InputField, Dropdown y Toggle activo con su valor.</summary>
+        /// <summary>La pantalla a la vista, el pop up abierto, cada Text, InputField, Dropdown y Toggle activo con su valor y
+        /// cada botón que no es interactuable.</summary>
         public string Ver()
         {
             var s = new StringBuilder();
@@ -211,6 +216,7 @@ namespace Ejemplo
             else
             {
                 if (g.GetComponent<Toggle>() is Toggle tg) s.AppendLine("  " + nombre + ": " + (tg.isOn ? "(x)" : "( )") + (tg.interactable ? "" : " inactivo"));
+                else if (g.GetComponent<Button>() is Button b && !b.interactable) s.AppendLine("  " + nombre + ": inactivo");
                 if (g.GetComponent<Text>() is Text tx && tx.text.Length > 0) s.AppendLine("  " + nombre + ": " + tx.text.Replace("\n", " / "));
                 foreach (Transform h in t) Mostrar(h, ruta.Length > 0 || clon ? nombre + "/" : "", s);
             }

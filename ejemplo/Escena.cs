@@ -40,7 +40,8 @@ namespace Ejemplo
 
         // ---------- Esqueleto ----------
 
-        /// <summary>El lienzo con las pantallas de View, los pop ups de ViewsManager y la pantalla de bloqueo.</summary>
+        /// <summary>El lienzo con las pantallas de View, los pop ups de ViewsManager (cada uno con su botón de cerrar) y la
+        /// pantalla de bloqueo.</summary>
         protected void Esqueleto(int pantallas, int popups, Dictionary<int, string> mensajes)
         {
             Canvas = Nuevo("Canvas", null).transform;
@@ -53,7 +54,11 @@ namespace Ejemplo
             var emergentes = Nuevo("PopUps", Canvas);
             Emergentes = emergentes.AddComponent<ViewsManager>();
             Emergentes.PopUps = Enumerable.Range(0, popups).Select(i => Nuevo("PopUp" + i, emergentes.transform)).ToArray();
-            foreach (var p in Emergentes.PopUps) p.SetActive(false);
+            foreach (var p in Emergentes.PopUps)
+            {
+                p.SetActive(false);
+                Boton("BotonCerrarPopUp", p.transform, "Cerrar").onClick.AgregarPersistente(Emergentes, "hidePopUp");
+            }
             foreach (var m in mensajes) Texto("Mensaje", Emergentes.PopUps[m.Key].transform, m.Value);
             Vista.PantallaBloqueo = Nuevo("PantallaBloqueo", Canvas);
             Vista.TextoBloqueo = Texto("TextoBloqueo", Vista.PantallaBloqueo.transform, "");
@@ -263,6 +268,7 @@ namespace Ejemplo
             {
                 case Calendario cal:
                     cal.Contenedor = (RectTransform)Nuevo("Contenedor", cal.transform).transform;
+                    cal.BotonAtras = Boton("BotonMesAnterior", cal.transform, "<"); // BotonAtras es el de View
                     for (int i = 0; i < 42; i++)
                     {
                         var dia = Nuevo("Dia" + i, cal.Contenedor);
@@ -346,6 +352,19 @@ namespace Ejemplo
             {
                 Conectar(dias[i].onClick, cal, "ColocarAroEnDia", i);
                 if (metodoDia != null) Conectar(dias[i].onClick, objetivo, metodoDia, i);
+            }
+        }
+
+        /// <summary>Los toggles del menú en un grupo, el primero encendido: elegir uno vuelve a habilitar los demás y los controles
+        /// dados, que el código bloquea al abrir su pantalla.</summary>
+        protected static void GrupoDelMenu(Selectable[] habilitar, params Toggle[] toggles)
+        {
+            var grupo = toggles[0].transform.parent.gameObject.AddComponent<ToggleGroup>();
+            toggles[0].SetIsOnWithoutNotify(true);
+            foreach (var t in toggles)
+            {
+                t.group = grupo;
+                foreach (var otro in toggles.Where(o => o != t).Concat(habilitar)) Conectar(t.onValueChanged, otro, "set_interactable", true);
             }
         }
 

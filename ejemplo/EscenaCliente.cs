@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using PluginImagenes;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Ejemplo
 {
@@ -17,7 +18,8 @@ namespace Ejemplo
             [4] = "El instalador aún no tiene fotos.",
             [6] = "No tienes instalaciones en este estado.",
             [8] = "¿Por qué cancelas la instalación?",
-            [11] = "¿Enviar la solicitud de instalación?",
+            [7] = "¿Enviar la solicitud de instalación a este instalador?",
+            [11] = "Elige un instalador para enviarle la solicitud.",
             [18] = "El instalador subió fotos para que las autorices.",
             [31] = "Califica al instalador.",
             [16] = "¡Registro exitoso! Revisa tu correo para confirmar tu cuenta.",
@@ -33,12 +35,13 @@ namespace Ejemplo
             // Encabezado con el nombre del usuario, inicio de sesión (encima de todo), menú principal (pantalla 0)
             // y nueva instalación (pantalla 2, la que abre un usuario sin instalaciones)
             Ubicar(Contenedor("Encabezado", Canvas), "LabelNombreUsuario");
+            Ubicar(Contenedor("BarraMenu", Canvas), "BotonPerfil", "BotonCentral", "BotonCalendario");
             var login = Contenedor("PantallaLogin", Canvas);
             var menu = Contenedor("PantallaMenuPrincipal", Pantalla(0));
             Contenedor("PantallaNuevaInstalacion", Pantalla(2));
             Ubicar(login, "inputUserLogin", "inputPassLogin");
             Ubicar(menu, "TextoInstalacionesSolicitadas", "TextoInstalacionesCurso", "TextoInstalacionesTerminadas",
-                "imagenPendientes", "calificacionesPendientes", "BotonesMenuPrincipal", "BotonPerfil", "BotonCentral", "BotonCalendario");
+                "imagenPendientes", "calificacionesPendientes", "BotonesMenuPrincipal");
             Enmarcar.UnionWith(new[] { "TextoInstalacionesSolicitadas", "TextoInstalacionesCurso", "TextoInstalacionesTerminadas" });
             // Registro (pantalla 1), perfil (13) y edición de la cuenta (14); recuperar la contraseña desde el inicio de sesión
             Ubicar(Pantalla(1), "InputRegistroNombreUsuario", "InputRegistroApellidoUsuario", "TextoNombreCompleto", "InputRegistroCorreoUsuario",
@@ -74,6 +77,22 @@ namespace Ejemplo
             ConsultasDeInstalaciones();
 
             ConsultasDeSesion();
+            Menu();
+        }
+
+        /// <summary>La barra del menú: perfil, la pantalla 2 (la que el código llama menú principal, donde empieza una nueva
+        /// instalación), la agenda y el regreso al menú; los toggles de menú, agenda y editar la cuenta en un grupo.</summary>
+        void Menu()
+        {
+            var registro = Componente<ScriptRegistro>();
+            var agenda = Objeto<Toggle>("TogAgenda");
+            var alMenu = Interruptor("TogMenu", agenda.transform.parent);
+            Conectar(alMenu.onValueChanged, Componente<ErroresYUtilidades>(), "IrAMenu", alMenu);
+            Conectar(registro.BotonPerfil.onClick, registro, "PasarPantallas");
+            Conectar(registro.BotonCentral.onClick, Vista, "goToIndexNoMov", 2);
+            Conectar(registro.BotonCalendario.onClick, agenda, "set_isOn", true);
+            Conectar(Vista.BotonAtras.onClick, registro.BotonPerfil, "set_interactable", true);
+            GrupoDelMenu(new Selectable[] { registro.BotonPerfil }, alMenu, agenda, Objeto<Toggle>("TogEditarCuenta"));
         }
 
         /// <summary>Países, estados, ciudades y colonias: cada nivel se pide con las claves elegidas arriba de él.</summary>
@@ -111,10 +130,12 @@ namespace Ejemplo
             Conectar(registrar.onClick, r, "ReemplazarLugaresConID");
             Conectar(registrar.onClick, r, "LlenarFechaNacimiento", r.TextoFechaNacimiento);
             Conectar(registrar.onClick, r, "ComprobarFormatosCorrectos");
-            Conectar(Boton("BotonTerminarRegistro", Pantalla(1), "Terminar").onClick, r, "TerminarRegistroFB");
+            // Terminar lee el correo recién registrado (el registro con Facebook entra con él) y luego limpia el formulario
+            var terminar = Boton("BotonTerminarRegistro", Pantalla(1), "Terminar");
+            Conectar(terminar.onClick, r, "TerminarRegistroFB");
+            Conectar(terminar.onClick, r, "LimpiarCamposRegistro");
             Conectar(r.Registrar.EventoExito, Vista, "DesactivarPantallaBloqueo");
             Conectar(r.Registrar.EventoExito, r, "GuardarUsuarioEnLocal");
-            Conectar(r.Registrar.EventoExito, r, "LimpiarCamposRegistro");
             Conectar(r.Registrar.EventoError, Vista, "DesactivarPantallaBloqueo");
             Conectar(r.Registrar.EventoError, r, "InterpretarErrores");
             r.Registrar.CasosDeError.AddRange(new[] { "El email ya se encuentra registrado", "Email y/o contraseña no pueden ser nulos" });

@@ -159,8 +159,8 @@ namespace Ejemplo
             Conectar(gestor.BotonAvanzarFotoDescargada.onClick, gestor, "MostrarOtraFotoDescargada", true);
             Conectar(gestor.BotonAtrasFotoDescargada.onClick, gestor, "MostrarOtraFotoDescargada", false);
 
-            // Agenda (pantalla 13): el toggle del menú la pide; cada día abre el pop up 10 con su instalación
-            var alAgenda = Interruptor("TogAgenda", registro.PantallaMenuPrincipal.transform);
+            // Agenda (pantalla 13): el toggle de la barra del menú la pide; cada día abre el pop up 10 con su instalación
+            var alAgenda = Interruptor("TogAgenda", registro.BotonPerfil.transform.parent);
             Conectar(alAgenda.onValueChanged, agenda, "PreguntarPorAgenda", alAgenda);
             Conectar(agenda.ConsultaAgenda.EventoExito, agenda, "ResultadoConsultaInstalacionesAGRE");
             Conectar(agenda.ConsultaAgenda.EventoExito, agenda, "ConsultarMesAgenda");

@@ -61,7 +61,8 @@ namespace Ejemplo
             Conectar(cercanos.EventoVacio, Vista, "DesactivarPantallaBloqueo");
             Conectar(cercanos.EventoError, Vista, "DesactivarPantallaBloqueo");
 
-            // Pantallas 6 a 8 y los pop ups de cambiar el nombre (36), la galería (35) y la solicitud (7 y 11)
+            // Pantallas 6 a 8 y los pop ups de cambiar el nombre (36), la galería (35), la solicitud al instalador elegido (7) y sin
+            // instalador elegido (11)
             Conectar(Boton("BotonTerminarSolicitudes", Pantalla(6), "Terminar").onClick, instalaciones, "ComprobarInstalacionesDesdePendientes");
             Conectar(Boton("BotonElegirInstalador", Pantalla(7), "Elegir instalador").onClick, instalador, "PoblarInstaladores");
             Conectar(Boton("BotonLlamarInstalador", Pantalla(8), "Llamar").onClick, instalador, "LlamarInstalador");
@@ -71,9 +72,7 @@ namespace Ejemplo
             Conectar(cambiar.onClick, instalador, "ConfirmarCambioNombreInstalacion");
             Conectar(cambiar.onClick, Emergentes, "hidePopUp");
             Conectar(instalador.eventoFinalizarFotos, instalador, "PoblarGaleriaInstalador");
-            var descargar = Boton("BotonDescargarFotos", PopUp(35), "Descargar fotos");
-            Conectar(descargar.onClick, descargar.gameObject.AddComponent<ScriptBotones>(), "DescargarFotos");
-            Conectar(Boton("BotonEnviarSolicitud", PopUp(11), "Enviar").onClick, instalador, "EnviarSolicitudInstalador");
+            Conectar(Boton("BotonEnviarSolicitud", PopUp(7), "Enviar").onClick, instalador, "EnviarSolicitudInstalador");
 
             var generar = Consulta("ConsultaGenerarInstalacion", "/api/instalaciones/generar", "pContacto_id");
             Conectar(generar.EventoExito, instalador, "InstalacionCreada");

@@ -30,7 +30,8 @@ namespace Ejemplo
 
             PantallaLogin = Contenedor("PantallaLogin", Canvas);
             Ubicar(PantallaLogin, "inputUser", "inputPassword");
-            Ubicar(Pantalla(0), "textoNombreInstalador", "TextoInstalacionesSolicitadas", "TextoInstalacionesCurso", "TextoInstalacionesTerminadas", "togPerfil", "togMenu", "togCalendario");
+            Ubicar(Pantalla(0), "textoNombreInstalador", "TextoInstalacionesSolicitadas", "TextoInstalacionesCurso", "TextoInstalacionesTerminadas");
+            Ubicar(Contenedor("BarraMenu", Canvas), "togPerfil", "togMenu", "togCalendario");
             Enmarcar.UnionWith(new[] { "TextoInstalacionesSolicitadas", "TextoInstalacionesCurso", "TextoInstalacionesTerminadas" });
             Ubicar(Pantalla(5), "textoNombreInstalador1", "PassAnterior", "PassNueva", "PassConfirmar");
             Ubicar(PopUp(3), "TextoNotificacion");

@@ -48,7 +48,7 @@ namespace Ejemplo
             var agenda = admin.AgendaInstalador;
             agenda.ConsultaAgenda = admin.ConsultaAgendaInstalador;
 
-            // Menú: cada botón pide su lista; perfil, menú y agenda con sus toggles
+            // Menú: cada botón pide su lista; perfil, menú y agenda con los toggles de la barra
             var listas = new[] { ("Solicitadas", admin.ConsultaInstalacionesPEAGRE, "PEAGRE"), ("EnCurso", admin.ConsultaInstalacionesCU, "CU"), ("Terminadas", admin.ConsultaInstalacionesTECA, "TECA") };
             foreach (var (nombre, consulta, estado) in listas)
             {
@@ -59,6 +59,7 @@ namespace Ejemplo
             Conectar(admin.togPerfil.onValueChanged, admin, "IrAEditarCuenta", admin.togPerfil);
             Conectar(admin.togMenu.onValueChanged, admin, "IrAMenu", admin.togMenu);
             Conectar(admin.togCalendario.onValueChanged, agenda, "PreguntarPorAgendaInstalador", admin.togCalendario);
+            GrupoDelMenu(new Selectable[0], admin.togMenu, admin.togPerfil, admin.togCalendario);
             Conectar(agenda.ConsultaAgenda.EventoExito, agenda, "ResultadoConsultaInstalacionesInstaladorAGRE");
             Conectar(agenda.ConsultaAgenda.EventoExito, agenda, "ConsultarMesAgendaInstalador");
             ConectarCalendario(agenda, "ConsultarMesAgendaInstalador", admin, "VerPopUpInstalacion");

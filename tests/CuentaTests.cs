@@ -21,16 +21,18 @@ public class CuentaTests : PruebaDeApp
     public void C2_RegistroCreaLaCuentaYRechazaElCorreoRepetido()
     {
         Abrir("cliente", "tocar BotonRegistrarse", "escribir DropEstados 1");
-        var ver = Hacer(FormularioValido.Append("tocar BotonRegistrar").ToArray());
+        var ver = Hacer(FormularioValido.Append("escribir InputRegistroCorreoUsuario ana.lopez@correo.mx").Append("tocar BotonRegistrar").ToArray());
+        Assert.Contains("LabelErrores: El email ya se encuentra registrado.", ver);
+        Assert.Single(Servidor.Datos.CLIENTES, c => c.EMAIL == "ana.lopez@correo.mx");
+
+        ver = Hacer(FormularioValido.Prepend("tocar BotonCerrarPopUp").Append("tocar BotonRegistrar").ToArray());
         Assert.Contains("PopUp: 16", ver);
         var nuevo = Servidor.Datos.CLIENTES.Single(c => c.EMAIL == "marta.rios@correo.mx");
         Assert.Equal((14, 39, "Marta2025!"), (nuevo.ESTADO, nuevo.MUNICIPIO, nuevo.PASSWORD));
         Assert.Contains("\"CONTACTO_ID\": " + nuevo.CONTACTO_ID, UsuarioLocal);
-        Assert.Contains("InputRegistroCorreoUsuario: []", ver);
 
-        ver = Hacer(FormularioValido.Append("tocar BotonRegistrar").ToArray());
-        Assert.Contains("LabelErrores: El email ya se encuentra registrado.", ver);
-        Assert.Single(Servidor.Datos.CLIENTES, c => c.EMAIL == "marta.rios@correo.mx");
+        Assert.StartsWith("Pantalla: 0", Hacer("tocar BotonTerminarRegistro"));
+        Assert.Equal("", Ejemplo.Anfitrion.Buscar("InputRegistroCorreoUsuario").GetComponent<UnityEngine.UI.InputField>().text);
     }
 
     [Fact]
@@ -74,14 +76,14 @@ public class CuentaTests : PruebaDeApp
     [Fact]
     public void C5_FacebookTerminaSinSesionYElCorreoNuevoPasaAlRegistroConFacebook()
     {
-        Assert.Contains("PopUp: 44", Abrir("cliente", "tocar BotonFacebook"));
+        Assert.Contains("PopUp: 44", Abrir("cliente", "tocar BotonCerrarPopUp", "tocar BotonFacebook"));
 
         var ver = Hacer("tocar ScriptRegistro.ComprobarCorreo marta.rios@correo.mx");
         Assert.StartsWith("Pantalla: 1", ver);
         Hacer(FormularioValido.Append("tocar BotonRegistrar").ToArray());
         Assert.Equal(1, Servidor.Datos.CLIENTES.Single(c => c.EMAIL == "marta.rios@correo.mx").REGISTROFACEBOOK);
 
-        Hacer("escribir InputRegistroCorreoUsuario marta.rios@correo.mx", "tocar BotonTerminarRegistro");
+        Hacer("tocar BotonTerminarRegistro");
         Assert.Contains("Archivo guardado exitosamente", Registro.ToString());
         Assert.Contains("\"EMAIL\": \"marta.rios@correo.mx\"", UsuarioLocal);
     }

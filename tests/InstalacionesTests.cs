@@ -54,8 +54,8 @@ public class InstalacionesTests : PruebaDeApp
     [Fact]
     public void C21_CancelarConComentario()
     {
-        EnElDetalle("tocar BotonCancelar");
-        Assert.False(Ejemplo.Anfitrion.Buscar("BotonEnviarCancelacion").GetComponent<Button>().interactable);
+        EnElDetalle("tocar BotonCancelar", "tocar BotonEnviarCancelacion");
+        Assert.Equal("AG", Servidor.Datos.InstalacionPorId(3002).STATUS);
         var ver = Hacer("escribir CampoComentarios Ya no la necesito", "tocar BotonEnviarCancelacion");
         var i = Servidor.Datos.InstalacionPorId(3002);
         Assert.Equal(("CA", "Ya no la necesito"), (i.STATUS, i.MOTIVO));
@@ -91,7 +91,7 @@ public class InstalacionesTests : PruebaDeApp
         Assert.True(gestor.calificacionesPendientes.gameObject.activeSelf);
         Assert.False(Ejemplo.Anfitrion.Buscar("botonEnviarCalificacion").GetComponent<Button>().interactable);
 
-        Hacer("tocar Estrella5", "escribir inputComentariosCalificacion Muy limpio", "tocar botonEnviarCalificacion");
+        Hacer("tocar Estrella5", "tocar botonEnviarCalificacion", "escribir inputComentariosCalificacion Muy limpio", "tocar botonEnviarCalificacion");
         var i = Servidor.Datos.InstalacionPorId(3003);
         Assert.Equal(("10", "Muy limpio"), (i.CALIFICACIONINS, i.COMENTARIOS));
         Assert.False(gestor.calificacionesPendientes.gameObject.activeSelf);

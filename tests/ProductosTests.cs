@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>C9–C13: los productos del cliente (factura, QR, catálogo, confirmar y ConsultadorProductos).</summary>
 public class ProductosTests : PruebaDeApp
 {
-    string AbrirEnProductos(params string[] lineas) => Abrir("cliente", new[] { "tocar Pantallas.goToIndexNoMov 2" }.Concat(lineas).ToArray());
+    string AbrirEnProductos(params string[] lineas) => Abrir("cliente", new[] { "tocar BotonCerrarPopUp", "tocar BotonCentral" }.Concat(lineas).ToArray());
 
     [Fact]
     public void C9_ProductosDeUnaFacturaYFacturaDesconocida()

@@ -28,7 +28,7 @@ public class SesionTests : PruebaDeApp
     [InlineData("nadie@correo.mx", "otra", "El usuario no existe.")]
     public void C4_LoginDelClienteConDatosMalosDaSuMensaje(string correo, string clave, string mensaje)
     {
-        Abrir("cliente");
+        Abrir("cliente", "tocar BotonCerrarPopUp");
         var ver = Hacer("escribir inputUserLogin " + correo, "escribir inputPassLogin " + clave, "tocar ScriptRegistro.Login");
         Assert.Contains("PopUp: 15", ver);
         Assert.Contains("LabelErrores: " + mensaje, ver);
@@ -57,7 +57,7 @@ public class SesionTests : PruebaDeApp
     [InlineData("501", "otra", 1)]
     public void I2_LoginDelInstaladorConDatosMalosDaSuPopUp(string usuario, string clave, int popup)
     {
-        Abrir("instalador");
+        Abrir("instalador", "tocar BotonCerrarPopUp");
         var ver = Hacer("escribir inputUser " + usuario, "escribir inputPassword " + clave, "tocar AdminInstalador.ComprobarLogin");
         Assert.Contains("PopUp: " + popup, ver);
         Assert.False(File.Exists(Path.Combine(Datos("instalador"), "instalador.json")));

@@ -9,7 +9,7 @@ public class SolicitudTests : PruebaDeApp
     string HastaLaDireccion(params string[] lineas) => Abrir("cliente", new[]
     {
         "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar ScriptRegistro.Login",
-        "tocar Pantallas.goToIndexNoMov 2", "escribir InputFactura 70001", "tocar BotonConsultarFactura",
+        "tocar BotonCentral", "escribir InputFactura 70001", "tocar BotonConsultarFactura",
         "escribir PadreListadoProductos/0/Togle true", "escribir PadreListadoProductos/1/Togle true", "tocar ScriptProductos.ConfirmarProductos",
     }.Concat(lineas).ToArray());
 
@@ -57,25 +57,29 @@ public class SolicitudTests : PruebaDeApp
         ver = Hacer("tocar BotonElegirInstalador");
         Assert.Contains("PopUp: 36", ver);
         Assert.Contains("PadrePrefabInstalador/0/CalificacionInstalador: Calificación 4", ver);
-        ver = Hacer("escribir inputNombreUsuarioPopUp Cocina y baño", "tocar BotonCambiarNombre", "tocar PadrePrefabInstalador/0/TogInstalador", "tocar BotonLlamarInstalador");
+        ver = Hacer("escribir inputNombreUsuarioPopUp Cocina y baño", "tocar BotonCambiarNombre", "tocar BotonSolicitarInstalador");
+        Assert.Contains("PopUp: 11", ver);
+        ver = Hacer("tocar BotonCerrarPopUp", "tocar PadrePrefabInstalador/0/TogInstalador", "tocar BotonLlamarInstalador", "tocar BotonSolicitarInstalador");
+        Assert.Contains("PopUp: 7", ver);
+        Assert.Contains("TextoInstaladorElegido: Pedro Sánchez", ver);
         Assert.Contains("[OpenURL] tel://5511112222", Registro.ToString());
         Assert.Equal("Cocina y baño", UnityEngine.Object.FindObjectOfType<ScriptInstalador>().InstanciaGuardada.NombreInstalacion.text);
     }
 
     [Fact]
-    public void C17_GaleriaDelInstaladorDescargadaYSinFotosElPopUp4()
+    public void C17_GaleriaDelInstaladorDescargadaYSinFotosSuFichaNoResponde()
     {
         HastaLosGrupos();
-        var ver = Hacer("tocar PadreInstalacionConProductos/0/BotonVerInstaladores", "tocar PadrePrefabInstalador/0");
+        var ver = Hacer("tocar PadreInstalacionConProductos/0/BotonVerInstaladores", "tocar BotonCambiarNombre", "tocar PadrePrefabInstalador/0");
         Assert.Contains("PopUp: 35", ver);
         var fotos = UnityEngine.Object.FindObjectOfType<ManagerFotos>();
         Assert.All(fotos.TexturasBase.Take(3), t => Assert.Equal(200, t.width));
         Assert.Same(fotos.TexturaAtlas, UnityEngine.Object.FindObjectOfType<ScriptInstalador>().controladorGaleria.ImagenesRaw[2].texture);
 
-        ver = Hacer("tocar PadreInstalacionConProductos/1/BotonVerInstaladores", "tocar PadrePrefabInstalador/0");
-        Assert.Contains("PopUp: 4", ver);
-        Hacer("tocar BotonDescargarFotos");
-        Assert.Contains("Termino de descargar imagenes", Registro.ToString());
+        ver = Hacer("tocar BotonCerrarPopUp", "tocar BotonAtras", "tocar PadreInstalacionConProductos/1/BotonVerInstaladores", "tocar BotonCerrarPopUp");
+        Assert.Contains("PadrePrefabInstalador/0/NombreInstalador: Lucía", ver);
+        Assert.Equal("PadrePrefabInstalador/0 no responde: está inactivo\n", App.Ejecutar("tocar PadrePrefabInstalador/0"));
+        Assert.DoesNotContain("PopUp", App.Ejecutar("ver"));
     }
 
     [Fact]

@@ -15,17 +15,20 @@ public class ViewsManager : MonoBehaviour
         get { return popIsShown; }
     }
 
+    /// <summary>Muestra el pop up si no hay otro a la vista.</summary>
     public void showPopUp(int indice)
     {
         if (popIsShown)
-            PopUps[popUpActual].SetActive(false);
+            return;
         PopUps[indice].SetActive(true);
         popUpActual = indice;
         popIsShown = true;
     }
 
+    /// <summary>Cierra el pop up a la vista y muestra otro.</summary>
     public void ReplacePopUp(int indice)
     {
+        hidePopUp();
         showPopUp(indice);
     }
 
