@@ -129,6 +129,7 @@ public class InstalacionesTests : PruebaDeApp
     [Fact]
     public async System.Threading.Tasks.Task C29_UnaNotificacionAbiertaAbreSuInstalacion()
     {
+        Servidor.Datos.InstalacionPorId(3002).FECHAAGENDADA = Fecha(DateTime.Today.AddDays(-1).AddHours(9));
         Entrar();
         string dispositivo = Servidor.Datos.ClientePorId(1001).DISPCLAVE;
         var aviso = "{\"include_player_ids\":[\"" + dispositivo + "\"],\"contents\":{\"en\":\"Tu instalación fue agendada\"},\"data\":{\"id\":\"3002\",\"tipo\":\"AG\"}}";

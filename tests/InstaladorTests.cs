@@ -51,8 +51,9 @@ public class InstaladorTests : PruebaDeApp
     }
 
     [Fact]
-    public void I4_DetalleConBotonesPorEstadoMapaYLlamada()
+    public async System.Threading.Tasks.Task I4_DetalleConBotonesPorEstadoMapaYLlamada()
     {
+        Servidor.Datos.InstalacionPorId(3003).USUCLAVE = "501";
         var ver = Entrar("tocar BotonSolicitadas", "tocar PadreInstalacionesSolicitadas/3", "tocar BotonMarcarCliente");
         Assert.StartsWith("Pantalla: 9", ver);
         Assert.Contains("Titulo: Baño principal", ver);
@@ -61,6 +62,13 @@ public class InstaladorTests : PruebaDeApp
         Assert.True(Visible("BotonIniciarInsalacion") && Visible("BotonReagendar") && !Visible("BotonAsignarFecha") && !Visible("BotonTerminarInstalacion"));
         Assert.Equal(512, UnityEngine.Object.FindObjectOfType<AdminInstalador>().ImagenMapaInstalacion.texture.width);
         Assert.Contains("[OpenURL] tel://5512345678", Registro.ToString());
+
+        // La terminada 3003 trae su PDF en datos.json: el servidor sirve la dirección que se abre
+        Hacer("tocar Pantallas.goBackTo 0", "tocar BotonTerminadas", "tocar PadreInstalacionesTerminadas/2", "tocar BotonPDF");
+        string pdf = Registro.ToString().Split('\n').Last(l => l.StartsWith("[OpenURL] ")).Substring(10).Trim();
+        Assert.StartsWith(Servidor.DireccionBase + "/", pdf);
+        using (var http = new HttpClient())
+            Assert.StartsWith("%PDF", await http.GetStringAsync(pdf));
     }
 
     [Fact]
@@ -125,12 +133,20 @@ public class InstaladorTests : PruebaDeApp
     [Fact]
     public async System.Threading.Tasks.Task I10_UnaNotificacionAbiertaAbreSuInstalacion()
     {
+        Abrir("cliente", "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar ScriptRegistro.Login");
         Entrar();
         var aviso = "{\"include_player_ids\":[\"" + Servidor.Datos.InstaladorPorClave("501").DISPCLAVE + "\"],\"contents\":{\"en\":\"Nueva solicitud\"},\"data\":{\"id\":\"3001\",\"tipo\":\"PE\"}}";
         using (var http = new HttpClient())
             (await http.PostAsync(Servidor.DireccionBase + "/api/v1/notifications", new StringContent(aviso, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
         var ver = Hacer("esperar 2.5");
         Assert.StartsWith("Pantalla: 9", ver);
+        Assert.Contains("Titulo: Piso de la cocina", ver);
+
+        // Agendada hoy a las 00:00, ya retrasada: el aviso al cliente abre su detalle
+        Hacer("tocar BotonAsignarFecha", "escribir scrollHora/Scroll 0", "escribir scrollMinuto/Scroll 1", "tocar BotonAgendar");
+        Assert.Equal("RE", ServidorAPI.Almacen.EstadoListado(Servidor.Datos.InstalacionPorId(3001)));
+        ver = Abrir("cliente", "esperar 2.5");
+        Assert.StartsWith("Pantalla: 12", ver);
         Assert.Contains("Titulo: Piso de la cocina", ver);
     }
 

@@ -1,5 +1,5 @@
 // Los cambios de estado de una instalación (cancelar, agendar, reagendar, iniciar, terminar, calificar…), sus fotos de evidencia,
-// la imagen estática del mapa y la cuenta del instalador (dispositivo del cliente, cambio y recuperación de contraseña).
+// la imagen estática del mapa, el PDF de una instalación y la cuenta del instalador (dispositivo del cliente, cambio y recuperación de contraseña).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,6 +27,7 @@ namespace ServidorAPI
             // La app la manda al crear la instalación con un cuerpo de un byte (sin foto): solo confirma que la instalación existe.
             Ruta("POST /api/instalaciones/imagen", p => Ok(Datos.InstalacionPorId(p.CabeceraEntera("pInstalacion_id"))));
             Ruta("GET /maps/api/staticmap", MapaEstatico);
+            RutaPrefijo("GET /api/instalaciones/pdf/", Pdf);
             // App del instalador
             Ruta("POST /api/instaladores/aceptar", AceptarFechaDelCliente);
             Ruta("POST /api/instaladores/agendar", Agendar);
@@ -169,6 +170,13 @@ namespace ServidorAPI
             using var ms = new MemoryStream();
             new ImageWriter().WritePng(pixeles, ancho, alto, ColorComponents.RedGreenBlue, ms);
             return new Archivo { Datos = ms.ToArray(), Tipo = "image/png" };
+        }
+
+        /// <summary>El PDF de la instalación cuya INSTALACION_PDF es esta ruta: un documento en blanco (blanco.pdf).</summary>
+        object Pdf(Peticion p)
+        {
+            if (!Datos.INSTALACIONES.Any(i => i.INSTALACION_PDF == p.Ruta)) throw new ErrorApi(404, "El documento no existe");
+            return new Archivo { Datos = File.ReadAllBytes(Path.Combine(Datos.Carpeta, "blanco.pdf")), Tipo = "application/pdf" };
         }
 
         /// <summary>El instalador acepta la fecha que propuso el cliente: pasa a ser la fecha agendada.</summary>

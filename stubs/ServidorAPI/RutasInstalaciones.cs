@@ -1,5 +1,6 @@
 // Las instalaciones de un cliente (pContacto_id) o de un instalador (pUsuClave), agrupadas por estado.
 // pStatus filtra los grupos ("PEAGRE", "CU", "TECA", …; vacío: todos) y pInstalacion_id una sola instalación.
+// La consulta de una instalación (la que lleva pInstalacion_id) la pone en el grupo de su estado: una agendada retrasada va en AGENDADAS.
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -17,10 +18,11 @@ namespace ServidorAPI
         {
             string filtro = p.Cabecera("pStatus") ?? "";
             int id = p.CabeceraEntera("pInstalacion_id");
+            bool una = p.Cabecera("pInstalacion_id") != null;
             var r = new JObject { ["RESULTADO"] = "OK" };
             foreach (var (codigo, grupo) in Grupos)
                 r[grupo] = new JArray(instalaciones
-                    .Where(i => Almacen.EstadoListado(i) == codigo && (filtro.Length == 0 || filtro.Contains(codigo)) && (id == 0 || i.INSTALACION_ID == id))
+                    .Where(i => (una ? i.STATUS : Almacen.EstadoListado(i)) == codigo && (filtro.Length == 0 || filtro.Contains(codigo)) && (id == 0 || i.INSTALACION_ID == id))
                     .Select(i => Describir(i, paraInstalador)));
             return r;
         }
@@ -42,7 +44,7 @@ namespace ServidorAPI
                 ["COORDENADAS"] = i.COORDENADAS,
                 ["DIRECCION"] = i.DIRECCION,
                 ["NUMINT"] = i.NUMINT,
-                ["INSTALACION_PDF"] = i.INSTALACION_PDF,
+                ["INSTALACION_PDF"] = i.INSTALACION_PDF.Length == 0 ? "" : DireccionBase + i.INSTALACION_PDF,
                 ["EVIDENCIA"] = new JArray(i.EVIDENCIA.Select(e => new JObject
                 {
                     ["IMAGEN_ID"] = e.IMAGEN_ID,
