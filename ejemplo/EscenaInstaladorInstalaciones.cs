@@ -124,7 +124,8 @@ namespace Ejemplo
 
             // Notificaciones: el dispositivo del cliente para avisarle; una abierta trae su instalación
             Conectar(Consulta("ConsultaIDCliente", "/api/clientes/dispositivo", "pContacto_id").EventoExito, admin, "EnviarNotificacion");
-            Conectar(Consulta("consultaUnaInstalacion", "/api/instaladores/instalaciones", "pUsuClave").EventoExito, admin, "ResultadoConsultaUnaInstalacion");
+            // La consulta de una instalación lleva pInstalacion_id, como la del cliente: el servidor la da en el grupo de su estado
+            Conectar(Consulta("consultaUnaInstalacion", "/api/instaladores/instalaciones", "pUsuClave", "pInstalacion_id").EventoExito, admin, "ResultadoConsultaUnaInstalacion");
         }
     }
 }

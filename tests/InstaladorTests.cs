@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Threading.Tasks;
 using UnityEngine.UI;
 using Xunit;
 
@@ -63,8 +64,9 @@ public class InstaladorTests : PruebaDeApp
         Assert.Equal(512, UnityEngine.Object.FindObjectOfType<AdminInstalador>().ImagenMapaInstalacion.texture.width);
         Assert.Contains("[OpenURL] tel://5512345678", Registro.ToString());
 
-        // La terminada 3003 trae su PDF en datos.json: el servidor sirve la dirección que se abre
-        Hacer("tocar Pantallas.goBackTo 0", "tocar BotonTerminadas", "tocar PadreInstalacionesTerminadas/2", "tocar BotonPDF");
+        // La terminada 3003 trae su PDF en datos.json: el servidor sirve la dirección que se abre (LlenarCampos oculta BotonPDF
+        // en todos los estados: se llama a su manejador)
+        Hacer("tocar BotonAtras", "tocar BotonTerminadas", "tocar PadreInstalacionesTerminadas/2", "tocar AdminInstalador.DescargarPDF");
         string pdf = Registro.ToString().Split('\n').Last(l => l.StartsWith("[OpenURL] ")).Substring(10).Trim();
         Assert.StartsWith(Servidor.DireccionBase + "/", pdf);
         using (var http = new HttpClient())
@@ -135,9 +137,13 @@ public class InstaladorTests : PruebaDeApp
     {
         Abrir("cliente", "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar ScriptRegistro.Login");
         Entrar();
-        var aviso = "{\"include_player_ids\":[\"" + Servidor.Datos.InstaladorPorClave("501").DISPCLAVE + "\"],\"contents\":{\"en\":\"Nueva solicitud\"},\"data\":{\"id\":\"3001\",\"tipo\":\"PE\"}}";
-        using (var http = new HttpClient())
-            (await http.PostAsync(Servidor.DireccionBase + "/api/v1/notifications", new StringContent(aviso, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+        async Task Avisar(string id)
+        {
+            var aviso = "{\"include_player_ids\":[\"" + Servidor.Datos.InstaladorPorClave("501").DISPCLAVE + "\"],\"contents\":{\"en\":\"Aviso\"},\"data\":{\"id\":\"" + id + "\",\"tipo\":\"PE\"}}";
+            using (var http = new HttpClient())
+                (await http.PostAsync(Servidor.DireccionBase + "/api/v1/notifications", new StringContent(aviso, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+        }
+        await Avisar("3001");
         var ver = Hacer("esperar 2.5");
         Assert.StartsWith("Pantalla: 9", ver);
         Assert.Contains("Titulo: Piso de la cocina", ver);
@@ -148,6 +154,11 @@ public class InstaladorTests : PruebaDeApp
         ver = Abrir("cliente", "esperar 2.5");
         Assert.StartsWith("Pantalla: 12", ver);
         Assert.Contains("Titulo: Piso de la cocina", ver);
+
+        // El aviso al instalador de una agendada retrasada también abre su detalle
+        Entrar();
+        await Avisar("3001");
+        Assert.Contains("Titulo: Piso de la cocina", Hacer("esperar 2.5"));
     }
 
     [Fact]
