@@ -1,5 +1,6 @@
 // La escena "cliente", productos: factura (pantalla 2), QR (16), catálogo (3) y lista de productos (4) de ScriptProductos,
 // y las mismas pantallas en la versión de ConsultadorProductos (varias facturas con franquicia y forma de pago, filtros por niveles, carrito).
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -35,7 +36,7 @@ namespace Ejemplo
             var toggleCatalogo = Prefab<ScriptTipoProducto>("PrefabToggleCatalogo", typeof(LayoutElement), typeof(Toggle));
             Conectar(toggleCatalogo.GetComponent<Toggle>().onValueChanged, productos, "FiltroSeleccionado", toggleCatalogo);
             productos.PrefabToggleCatalogo = toggleCatalogo.gameObject;
-            productos.PrefabProductoElegible = Prefab<ReferenciaProducto>("PrefabProductoElegible", typeof(LayoutElement)).gameObject;
+            productos.PrefabProductoElegible = PrefabDeProducto("PrefabProductoElegible", "ActivarDesactivarPanelProducto");
 
             // ConsultadorProductos: renglones de factura, sus partidas (3.2), los filtros por niveles (3.3) y la lista (4)
             var consulta = Contenedor("Consultador", Pantalla(3));
@@ -58,6 +59,7 @@ namespace Ejemplo
                 consultador.BotonesFiltros[i] = Texto("Filtro" + i, consultador.PadreListaProductos, filtros[i]).gameObject.AddComponent<Button>();
                 consultador.GruposToggle[i] = consultador.BotonesFiltros[i].gameObject.AddComponent<ToggleGroup>();
                 Conectar(consultador.BotonesFiltros[i].onClick, consultador, "ReactivarListaToggles", i);
+                Conectar(Boton("BotonReestablecerFiltro", consultador.BotonesFiltros[i].transform).onClick, consultador, "ReestablecerFiltro", i);
             }
 
             var fila = Prefab<LayoutElement>("InstanciaInputFactura");
@@ -87,6 +89,14 @@ namespace Ejemplo
             consultador.InstanciaLinia = linea.gameObject;
         }
 
+        /// <summary>El prefab de un producto: su botón despliega o repliega la descripción.</summary>
+        GameObject PrefabDeProducto(string nombre, string desplegar)
+        {
+            var producto = Prefab<ReferenciaProducto>(nombre, typeof(LayoutElement));
+            Conectar(Boton("BotonDesplegar", producto.transform).onClick, producto, desplegar, producto.Descripcion.gameObject);
+            return producto.gameObject;
+        }
+
         /// <summary>Las consultas de productos con sus direcciones, cabeceras y eventos, y los botones de las pantallas.</summary>
         void ConsultasDeProductos()
         {
@@ -107,6 +117,7 @@ namespace Ejemplo
             var qr = Boton("BotonEscanearQR", Pantalla(2), "Escanear QR");
             Conectar(qr.onClick, Vista, "goToIndexNoMov", 16);
             Conectar(qr.onClick, scanner, "EscanearQR");
+            Conectar(Boton("BotonComenzarEscanerQR", Pantalla(16), "Leer QR").onClick, Componente<AppQR>(), "ComenzarEscanerQR");
 
             var tipos = ConsultaDeLaEscena("ConsultaTipoProducto", "/api/productos/tipos");
             Conectar(tipos.EventoExito, productos, "ResultadoTipos", tipos);
@@ -122,6 +133,9 @@ namespace Ejemplo
             string[] buscadores = { "BuscadorTipo", "BuscadorMedidaGrupo", "BuscadorLinea" };
             for (int i = 0; i < 3; i++) Conectar(productos.inputsBusqueda[i].onEndEdit, productos, buscadores[i], productos.inputsBusqueda[i]);
             Conectar(Boton("BotonConfirmarProductos", Pantalla(4), "Confirmar").onClick, productos, "ConfirmarProductos");
+            var limpiar = Boton("BotonLimpiarLista", Pantalla(4), "Limpiar");
+            Conectar(limpiar.onClick, productos, "ReestablecerFiltros");
+            Conectar(limpiar.onClick, productos, "LimpiarCarrito");
 
             // ConsultadorProductos
             var facturas = Consulta("ConsultaFacturas", "/api/facturas", "pFolio", "pEmpNum", "pTipo", "pClaveApp=APP_KEY_PLACEHOLDER", "Authorization");
@@ -135,9 +149,22 @@ namespace Ejemplo
             Conectar(Consulta("ConsultaSegundoFiltro", "/api/productos/grupos", "pTipClave").EventoExito, consultador, "CrearFiltroSegundoNivel");
             Conectar(Consulta("ConsultaMedidas", "/api/productos/medidas", "pTipClave", "pMedida2", "pMedida1").EventoExito, consultador, "CrearFiltroMedidas");
             Conectar(Consulta("ConsultaLineas", "/api/productos/lineas", "pTipClave", "pGpoClave").EventoExito, consultador, "CrearFiltroLineas");
-            Conectar(Consulta("ConsultaFinal", "/api/productos/lineas", "pMedClave").EventoExito, consultador, "CrearFiltroFinal");
+            // Los toggles del nivel final (ListaFinal; los demás niveles usan el mismo prefab) crean su producto en la lista
+            var final = Consulta("ConsultaFinal", "/api/productos/lineas", "pMedClave");
+            Conectar(final.EventoExito, consultador, "CrearFiltroFinal");
+            final.EventoExito.AddListener(() =>
+            {
+                foreach (var t in consultador.ListaFinal.Select(o => o.GetComponent<Toggle>()).Where(t => t.onValueChanged.GetPersistentEventCount() == 1))
+                    Conectar(t.onValueChanged, consultador, "CrearProductosDesdeToggle", t);
+            });
             var consultadorPantalla = consultador.Pantalla3.transform.Find("Consultador");
             Conectar(Boton("BotonAgregarFactura", consultadorPantalla, "Agregar factura").onClick, consultador, "AgregarNuevoCampoEntrada");
+            Conectar(Boton("BotonLimpiarFacturas", consultadorPantalla, "Limpiar").onClick, consultador, "LimpiarPantalla");
+            Conectar(Boton("BotonReiniciar", consultadorPantalla, "Reiniciar").onClick, consultador, "ReiniciarTodo");
+            var agregarQuitar = Boton("BotonInfoProductoFactura", PopUp(1));
+            consultador.LabelBotonInfoProductoFactura.transform.SetParent(agregarQuitar.transform, false);
+            Conectar(agregarQuitar.onClick, consultador, "CambiarToggleBotonPresionado");
+            Conectar(agregarQuitar.onClick, Emergentes, "hidePopUp");
             Conectar(Boton("BotonConsultarFacturas", consultadorPantalla, "Consultar facturas").onClick, consultador, "AgregarElementosInputAConsulta", consultador.PadreInputsFacturas);
             var busqueda = Entrada("InputBusquedaProductos", consultadorPantalla);
             Conectar(busqueda.onEndEdit, consultador, "BusquedaProductos", busqueda);
@@ -149,10 +176,10 @@ namespace Ejemplo
                 Conectar(ver.onClick, consultador, "ConsultarLista");
             }
 
-            // Del menú al catálogo: se piden los tipos (de las dos versiones), las franquicias y las formas de pago
-            var alCatalogo = Boton("BotonCatalogo", Pantalla(2), "Catálogo");
-            Conectar(alCatalogo.onClick, Vista, "goToIndexNoMov", 3);
-            foreach (var c in new[] { tipos, consultador.ConsultaTipoProductos, franquicias, formas }) Conectar(alCatalogo.onClick, c, "ConsultaConHeaders");
+            // Del menú al catálogo. Los tipos (de las dos versiones), las franquicias y las formas de pago se piden una vez, al
+            // abrir la app: ResultadoTipos y CrearFiltroTipo los agregan a los que ya hay
+            Conectar(Boton("BotonCatalogo", Pantalla(2), "Catálogo").onClick, Vista, "goToIndexNoMov", 3);
+            foreach (var c in new[] { tipos, consultador.ConsultaTipoProductos, franquicias, formas }) c.ConsultaConHeaders();
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Ejemplo
             Conectar(grupo.BotonVerProductos.onClick, instalador, "PoblarProductosConInstalacion", grupo);
             Conectar(grupo.BotonVerInstaladores.onClick, instalador, "PoblarInstaladores", grupo);
             instalador.PrefabInstalacionConProductos = grupo.gameObject;
-            instalador.PrefabProductos = Prefab<ReferenciaProducto>("PrefabProductos", typeof(LayoutElement)).gameObject;
+            instalador.PrefabProductos = PrefabDeProducto("PrefabProductos", "ActivarDesactivarPanel");
             // La ficha del instalador es también el botón que abre su galería
             var ficha = Prefab<ReferenciaInstalador>("PrefabInstalador", typeof(LayoutElement), typeof(Button));
             Conectar(ficha.GetComponent<Button>().onClick, ficha, "VerGaleria");
