@@ -108,6 +108,15 @@ namespace Ejemplo
             return renglon.gameObject;
         }
 
+        /// <summary>Un prefab de texto de los productos y documentos de una instalación: etiqueta "Labels", con la que el código
+        /// borra los de la anterior en los pop ups de la agenda.</summary>
+        protected GameObject Etiqueta(string nombre)
+        {
+            var etiqueta = Prefab<Text>(nombre).gameObject;
+            etiqueta.tag = "Labels";
+            return etiqueta;
+        }
+
         /// <summary>Agrega un script de la escena en su propio objeto.</summary>
         protected T Script<T>() where T : MonoBehaviour => Nuevo(typeof(T).Name, Scripts).AddComponent<T>();
 

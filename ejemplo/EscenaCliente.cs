@@ -151,12 +151,13 @@ namespace Ejemplo
             Conectar(correo.EventoError, Vista, "goToIndexNoMov", 1);
             Conectar(correo.EventoError, paises, "ConsultaConHeaders");
 
-            // Perfil (13): editar la cuenta y cerrar sesión; edición (14): guardar
+            // Perfil (13): editar la cuenta y cerrar sesión (que limpia las marcas de las instalaciones del menú); edición (14): guardar
             var editarCuenta = Interruptor("TogEditarCuenta", Pantalla(13));
             Conectar(editarCuenta.onValueChanged, r, "IrAEditarCuenta", editarCuenta);
             Conectar(editarCuenta.onValueChanged, paises, "ConsultaConHeaders");
             var cerrar = Boton("BotonCerrarSesion", Pantalla(13), "Cerrar sesión");
             Conectar(cerrar.onClick, r, "CerrarSesion");
+            Conectar(cerrar.onClick, Componente<GestorInstalaciones>(), "LimpiarNotificacionesInstalaciones");
             ConectarActivar(cerrar.onClick, r.PantallaLogin, true);
             var guardar = Boton("BotonGuardarEdicion", Pantalla(14), "Guardar");
             Conectar(guardar.onClick, r, "ReemplazarLugaresConID");

@@ -32,8 +32,8 @@ namespace Ejemplo
                 typeof(GestorInstalaciones).GetField(campo).SetValue(gestor, boton);
                 typeof(ScriptInstalaciones).GetField(campo).SetValue(instalaciones, boton);
             }
-            instalaciones.PrefabProducto = gestor.PrefabProducto = Prefab<Text>("PrefabProducto").gameObject;
-            instalaciones.PrefabDocumento = gestor.PrefabDocumento = Prefab<Text>("PrefabDocumento").gameObject;
+            instalaciones.PrefabProducto = gestor.PrefabProducto = Etiqueta("PrefabProducto");
+            instalaciones.PrefabDocumento = gestor.PrefabDocumento = Etiqueta("PrefabDocumento");
 
             Ubicar(PopUp(8), "CampoComentarios", "BotonEnviarCancelacion");
             Ubicar(PopUp(9), "CalendarioReagendador", "ScrollHora", "ScrollMin");
@@ -102,14 +102,14 @@ namespace Ejemplo
             Conectar(gestor.BotonEliminar.GetComponent<Button>().onClick, gestor, "EliminarInstalacion");
             Conectar(Boton("BotonMarcarInstalador", Pantalla(12), "Llamar").onClick, gestor, "MarcarInstalador");
             Conectar(Boton("BotonUbicacion", Pantalla(12), "Ver ubicación").onClick, gestor, "AbrirUbicacion");
+            Conectar(Boton("BotonOcultarProductos", Pantalla(12), "Productos").onClick, instalaciones, "OcultarProductos", gestor.PadreProductos.transform.parent.gameObject);
             var nombre = Entrada("InputNombreInstalacion", PopUp(12));
             var renombrar = Boton("BotonRenombrar", Pantalla(12), "Cambiar nombre");
             Conectar(renombrar.onClick, gestor, "PopupNombreInstalacion", nombre);
             Conectar(renombrar.onClick, Emergentes, "showPopUp", 12);
-            var aceptarNombre = Boton("BotonAceptarNombre", PopUp(12), "Aceptar");
-            Conectar(aceptarNombre.onClick, gestor, "CambioNombreInstalacion", nombre);
-            Conectar(aceptarNombre.onClick, gestor, "ComprobarPopUp", nombre);
+            Conectar(Boton("BotonAceptarNombre", PopUp(12), "Aceptar").onClick, gestor, "ComprobarPopUp", nombre);
             var cambioNombre = Consulta("consultaCambioNombre", "/api/instalaciones/nombre", "pInstalacion_id", "pDescripcion");
+            Conectar(cambioNombre.EventoExito, gestor, "CambioNombreInstalacion", nombre);
             Conectar(cambioNombre.EventoExito, Vista, "DesactivarPantallaBloqueo");
             Conectar(cambioNombre.EventoExito, Emergentes, "hidePopUp");
 
@@ -146,12 +146,20 @@ namespace Ejemplo
             Conectar(calificar.EventoExito, gestor, "CalificacionEnviada");
             Conectar(calificar.EventoExito, Emergentes, "hidePopUp");
             Conectar(calificar.EventoExito, gestor.ConsultaCadaInstalacion, "ConsultaConHeaders");
+            Conectar(calificar.EventoError, Vista, "DesactivarPantallaBloqueo");
 
             // Fotos: autorizar las pendientes (pop up 18) y ver las autorizadas (pantalla 15, pop up 22)
             Conectar(Boton("BotonVerFotosPendientes", PopUp(18), "Ver fotos").onClick, gestor, "MostrarFotosParaAutorizar");
             Conectar(Boton("BotonAutorizarFoto", PopUp(18), "Autorizar").onClick, gestor, "AutorizarFoto", true);
             Conectar(Boton("BotonRechazarFoto", PopUp(18), "Rechazar").onClick, gestor, "AutorizarFoto", false);
-            Consulta("ConsultaAutorizarFoto", "/api/evidencias/estado", "pInstalacion_id", "pImagen_id", "pStatus");
+            // Autorizar o rechazar todas: cada respuesta pasa a la siguiente foto pendiente
+            foreach (var (boton, permitir) in new[] { ("BotonAutorizarTodas", true), ("BotonRechazarTodas", false) })
+            {
+                var todas = Boton(boton, PopUp(18), permitir ? "Autorizar todas" : "Rechazar todas");
+                Conectar(todas.onClick, gestor, "AutorizarFotos", permitir);
+                Conectar(todas.onClick, Emergentes, "hidePopUp");
+            }
+            Conectar(Consulta("ConsultaAutorizarFoto", "/api/evidencias/estado", "pInstalacion_id", "pImagen_id", "pStatus").EventoExito, gestor, "ActualizarStatusFotos");
             Consulta("ConsultaActualizaImagen", "/api/evidencias/estado", "pInstalacion_id", "pImagen_id", "pStatus");
             Conectar(gestor.consultaDescargaFotoIndividual.EventoExito, gestor, "ActualizarFotoIndividual");
             Conectar(gestor.ConsultaDescargaFoto.EventoExito, gestor, "FotoDescargada");
@@ -167,9 +175,11 @@ namespace Ejemplo
             ConectarCalendario(agenda, "ConsultarMesAgenda", instalaciones, "VerPopUpInstalacion");
             ConectarCalendario(gestor.CalendarioReagendador);
             var verDia = Boton("BotonVerDia", PopUp(10), "Ver");
-            Conectar(verDia.onClick, instalaciones, "ConsultarDia");
+            Conectar(verDia.onClick, gestor, "LlenarCampos");
             Conectar(verDia.onClick, Emergentes, "hidePopUp");
-            Conectar(verDia.onClick, Vista, "goToIndexNoMov", 12);
+
+            // Las fotos de después van en el objeto que DesactivarFotosDespues oculta
+            foreach (var foto in gestor.DescargadasDespues) foto.transform.SetParent(gestor.objetosFotosDespues[0].transform, false);
         }
     }
 }

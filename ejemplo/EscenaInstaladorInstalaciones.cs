@@ -30,8 +30,8 @@ namespace Ejemplo
             Nuevo("Lista", admin.PadreProductos.transform).AddComponent<VerticalLayoutGroup>();
             foreach (var campo in BotonesDetalle)
                 typeof(AdminInstalador).GetField(campo).SetValue(admin, Boton(campo, Pantalla(9), campo.Replace("Boton", "").Replace("boton", "")).gameObject.AddComponent<LayoutElement>());
-            admin.PrefabProducto = Prefab<Text>("PrefabProducto").gameObject;
-            admin.PrefabDocumento = Prefab<Text>("PrefabDocumento").gameObject;
+            admin.PrefabProducto = Etiqueta("PrefabProducto");
+            admin.PrefabDocumento = Etiqueta("PrefabDocumento");
             foreach (var nombre in Listas) typeof(AdminInstalador).GetField(nombre).SetValue(admin, RenglonDeInstalacion(nombre));
 
             Ubicar(PopUp(10), "scrollHora", "scrollMinuto", "campoEntradaHora", "campoEntradaMinutos");

@@ -37,8 +37,10 @@ public class InstalacionesTests : PruebaDeApp
     [Fact]
     public void C20_DetalleConProductosBotonesYMapa()
     {
-        var ver = EnElDetalle("tocar BotonMarcarInstalador");
+        Entrar(lineas: new[] { "tocar BotonesMenuPrincipal0", "tocar PadreInstalacionesSolicitadas/1", "tocar BotonAtras" });
+        var ver = Hacer("tocar PadreInstalacionesSolicitadas/3", "tocar BotonMarcarInstalador");
         Assert.StartsWith("Pantalla: 12", ver);
+        Assert.DoesNotContain("Factura 70001", ver);
         Assert.Contains("Titulo: Baño principal", ver);
         Assert.Contains("TextoFechaAgenda: 18/01/2030 10:30:00", ver);
         Assert.Contains("NombreContactoInstalador: Pedro Sánchez", ver);
@@ -49,6 +51,7 @@ public class InstalacionesTests : PruebaDeApp
         var gestor = UnityEngine.Object.FindObjectOfType<GestorInstalaciones>();
         Assert.Equal(640, gestor.ImagenMapaInstalacion.texture.width);
         Assert.Contains("[OpenURL] tel://5511112222", Registro.ToString());
+        Assert.DoesNotContain("Lista/0", Hacer("tocar BotonOcultarProductos"));
     }
 
     [Fact]
@@ -91,8 +94,13 @@ public class InstalacionesTests : PruebaDeApp
         Assert.True(gestor.calificacionesPendientes.gameObject.activeSelf);
         Assert.False(Ejemplo.Anfitrion.Buscar("botonEnviarCalificacion").GetComponent<Button>().interactable);
 
-        Hacer("tocar Estrella5", "tocar botonEnviarCalificacion", "escribir inputComentariosCalificacion Muy limpio", "tocar botonEnviarCalificacion");
+        Hacer("tocar Estrella5", "tocar botonEnviarCalificacion", "escribir inputComentariosCalificacion Muy limpio");
         var i = Servidor.Datos.InstalacionPorId(3003);
+        i.CALIFICACIONINS = "8";
+        Hacer("tocar botonEnviarCalificacion");
+        Assert.False(App.Escena.Vista.PantallaBloqueo.activeSelf);
+        i.CALIFICACIONINS = "";
+        Hacer("tocar botonEnviarCalificacion");
         Assert.Equal(("10", "Muy limpio"), (i.CALIFICACIONINS, i.COMENTARIOS));
         Assert.False(gestor.calificacionesPendientes.gameObject.activeSelf);
     }
@@ -100,7 +108,9 @@ public class InstalacionesTests : PruebaDeApp
     [Fact]
     public void C25_CambiarElNombre()
     {
-        var ver = EnElDetalle("tocar BotonRenombrar");
+        var ver = EnElDetalle("tocar BotonRenombrar", "escribir InputNombreInstalacion", "tocar BotonAceptarNombre");
+        Assert.Contains("Titulo: Baño principal", ver);
+        ver = Hacer("tocar BotonRenombrar");
         Assert.Contains("InputNombreInstalacion: [Baño principal]", ver);
         ver = Hacer("escribir InputNombreInstalacion Baño de visitas", "tocar BotonAceptarNombre");
         Assert.Equal("Baño de visitas", Servidor.Datos.InstalacionPorId(3002).DESCRIPCION);
@@ -120,6 +130,14 @@ public class InstalacionesTests : PruebaDeApp
             .First(b => b.GetComponent<Text>().text == dia.ToString()).transform.GetChild(0).gameObject.activeSelf;
         Assert.True(Marcado(DateTime.Today.Day));
         Assert.Equal(1, agenda.BotonesCalendario.Count(b => b.transform.GetChild(0).gameObject.activeSelf));
+
+        // El día abre su instalación en el detalle; atrás no pasa por la pantalla de elegir instalador
+        int hoy = Array.FindIndex(agenda.BotonesCalendario, b => b.transform.GetChild(0).gameObject.activeSelf);
+        var ver = Hacer("tocar AgendaCliente/Contenedor/" + hoy, "tocar BotonVerDia");
+        Assert.StartsWith("Pantalla: 12", ver);
+        Assert.Contains("Titulo: Piso de la cocina", ver);
+        Assert.StartsWith("Pantalla: 13", Hacer("tocar BotonAtras"));
+        Assert.StartsWith("Pantalla: 13", Hacer("tocar TogMenu", "tocar TogAgenda"));
 
         Hacer("tocar AgendaCliente/BotonAdelante");
         Assert.True(Marcado(15));
@@ -165,6 +183,12 @@ public class InstalacionesTests : PruebaDeApp
         ver = Hacer("tocar BotonRechazarFoto");
         Assert.DoesNotContain("PopUp:", ver);
         Assert.Equal(new[] { "AU", "NA" }, Servidor.Datos.InstalacionPorId(3002).EVIDENCIA.Select(e => e.STATUS));
+
+        // Rechazar todas: cada respuesta pasa a la siguiente pendiente
+        foreach (var e in Servidor.Datos.InstalacionPorId(3002).EVIDENCIA) e.STATUS = "PA";
+        Assert.Contains("PopUp: 18", Hacer("tocar BotonAtras", "tocar BotonAtras", "tocar BotonesMenuPrincipal1", "tocar PadreInstalacionesEnCurso/0"));
+        Hacer("tocar BotonRechazarTodas");
+        Assert.Equal(new[] { "NA", "NA" }, Servidor.Datos.InstalacionPorId(3002).EVIDENCIA.Select(e => e.STATUS));
     }
 
     [Fact]
@@ -178,6 +202,7 @@ public class InstalacionesTests : PruebaDeApp
         Assert.Equal(200, gestor.DescargadasDurante[0].texture.width);
         Assert.Same(gestor.TexturaDefault, gestor.DescargadasAntes[1].texture);
 
+        Assert.False(gestor.DescargadasDespues[0].gameObject.activeInHierarchy);
         Assert.Contains("PopUp: 22", Hacer("tocar DescargadasDurante0"));
         Assert.Same(gestor.DescargadasDurante[0].texture, gestor.ImagenPreviewDescargadas.texture);
     }

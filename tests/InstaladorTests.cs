@@ -121,15 +121,24 @@ public class InstaladorTests : PruebaDeApp
     {
         var siguiente = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 15).AddMonths(1);
         Servidor.Datos.InstalacionPorId(3002).FECHAAGENDADA = siguiente.AddHours(10).ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
-        Entrar("tocar togCalendario", "tocar AgendaInstalador/BotonAdelante");
+        var otra = Servidor.Datos.InstalacionPorId(3001);
+        (otra.STATUS, otra.FECHAAGENDADA) = ("AG", siguiente.AddDays(1).AddHours(9).ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
+        Assert.StartsWith("Pantalla: 4", Entrar("tocar togCalendario", "tocar togMenu", "tocar togCalendario"));
+        Hacer("tocar AgendaInstalador/BotonAdelante");
         var agenda = UnityEngine.Object.FindObjectOfType<AdminInstalador>().AgendaInstalador;
         var dia = agenda.BotonesCalendario.SkipWhile(b => b.GetComponent<Text>().text != "1").First(b => b.GetComponent<Text>().text == "15");
         Assert.True(dia.transform.GetChild(0).gameObject.activeSelf);
-        Assert.Equal(1, agenda.BotonesCalendario.Count(b => b.transform.GetChild(0).gameObject.activeSelf));
+        Assert.Equal(2, agenda.BotonesCalendario.Count(b => b.transform.GetChild(0).gameObject.activeSelf));
 
         var ver = Hacer("tocar " + dia.name);
         Assert.Contains("PopUp: 19", ver);
         Assert.Contains("NombreInstaladorPopUp: Ana López Ruiz", ver);
+        Assert.Contains("Azulejo Blanco 30x60", ver);
+
+        // El pop up de otro día solo lista los productos de su instalación
+        ver = Hacer("tocar BotonCerrarPopUp", "tocar " + agenda.BotonesCalendario[Array.IndexOf(agenda.BotonesCalendario, dia) + 1].name);
+        Assert.Contains("Loseta Cerámica Gris 45x45", ver);
+        Assert.DoesNotContain("Azulejo Blanco 30x60", ver);
     }
 
     [Fact]

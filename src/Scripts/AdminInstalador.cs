@@ -801,7 +801,7 @@ public class AdminInstalador : MonoBehaviour {
 
         Text[] ListaDestruir;
         //Destruir productos e instalaciones agendadas anteriormente
-        ListaDestruir = PadreProductos.GetComponentsInChildren<Text>();
+        ListaDestruir = PadreProductos.transform.parent.GetComponentsInChildren<Text>();
 
         for (int i = 0; i < ListaDestruir.Length; i++)
         {
@@ -967,7 +967,7 @@ public class AdminInstalador : MonoBehaviour {
         PadreProductos.GetComponent<LayoutElement>().minHeight = 75 * InstalacionObjetivo.PRODUCTOS.Length;
         Text[] ListaDestruir;
         //Destruir productos e instalaciones agendadas anteriormente
-        ListaDestruir = PadreProductos.GetComponentsInChildren<Text>();
+        ListaDestruir = PadreProductos.transform.parent.GetComponentsInChildren<Text>();
 
         for (int i = 0; i < ListaDestruir.Length; i++)
         {
@@ -1149,7 +1149,7 @@ public class AdminInstalador : MonoBehaviour {
         }
         Text[] ListaDestruir;
         //Destruir productos e instalaciones agendadas anteriormente
-        ListaDestruir = PadreProductos.GetComponentsInChildren<Text>();
+        ListaDestruir = PadreProductos.transform.parent.GetComponentsInChildren<Text>();
 
         for (int i = 0; i < ListaDestruir.Length; i++)
         {

@@ -609,7 +609,7 @@ public class GestorInstalaciones : MonoBehaviour
 		}
 		//Comenzar a llenar la lista de productos y acomodar las cosas
 		PadreProductos.GetComponent<LayoutElement>().minHeight = 75 * InstalacionObjetivo.PRODUCTOS.Length;
-		Text[] instanciasTexto = PadreProductos.GetComponentsInChildren<Text>();
+		Text[] instanciasTexto = PadreProductos.transform.parent.GetComponentsInChildren<Text>();
 		for (int i = 0; i < instanciasTexto.Length; i++)
 		{
 			Destroy(instanciasTexto[i].gameObject);
@@ -710,7 +710,7 @@ public class GestorInstalaciones : MonoBehaviour
 		default:
 			break;
 		}
-		Text[] instanciasTexto = PadreProductos.GetComponentsInChildren<Text>();
+		Text[] instanciasTexto = PadreProductos.transform.parent.GetComponentsInChildren<Text>();
 		for (int i = 0; i < instanciasTexto.Length; i++)
 		{
 			Destroy(instanciasTexto[i].gameObject);
