@@ -63,6 +63,10 @@ namespace Ejemplo
             Conectar(agenda.ConsultaAgenda.EventoExito, agenda, "ResultadoConsultaInstalacionesInstaladorAGRE");
             Conectar(agenda.ConsultaAgenda.EventoExito, agenda, "ConsultarMesAgendaInstalador");
             ConectarCalendario(agenda, "ConsultarMesAgendaInstalador", admin, "VerPopUpInstalacion");
+            // El pop up del día (19) abre en el detalle la instalación que muestra
+            var verDia = Boton("BotonVerDia", PopUp(19), "Ver");
+            Conectar(verDia.onClick, admin, "LlenarCampos");
+            Conectar(verDia.onClick, Emergentes, "hidePopUp");
 
             // Perfil: cambiar la contraseña y cerrar sesión; en el inicio de sesión, recuperar la contraseña
             Conectar(Boton("BotonCambiarContrasenia", Pantalla(5), "Cambiar contraseña").onClick, admin, "ComprobarCambioContrasenia");
@@ -86,13 +90,21 @@ namespace Ejemplo
             ConectarCalendario(calendario);
             foreach (var boton in new[] { "BotonAsignarFecha", "BotonReagendar", "botonPoponerNuevaFecha" }) Conectar(B(boton).onClick, Emergentes, "showPopUp", 10);
             Conectar(Boton("BotonAgendar", PopUp(10), "Agendar").onClick, admin, "AgendarOReagendar", calendario);
+            // AdminInstalador lee la hora como el índice de la opción + 1 (la última, las 00)
+            for (int h = 0; h < 24; h++)
+            {
+                var opcion = admin.scrollHora.EsteScroll.content.GetChild(h + 1);
+                opcion.name = opcion.GetComponent<Text>().text = (h >= 23 ? 0 : h + 1).ToString("00");
+            }
             Conectar(admin.campoEntradaHora.onEndEdit, admin, "ArreglarFormatosHoras", admin.campoEntradaHora);
             Conectar(admin.campoEntradaMinutos.onEndEdit, admin, "ArreglarFormatosMinutos", admin.campoEntradaMinutos);
             Conectar(B("botonAceptarFechaPropuesta").onClick, admin, "AceptarNuevaFecha");
             Conectar(Boton("BotonAceptarPropuesta", PopUp(18), "Aceptar").onClick, admin, "AceptarNuevaFecha");
-            Conectar(Boton("BotonProponerOtra", PopUp(18), "Proponer otra").onClick, Emergentes, "showPopUp", 10);
+            Conectar(Boton("BotonProponerOtra", PopUp(18), "Proponer otra").onClick, Emergentes, "ReplacePopUp", 10);
+            // La fecha que propuso el cliente en un aviso (pop up 25): aceptarla, o reagendar con el día y la hora del pop up 10
             Conectar(Boton("BotonAceptarPropuestaPopUp", PopUp(25), "Aceptar").onClick, admin, "AceptarNuevaFechaPopUp");
-            Conectar(Boton("BotonReagendarPopUp", PopUp(25), "Reagendar").onClick, admin, "ReagendarPopUp", calendario);
+            Conectar(Boton("BotonReagendarPopUp", PopUp(25), "Reagendar").onClick, Emergentes, "ReplacePopUp", 10);
+            Conectar(Boton("BotonReagendarPropuesta", PopUp(10), "Reagendar la propuesta").onClick, admin, "ReagendarPopUp", calendario);
             Conectar(Boton("BotonMarcarClientePopUp", PopUp(25), "Llamar").onClick, admin, "MarcarClientePopUp");
             Conectar(B("BotonIniciarInsalacion").onClick, admin, "IniciarInstalacion");
             Conectar(B("BotonTerminarInstalacion").onClick, admin, "TerminarInstalacion");

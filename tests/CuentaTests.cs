@@ -92,7 +92,7 @@ public class CuentaTests : PruebaDeApp
     public void C6_EditarGuardaElPerfilEnElServidorYEnUsrJson()
     {
         Entrar();
-        var ver = Hacer("tocar ScriptRegistro.PasarPantallas", "tocar TogEditarCuenta");
+        var ver = Hacer("tocar BotonPerfil", "tocar TogEditarCuenta");
         Assert.StartsWith("Pantalla: 14", ver);
         Assert.Contains("EditorEstado: <Ciudad de México>", ver);
 
@@ -121,7 +121,8 @@ public class CuentaTests : PruebaDeApp
     {
         Entrar();
         UnityEngine.PlayerPrefs.SetInt("Id_userr", 1001);
-        Hacer("tocar ScriptRegistro.PasarPantallas", "tocar BotonCerrarSesion");
+        Hacer("esperar 6", "tocar BotonPerfil", "tocar BotonCerrarSesion");
+        Assert.False(Ejemplo.Anfitrion.Buscar("TextoInstalacionesSolicitadas").activeInHierarchy);
         Assert.False(File.Exists(Path.Combine(Datos("cliente"), "usr.json")));
         Assert.False(UnityEngine.PlayerPrefs.HasKey("Id_userr"));
         Assert.Contains("PopUp: 39", Abrir("cliente"));
@@ -131,14 +132,15 @@ public class CuentaTests : PruebaDeApp
     public void C30_AyudasDePantallaDelPerfilYErrorDeCuentaSinConfirmar()
     {
         Entrar();
-        var ver = Hacer("tocar ScriptRegistro.PasarPantallas");
+        var ver = Hacer("tocar BotonPerfil");
         Assert.StartsWith("Pantalla: 13", ver);
-        Assert.False(Ejemplo.Anfitrion.Buscar("BotonPerfil").GetComponent<UnityEngine.UI.Button>().interactable);
+        Assert.Contains("BotonPerfil: inactivo", ver);
 
         Hacer("tocar TogEditarCuenta", "esperar 1.5");
         Assert.DoesNotContain(13, App.Escena.Vista.PantallasAtras);
-        ver = Hacer("tocar ErroresYUtilidades.IrAMenu TogEditarCuenta");
+        ver = Hacer("tocar TogMenu");
         Assert.StartsWith("Pantalla: 0", ver);
+        Assert.StartsWith("Pantalla: 14", Hacer("tocar BotonPerfil", "tocar TogEditarCuenta"));
 
         Servidor.Datos.CLIENTES.RemoveAll(c => c.CONTACTO_ID == 1001);
         ver = Abrir("cliente");

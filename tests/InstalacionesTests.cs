@@ -31,7 +31,7 @@ public class InstalacionesTests : PruebaDeApp
         Assert.Contains("/Texto: Piso de la cocina", ver);
         Assert.Contains("/Texto: " + DateTime.Today.AddDays(-1).ToString("dd-MM-yyyy", CultureInfo.InvariantCulture) + " 09:00:00 Baño principal", ver);
 
-        Assert.Contains("PopUp: 6", Hacer("tocar Pantallas.goBack", "tocar BotonesMenuPrincipal1"));
+        Assert.Contains("PopUp: 6", Hacer("tocar BotonAtras", "tocar BotonesMenuPrincipal1"));
     }
 
     [Fact]

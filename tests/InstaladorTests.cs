@@ -48,7 +48,7 @@ public class InstaladorTests : PruebaDeApp
         Assert.StartsWith("Pantalla: 1", ver);
         Assert.Contains("/Texto: Piso de la cocina", ver);
         Assert.Contains("/Texto: Baño principal 18/01/2030 10:3...", ver);
-        Assert.Contains("PopUp: 21", Hacer("tocar Pantallas.goBack", "tocar BotonEnCurso"));
+        Assert.Contains("PopUp: 21", Hacer("tocar BotonAtras", "tocar BotonEnCurso"));
     }
 
     [Fact]
@@ -83,11 +83,13 @@ public class InstaladorTests : PruebaDeApp
             "escribir scrollHora/Scroll 0.5217", "escribir scrollMinuto/Scroll 0.5", "tocar BotonAgendar");
         var i = Servidor.Datos.InstalacionPorId(3001);
         Assert.Equal(("AG", DateTime.Today.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + " 12:30:00"), (i.STATUS, i.FECHAAGENDADA));
+        var hora = UnityEngine.Object.FindObjectOfType<AdminInstalador>().scrollHora;
+        Assert.Equal("12", hora.EsteScroll.content.GetChild(hora.IndiceHijoActivo + 1).GetComponent<Text>().text);
         Assert.Contains("TextoAgendada: Se ha enviado la propuesta de fecha de la instalación Piso de la cocina", ver);
         var aviso = Assert.Single(Servidor.Pendientes(cliente));
         Assert.Equal(("3001", "AG"), ((string)aviso["data"]["id"], (string)aviso["data"]["tipo"]));
 
-        Hacer("tocar ViewsManager.hidePopUp", "tocar BotonIniciarInsalacion");
+        Hacer("tocar BotonCerrarPopUp", "tocar BotonIniciarInsalacion");
         Assert.Equal("CU", i.STATUS);
         Assert.True(Visible("BotonTerminarInstalacion"));
         Hacer("tocar BotonTerminarInstalacion");
@@ -105,7 +107,7 @@ public class InstaladorTests : PruebaDeApp
     }
 
     [Fact]
-    public void I5_AceptarLaFechaQuePropusoElCliente()
+    public async Task I5_AceptarLaFechaQuePropusoElCliente()
     {
         var i = Servidor.Datos.InstalacionPorId(3002);
         (i.FECHAREAGENDA, i.REAGENDO) = ("20/02/2030 09:00:00", "CTE");
@@ -114,6 +116,16 @@ public class InstaladorTests : PruebaDeApp
         Assert.Contains("LabelFechaPropuesta: 20/02/2030 09:00:00", ver);
         Hacer("tocar BotonAceptarPropuesta");
         Assert.Equal("20/02/2030 09:00:00", i.FECHAAGENDADA);
+
+        // Desde el aviso (pop up 25), Reagendar abre el pop up 10, donde se eligen el día y la hora
+        (i.FECHAREAGENDA, i.REAGENDO) = ("21/02/2030 09:00:00", "CTE");
+        var aviso = "{\"include_player_ids\":[\"" + Servidor.Datos.InstaladorPorClave("501").DISPCLAVE + "\"],\"contents\":{\"en\":\"Otra fecha\"},\"data\":{\"id\":\"3002\",\"tipo\":\"AG\"}}";
+        using (var http = new HttpClient())
+            (await http.PostAsync(Servidor.DireccionBase + "/api/v1/notifications", new StringContent(aviso, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+        Assert.Contains("PopUp: 25", Hacer("tocar BotonCerrarPopUp", "esperar 2.5"));
+        Assert.Contains("PopUp: 10", Hacer("tocar BotonReagendarPopUp"));
+        Hacer("escribir scrollHora/Scroll 0.5217", "escribir scrollMinuto/Scroll 0.5", "tocar BotonReagendarPropuesta");
+        Assert.Equal(DateTime.Today.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + " 12:30:00", i.FECHAAGENDADA);
     }
 
     [Fact]
@@ -139,6 +151,9 @@ public class InstaladorTests : PruebaDeApp
         ver = Hacer("tocar BotonCerrarPopUp", "tocar " + agenda.BotonesCalendario[Array.IndexOf(agenda.BotonesCalendario, dia) + 1].name);
         Assert.Contains("Loseta Cerámica Gris 45x45", ver);
         Assert.DoesNotContain("Azulejo Blanco 30x60", ver);
+        ver = Hacer("tocar BotonVerDia");
+        Assert.StartsWith("Pantalla: 9", ver);
+        Assert.Contains("Titulo: Piso de la cocina", ver);
     }
 
     [Fact]
@@ -174,8 +189,9 @@ public class InstaladorTests : PruebaDeApp
     public void I11_PerfilYRegresoAlMenu()
     {
         Assert.StartsWith("Pantalla: 5", Entrar("tocar togPerfil"));
-        Assert.False(Ejemplo.Anfitrion.Buscar("togPerfil").GetComponent<Toggle>().interactable);
+        Assert.Contains("togPerfil: (x) inactivo", Hacer("tocar togPerfil"));
         Assert.StartsWith("Pantalla: 0", Hacer("tocar togMenu"));
+        Assert.StartsWith("Pantalla: 5", Hacer("tocar togPerfil"));
     }
 
     /// <summary>La cámara reproduce la imagen en blanco del servidor; la 3002 está en curso y Pedro en su pantalla de fotos.</summary>
