@@ -281,7 +281,7 @@ namespace Ejemplo
                         galeria.ImagenesRaw[i] = Nuevo("ImagenRaw" + i, Nuevo("Foto" + i, galeria.transform).transform).AddComponent<RawImage>();
                         Nuevo("Cargando", galeria.ImagenesRaw[i].transform).AddComponent<Image>();
                         galeria.CirculosReferencia[i] = Nuevo("Circulo" + i, galeria.transform).AddComponent<Image>();
-                        galeria.imagenesCargando[i] = Texto("Avance" + i, galeria.transform, "");
+                        galeria.imagenesCargando[i] = Texto("Avance" + i, galeria.ImagenesRaw[i].transform.parent, "");
                     }
                     break;
                 case ScrollController sc:

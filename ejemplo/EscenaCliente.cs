@@ -87,6 +87,8 @@ namespace Ejemplo
             Conectar(paises.EventoExito, estados, "ConsultaConHeaders");
             Conectar(estados.EventoExito, r, "ConsultarEstados");
             Conectar(ciudades.EventoExito, r, "ConsultarCiudades");
+            Conectar(ciudades.EventoExito, r, "CambiandoCiudad");
+            Conectar(ciudades.EventoExito, colonias, "ConsultaConHeaders");
             Conectar(colonias.EventoExito, r, "ConsultarColonias");
             foreach (var (lista, manejador, consulta) in new[] { (r.DropPaises, "CambiandoPais", estados), (r.EditorPais, "CambiandoPais", estados),
                 (r.DropEstados, "CambiandoEstado", ciudades), (r.EditorEstado, "CambiandoEstado", ciudades),

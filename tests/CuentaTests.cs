@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>C2, C3, C5–C8: las cuentas de cliente en la escena cliente contra el reemplazo de la API.</summary>
@@ -20,13 +22,21 @@ public class CuentaTests : PruebaDeApp
     [Fact]
     public void C2_RegistroCreaLaCuentaYRechazaElCorreoRepetido()
     {
-        Abrir("cliente", "tocar BotonRegistrarse", "escribir DropEstados 1");
+        Abrir("cliente", "tocar BotonRegistrarse", "escribir DropEstados 1", "escribir CodigoPostalRegistro 44100");
         var ver = Hacer(FormularioValido.Append("tocar BotonRegistrar").ToArray());
         Assert.Contains("PopUp: 16", ver);
         var nuevo = Servidor.Datos.CLIENTES.Single(c => c.EMAIL == "marta.rios@correo.mx");
         Assert.Equal((14, 39, "Marta2025!"), (nuevo.ESTADO, nuevo.MUNICIPIO, nuevo.PASSWORD));
         Assert.Contains("\"CONTACTO_ID\": " + nuevo.CONTACTO_ID, UsuarioLocal);
+        var alta = DateTime.ParseExact(Regex.Match(UsuarioLocal, "\"FECHAALTA\": \"(.*)\"").Groups[1].Value, "dd/MM/yyyy", null);
+        Assert.Equal(DateTime.Today, alta, TimeSpan.FromDays(1));
         Assert.Contains("InputRegistroCorreoUsuario: []", ver);
+
+        // Recién registrada, su perfil se edita con los lugares y la fecha con que se registró
+        string nacimiento = nuevo.FECHANACIMIENTO;
+        Assert.StartsWith("Pantalla: 13", Hacer("tocar ScriptRegistro.PasarPantallas"));
+        Hacer("tocar TogEditarCuenta", "tocar BotonGuardarEdicion");
+        Assert.Equal((14, 39, nacimiento, "6", "44100"), (nuevo.ESTADO, nuevo.MUNICIPIO, nuevo.FECHANACIMIENTO, nuevo.LOCALIDAD, nuevo.CP));
 
         ver = Hacer(FormularioValido.Append("tocar BotonRegistrar").ToArray());
         Assert.Contains("LabelErrores: El email ya se encuentra registrado.", ver);
@@ -94,10 +104,13 @@ public class CuentaTests : PruebaDeApp
         Assert.StartsWith("Pantalla: 14", ver);
         Assert.Contains("EditorEstado: <Ciudad de México>", ver);
 
-        Hacer("escribir InputTelefono 5599887766", "escribir EditorEstado 1", "tocar BotonGuardarEdicion");
+        Hacer("escribir InputTelefono 5599887766", "tocar BotonGuardarEdicion");
         var ana = Servidor.Datos.ClientePorId(1001);
-        Assert.Equal(("5599887766", 14, 39), (ana.CELULAR, ana.ESTADO, ana.MUNICIPIO));
+        Assert.Equal(("5599887766", "2", "06700"), (ana.CELULAR, ana.LOCALIDAD, ana.CP));
+        Hacer("escribir EditorEstado 1", "tocar BotonGuardarEdicion");
+        Assert.Equal((14, 39), (ana.ESTADO, ana.MUNICIPIO));
         Assert.Contains("\"CELULAR\":\"5599887766\"", UsuarioLocal);
+        Assert.Contains("\"CP\":\"06700\"", UsuarioLocal);
 
         ver = Hacer("escribir InputMail", "tocar BotonGuardarEdicion");
         Assert.Contains("LabelErrores: El email no puede ser nulo.", ver);

@@ -169,15 +169,19 @@ public class InstalacionesTests : PruebaDeApp
     [Fact]
     public void C27_LasFotosAutorizadasSeVenPorMomento()
     {
-        EnCursoConFotos(("AU", "AN"), ("AU", "DU"));
+        // La rechazada no se descarga y la de después (aún en curso) se salta sin pasarse del final
+        EnCursoConFotos(("AU", "AN"), ("NA", "AN"), ("AU", "DU"), ("AU", "DU"), ("AU", "DE"));
         var ver = Entrar(lineas: new[] { "tocar BotonesMenuPrincipal1", "tocar PadreInstalacionesEnCurso/0", "tocar BotonFotos" });
         Assert.StartsWith("Pantalla: 15", ver);
         var gestor = UnityEngine.Object.FindObjectOfType<GestorInstalaciones>();
         Assert.Equal(200, gestor.DescargadasAntes[0].texture.width);
-        Assert.Equal(200, gestor.DescargadasDurante[0].texture.width);
+        Assert.Equal(200, gestor.DescargadasDurante[1].texture.width);
         Assert.Same(gestor.TexturaDefault, gestor.DescargadasAntes[1].texture);
+        Assert.DoesNotContain("Excepción", Registro.ToString());
 
         Assert.Contains("PopUp: 22", Hacer("tocar DescargadasDurante0"));
         Assert.Same(gestor.DescargadasDurante[0].texture, gestor.ImagenPreviewDescargadas.texture);
+        Hacer("tocar BotonAvanzarFotoDescargada");
+        Assert.Same(gestor.DescargadasDurante[1].texture, gestor.ImagenPreviewDescargadas.texture);
     }
 }

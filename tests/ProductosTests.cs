@@ -19,6 +19,8 @@ public class ProductosTests : PruebaDeApp
         Assert.StartsWith("Pantalla: 4", ver);
         Assert.Contains("PadreListadoProductos/0/Descripcion: Loseta Cerámica Gris 40x40", ver);
         Assert.Contains("PadreListadoProductos/1/Descripcion: Ovalín Blanco de sobreponer", ver);
+        Assert.Contains("PadreListadoProductos/0/TextoMedidaGrupo: <color=#ff0000>Medida</color> 40x40", ver);
+        Assert.Contains("PadreListadoProductos/1/TextoMedidaGrupo: <color=#ff0000>Grupo</color> Lavabos", ver);
     }
 
     [Fact]
@@ -76,8 +78,13 @@ public class ProductosTests : PruebaDeApp
             "escribir PadreInputsFacturas/1/DropdownFormaPago 1", "tocar BotonConsultarFacturas", "tocar OVB001");
         Assert.Contains("PadreInstanciasProductoFactura/1/Descripcion: Porcelanato Marfil 60x60", ver);
         Assert.Contains("LabelCantidadProductosEnCarrito: 1", ver);
+        ver = Hacer("tocar PadreInstanciasProductoFactura/4/BotonInfo");
+        Assert.Contains("TextoNombreInfoProductoFactura: Ovalín Blanco de sobreponer", ver);
+        Assert.Contains("LabelBotonInfoProductoFactura: Quitar de la lista", ver);
 
-        ver = Hacer("tocar 0003", "tocar LAV", "tocar \"Ovalín Blanco\"", "tocar BotonAgregarProducto");
+        // Adhesivo trae sus grupos; otro tipo y otro grupo se eligen tras reabrir su nivel
+        Assert.Contains("PEG: ( )", Hacer("tocar 0002"));
+        ver = Hacer("tocar Filtro0", "tocar 0003", "tocar SAN", "tocar Filtro1", "tocar LAV", "tocar \"Ovalín Blanco\"", "tocar BotonAgregarProducto");
         Assert.Contains("LabelCantidadProductosEnCarrito2: 2", ver);
         ver = Hacer("tocar BotonAgregarProducto");
         Assert.Contains("TextoNotificacion: El producto ya fue agregado", ver);

@@ -70,7 +70,11 @@ public class SolicitudTests : PruebaDeApp
         Assert.Contains("PopUp: 35", ver);
         var fotos = UnityEngine.Object.FindObjectOfType<ManagerFotos>();
         Assert.All(fotos.TexturasBase.Take(3), t => Assert.Equal(200, t.width));
-        Assert.Same(fotos.TexturaAtlas, UnityEngine.Object.FindObjectOfType<ScriptInstalador>().controladorGaleria.ImagenesRaw[2].texture);
+        var galeria = UnityEngine.Object.FindObjectOfType<ScriptInstalador>().controladorGaleria;
+        Assert.Same(fotos.TexturaAtlas, galeria.ImagenesRaw[2].texture);
+        // Un marco y un círculo por foto, y ningún avance sobre las fotos que ya llegaron
+        Assert.Equal((3, 3), (galeria.ImagenesRaw.Count(r => r.transform.parent.gameObject.activeSelf), galeria.CirculosReferencia.Count(c => c.gameObject.activeSelf)));
+        Assert.DoesNotContain("Avance", ver);
 
         ver = Hacer("tocar PadreInstalacionConProductos/1/BotonVerInstaladores", "tocar PadrePrefabInstalador/0");
         Assert.Contains("PopUp: 4", ver);

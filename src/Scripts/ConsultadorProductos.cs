@@ -203,6 +203,7 @@ public class ConsultadorProductos : MonoBehaviour
             InstanciasProductos IPPivote = PivoteInstanciaBoton.GetComponent<InstanciasProductos>();
             IPPivote.IndiceLista = a;
             IPPivote.PPF = ProductFacture.PARTIDAS[a];
+            BotonPivote.onClick.AddListener(delegate { ConsultarInfoProductoFactura(IPPivote.PPF, TogglePivote); });
         }
         ActualizarCarritoCompras();
     }
@@ -438,6 +439,8 @@ public class ConsultadorProductos : MonoBehaviour
 
     public void ToggleSeleccionado(ScriptTipoProducto ToggleActivado)
     {
+        if (!ToggleActivado.GetComponentInChildren<Toggle>(true).isOn)
+            return;
         switch (ToggleActivado.TipoProducto)
         {
             case EnumTiposProductos.Tipo:
@@ -471,7 +474,7 @@ public class ConsultadorProductos : MonoBehaviour
                 {
                     GruposToggle[1].GetComponentInChildren<Text>().text = "Grupo";
                     GruposToggle[2].GetComponentInChildren<Text>().text = "Línea";
-                    ConsultaSegundoFiltro.ReemplazarCabecera("pTipClave", "0003");
+                    ConsultaSegundoFiltro.ReemplazarCabecera("pTipClave", ToggleActivado.name);
                     ConsultaSegundoFiltro.ConsultaConHeaders();
                     GruposToggle[3].gameObject.SetActive(false);
                     InfoProductoPorProducto[0] = ToggleActivado.name;

@@ -37,7 +37,6 @@ namespace ServidorAPI
             cliente.DISPCLAVE = Texto(cuerpo, "idDispositivo");
             var r = JObject.FromObject(cliente);
             r.Remove("DISPCLAVE");
-            r.Remove("CP");
             r["RESULTADO"] = "OK";
             r["NOMBRECOMPLETO"] = cliente.NOMBRE + " " + cliente.APELLIDOS;
             return r;

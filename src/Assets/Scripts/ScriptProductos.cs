@@ -381,7 +381,7 @@ public class ScriptProductos : MonoBehaviour
             ReferenciaProducto components = Obj.GetComponent<ReferenciaProducto>();
             components.TextoTitulo.text = Facturas.PARTIDAS[i].TIPO_NOMBRE + " " + Facturas.PARTIDAS[i].LINEA_NOMBRE + " " + Facturas.PARTIDAS[i].COLOR_NOMBRE;
             components.TextoTipo.text = "<color=#ff0000>Tipo</color> " + Facturas.PARTIDAS[i].TIPO_NOMBRE;
-            components.TextoMedidaGrupo.text = (Facturas.PARTIDAS[i].MEDIDA == null) ? "<color=#ff0000>Grupo</color> " + Facturas.PARTIDAS[i].MEDIDA_NOMBRE : "<color=#ff0000>Grupo</color> " + Facturas.PARTIDAS[i].GRUPO_NOMBRE;
+            components.TextoMedidaGrupo.text = (Facturas.PARTIDAS[i].MEDIDA != null) ? "<color=#ff0000>Medida</color> " + Facturas.PARTIDAS[i].MEDIDA_NOMBRE : "<color=#ff0000>Grupo</color> " + Facturas.PARTIDAS[i].GRUPO_NOMBRE;
             components.textoAgregadoPor.text = "Agregado por documento";
             components.IconoAgregadoPor.sprite = spriteDocumento;
             components.Descripcion.text = Facturas.PARTIDAS[i].DESCRIPCION;

@@ -504,7 +504,7 @@ public class ScriptRegistro : MonoBehaviour
         ConsultaColonias.ReemplazarCabecera("pPaisClave", Registrado ? ListaPaises[EditorPais.value] : ListaPaises[DropPaises.value]);
         ConsultaColonias.ReemplazarCabecera("pEntFedNum", Registrado ? ListaEstados[EditorEstado.value] : ListaEstados[DropEstados.value]);
         ConsultaColonias.ReemplazarCabecera("pMpoNum", Registrado ? ListaCiudades[EditorCiudad.value] : ListaCiudades[DropCiudades.value]);
-        ConsultaColonias.ReemplazarCabecera("pCp", CampoEntradaCP.text);
+        ConsultaColonias.ReemplazarCabecera("pCp", Registrado ? InputCP.text : CampoEntradaCP.text);
     }
 
     /// <summary>
@@ -685,11 +685,12 @@ public class ScriptRegistro : MonoBehaviour
         result.NOMBRE = Registrar.Elementos[3].CadenaEntrada.text;
         result.APELLIDOS = Registrar.Elementos[4].CadenaEntrada.text;
         result.FECHANACIMIENTO = Registrar.Elementos[5].TextoFijo.text;
-        result.FECHAALTA = DateTime.Now.ToString("yy/MM/yyy");
+        result.FECHAALTA = DateTime.Now.ToString("dd/MM/yyyy");
         result.PAIS = Registrar.Elementos[6].Entero.ToString();
         result.ESTADO = Registrar.Elementos[7].Entero;
         result.MUNICIPIO = Registrar.Elementos[8].Entero;
         result.LOCALIDAD = Registrar.Elementos[9].Entero.ToString();
+        result.CP = CodigoPostalRegistro.text;
 
         result.ACEPTAPUBLICIDADMAIL = ToggleRecibirPorMail.isOn ? 1 : 0;
         result.ACEPTAPUBLICIDADSMS = ToggleRecibirPorSMS.isOn ? 1 : 0;
@@ -704,6 +705,7 @@ public class ScriptRegistro : MonoBehaviour
         Renmero.Log("Archivo escrito exitosamente en: " + Application.persistentDataPath + "/usr.json");
         VM.showPopUp(16);
         LabelNombreUsuario.text = TextoNombreCompleto.text;
+        Registrado = true;
         LlenarDatosUsuario();
     }
 
@@ -761,6 +763,7 @@ public class ScriptRegistro : MonoBehaviour
         Editar.Elementos[7].Cadena = data.PAIS;
         Editar.Elementos[8].Entero = data.ESTADO;
         Editar.Elementos[9].Entero = data.MUNICIPIO;
+        InputCP.text = data.CP;
         EditorAceptarMail.isOn = data.ACEPTAPUBLICIDADMAIL == 1 ? true : false;
         EditorAceptarSMS.isOn = data.ACEPTAPUBLICIDADSMS == 1 ? true : false;
         InputPassw.text = data.PASSWORD;
@@ -890,6 +893,7 @@ public class ScriptRegistro : MonoBehaviour
         result.ESTADO = Editar.Elementos[8].Entero;
         result.MUNICIPIO = Editar.Elementos[9].Entero;
         result.LOCALIDAD = Editar.Elementos[10].Entero.ToString();
+        result.CP = InputCP.text;
         result.ACEPTAPUBLICIDADMAIL = EditorAceptarMail.isOn ? 1 : 0;
         result.ACEPTAPUBLICIDADSMS = EditorAceptarSMS.isOn ? 1 : 0;
         result.PREFIERECONTACTO = "C";

@@ -14,6 +14,7 @@ public class ResultadoLogin
     public int    ESTADO;
     public int    MUNICIPIO;
     public string LOCALIDAD;
+    public string CP;
     public string FECHANACIMIENTO;
     public string FECHAALTA;
     public int    ACEPTAPUBLICIDADMAIL;

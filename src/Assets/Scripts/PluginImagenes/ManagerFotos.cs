@@ -63,7 +63,7 @@ namespace PluginImagenes
         }
 
         /// <summary>
-        /// Descarga todas las fotos, las empaca en TexturaAtlas y lanza el evento.
+        /// Descarga las fotos una por una; tras cada una empaca todas en TexturaAtlas y lanza el evento.
         /// </summary>
         public void DescargaFotosConAtlas(string[] direcciones, UnityEvent alTerminar)
         {
@@ -75,19 +75,19 @@ namespace PluginImagenes
             if (TexturasBase == null || TexturasBase.Length < direcciones.Length)
                 CrearArregloTexturas(direcciones.Length);
             LimpiarArregloTexturas();
-            for (int i = 0; i < direcciones.Length; i++)
-            {
-                yield return Descargar(direcciones[i], TexturasBase[i], false);
-            }
             List<Texture2D> descargadas = new List<Texture2D>();
             for (int i = 0; i < direcciones.Length; i++)
             {
                 descargadas.Add(TexturasBase[i]);
             }
-            TexturaAtlas = new Texture2D(1, 1);
-            TexturaAtlas.name = "Atlas";
-            CoordenadasUV = TexturaAtlas.PackTextures(descargadas.ToArray(), 0, 4096);
-            alTerminar.Invoke();
+            for (int i = 0; i < direcciones.Length; i++)
+            {
+                yield return Descargar(direcciones[i], TexturasBase[i], false);
+                TexturaAtlas = new Texture2D(1, 1);
+                TexturaAtlas.name = "Atlas";
+                CoordenadasUV = TexturaAtlas.PackTextures(descargadas.ToArray(), 0, 4096);
+                alTerminar.Invoke();
+            }
         }
 
         IEnumerator Descargar(string direccion, Texture2D destino, bool avisar)

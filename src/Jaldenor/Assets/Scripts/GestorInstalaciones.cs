@@ -1021,11 +1021,7 @@ public class GestorInstalaciones : MonoBehaviour
 			return;
 		}
 
-		if (DescargaActual >= InstalacionSeleccionada.EVIDENCIA.Length) {
-			DescargaActual = InstalacionSeleccionada.EVIDENCIA.Length - 1;
-			return;
-		}
-		for(int i = 0; i < InstalacionSeleccionada.EVIDENCIA.Length;i++)
+		for(int i = DescargaActual; i < InstalacionSeleccionada.EVIDENCIA.Length;i++)
 		{
 			if (InstalacionSeleccionada.EVIDENCIA [i].STATUS.Equals ("AU")) {
 				if ((InstalacionSeleccionada.EVIDENCIA [DescargaActual].MOMENTO.Equals ("DE") && InstalacionSeleccionada.TipoInstalacion != 5)) {
@@ -1036,6 +1032,10 @@ public class GestorInstalaciones : MonoBehaviour
 			} else {
 				DescargaActual++;
 			}
+		}
+		if (DescargaActual >= InstalacionSeleccionada.EVIDENCIA.Length) {
+			DescargaActual = InstalacionSeleccionada.EVIDENCIA.Length - 1;
+			return;
 		}
 
 		ConsultaDescargaFoto.DireccionAPI = InstalacionSeleccionada.EVIDENCIA[DescargaActual].IMAGEN;
@@ -1222,6 +1222,7 @@ public class GestorInstalaciones : MonoBehaviour
 		if (!DescargadasAntes[Indice].texture.Equals(TexturaDefault))
 		{
 			IndiceFoto = Indice;
+			IndiceTipoFotosCapturando = 0;
 			_viewManager.showPopUp(22);
 			ImagenPreviewDescargadas.texture = DescargadasAntes[Indice].texture;
 			ImagenPreviewDescargadas.uvRect = DescargadasAntes[Indice].uvRect;
@@ -1249,6 +1250,7 @@ public class GestorInstalaciones : MonoBehaviour
 		if (!DescargadasDurante[Indice].texture.Equals(TexturaDefault))
 		{
 			IndiceFoto = Indice;
+			IndiceTipoFotosCapturando = 1;
 			_viewManager.showPopUp(22);
 			ImagenPreviewDescargadas.texture = DescargadasDurante[Indice].texture;
 			ImagenPreviewDescargadas.uvRect = DescargadasDurante[Indice].uvRect;
@@ -1276,6 +1278,7 @@ public class GestorInstalaciones : MonoBehaviour
 		if (!DescargadasDespues[Indice].texture.Equals(TexturaDefault))
 		{
 			IndiceFoto = Indice;
+			IndiceTipoFotosCapturando = 2;
 			_viewManager.showPopUp(22);
 			ImagenPreviewDescargadas.texture = DescargadasDespues[Indice].texture;
 			ImagenPreviewDescargadas.uvRect = DescargadasDespues[Indice].uvRect;

@@ -335,7 +335,7 @@ public class ScriptInstalador : MonoBehaviour
 
             for (int i = 0; i < controladorGaleria.ImagenesRaw.Length; i++)
             {
-                if (i < controladorGaleria.ImagenesRaw.Length)
+                if (i < controladorGaleria.imageCount)
                 {
                     controladorGaleria.ImagenesRaw[i].GetComponentInChildren<Image>(true).gameObject.SetActive(true);
                     controladorGaleria.ImagenesRaw[i].texture = null;
