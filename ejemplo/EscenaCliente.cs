@@ -177,6 +177,8 @@ namespace Ejemplo
             Conectar(recuperar.onClick, recupera, "ConsultaConHeaders");
             Conectar(recupera.EventoError, r, "InterpretarErroresOlvidada", recupera);
             ConectarActivar(recupera.EventoExito, r.NotificacionEmergenteOlvidada, true);
+            Conectar(Boton("BotonCerrarNotificacion", r.NotificacionEmergenteOlvidada.transform, "Cerrar").onClick, Componente<ErroresYUtilidades>(),
+                "ActivarDesactivarPanel", r.NotificacionEmergenteOlvidada);
             Conectar(recupera.EventoExito, r.TextoNotificacionOlvidado, "set_text", "Te enviamos un correo para recuperar tu contraseña.");
         }
 
@@ -221,6 +223,7 @@ namespace Ejemplo
                 Entero("login_facebook"), Cadena("idDispositivo"),
             };
             login.CasosDeError.Add("El usuario no existe");
+            Conectar(Boton("BotonIniciarSesion", registro.PantallaLogin.transform, "Entrar").onClick, registro, "Login");
             Conectar(login.EventoExito, Vista, "DesactivarPantallaBloqueo");
             Conectar(login.EventoExito, registro, "GuardarUsuarioLogin");
             ConectarActivar(login.EventoExito, registro.PantallaLogin, false);

@@ -106,6 +106,7 @@ namespace Ejemplo
             var nombre = Entrada("InputNombreInstalacion", PopUp(12));
             var renombrar = Boton("BotonRenombrar", Pantalla(12), "Cambiar nombre");
             Conectar(renombrar.onClick, gestor, "PopupNombreInstalacion", nombre);
+            Conectar(renombrar.onClick, Componente<ErroresYUtilidades>(), "SeleccionarTextoCompletoInput", nombre);
             Conectar(renombrar.onClick, Emergentes, "showPopUp", 12);
             Conectar(Boton("BotonAceptarNombre", PopUp(12), "Aceptar").onClick, gestor, "ComprobarPopUp", nombre);
             var cambioNombre = Consulta("consultaCambioNombre", "/api/instalaciones/nombre", "pInstalacion_id", "pDescripcion");

@@ -58,6 +58,7 @@ namespace Ejemplo
                 DeEntrada("usuario", admin.inputUser), Cadena("password"), Cadena("claveApp", "APP_KEY_PLACEHOLDER"), Cadena("macAdress"),
                 Cadena("dispositivo"), Cadena("sistOperativo"), Cadena("idDispositivo"),
             };
+            Conectar(Boton("BotonIniciarSesion", PantallaLogin, "Entrar").onClick, admin, "ComprobarLogin");
             Conectar(login.EventoExito, Vista, "DesactivarPantallaBloqueo");
             Conectar(login.EventoExito, admin, "GuardarInstaladorEnLocal");
             Conectar(login.EventoExito, Emergentes, "hidePopUp");

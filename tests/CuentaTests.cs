@@ -15,7 +15,7 @@ public class CuentaTests : PruebaDeApp
     };
 
     string Entrar(string correo = "ana.lopez@correo.mx", string clave = "Clave2024!") =>
-        Abrir("cliente", "escribir inputUserLogin " + correo, "escribir inputPassLogin " + clave, "tocar ScriptRegistro.Login");
+        Abrir("cliente", "escribir inputUserLogin " + correo, "escribir inputPassLogin " + clave, "tocar BotonIniciarSesion");
 
     string UsuarioLocal => File.ReadAllText(Path.Combine(Datos("cliente"), "usr.json"));
 
@@ -127,6 +127,7 @@ public class CuentaTests : PruebaDeApp
 
         ver = Hacer("escribir InputCorreoOlvidado jorge.diaz@correo.mx", "tocar BotonRecuperarContrasenia");
         Assert.Contains("TextoNotificacionOlvidado: Te enviamos un correo", ver);
+        Assert.DoesNotContain("TextoNotificacionOlvidado", Hacer("tocar BotonCerrarNotificacion"));
     }
 
     [Fact]

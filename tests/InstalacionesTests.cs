@@ -11,7 +11,7 @@ using Xunit;
 public class InstalacionesTests : PruebaDeApp
 {
     string Entrar(string correo = "ana.lopez@correo.mx", string clave = "Clave2024!", params string[] lineas) =>
-        Abrir("cliente", new[] { "escribir inputUserLogin " + correo, "escribir inputPassLogin " + clave, "tocar ScriptRegistro.Login" }.Concat(lineas).ToArray());
+        Abrir("cliente", new[] { "escribir inputUserLogin " + correo, "escribir inputPassLogin " + clave, "tocar BotonIniciarSesion" }.Concat(lineas).ToArray());
 
     /// <summary>Ana en el detalle de la agendada 3002 (la segunda de sus solicitadas).</summary>
     string EnElDetalle(params string[] lineas) => Entrar(lineas: new[] { "tocar BotonesMenuPrincipal0", "tocar PadreInstalacionesSolicitadas/3" }.Concat(lineas).ToArray());
@@ -112,6 +112,7 @@ public class InstalacionesTests : PruebaDeApp
         Assert.Contains("Titulo: Baño principal", ver);
         ver = Hacer("tocar BotonRenombrar");
         Assert.Contains("InputNombreInstalacion: [Baño principal]", ver);
+        Assert.Equal("Baño principal".Length, Ejemplo.Anfitrion.Buscar("InputNombreInstalacion").GetComponent<InputField>().caretPosition);
         ver = Hacer("escribir InputNombreInstalacion Baño de visitas", "tocar BotonAceptarNombre");
         Assert.Equal("Baño de visitas", Servidor.Datos.InstalacionPorId(3002).DESCRIPCION);
         Assert.Contains("Titulo: Baño de visitas", ver);

@@ -12,7 +12,7 @@ using Xunit;
 public class InstaladorTests : PruebaDeApp
 {
     string Entrar(params string[] lineas) => Abrir("instalador",
-        new[] { "escribir inputUser 501", "escribir inputPassword pedro123", "tocar AdminInstalador.ComprobarLogin" }.Concat(lineas).ToArray());
+        new[] { "escribir inputUser 501", "escribir inputPassword pedro123", "tocar BotonIniciarSesion" }.Concat(lineas).ToArray());
 
     static bool Visible(string objeto) => Ejemplo.Anfitrion.Buscar(objeto).activeSelf;
 
@@ -76,7 +76,7 @@ public class InstaladorTests : PruebaDeApp
     [Fact]
     public void I5_AgendarIniciarTerminarYCancelarConAvisoAlCliente()
     {
-        Abrir("cliente", "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar ScriptRegistro.Login");
+        Abrir("cliente", "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar BotonIniciarSesion");
         string cliente = Servidor.Datos.ClientePorId(1001).DISPCLAVE;
 
         var ver = Entrar("tocar BotonSolicitadas", "tocar PadreInstalacionesSolicitadas/1", "tocar BotonAsignarFecha",
@@ -159,7 +159,7 @@ public class InstaladorTests : PruebaDeApp
     [Fact]
     public async System.Threading.Tasks.Task I10_UnaNotificacionAbiertaAbreSuInstalacion()
     {
-        Abrir("cliente", "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar ScriptRegistro.Login");
+        Abrir("cliente", "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar BotonIniciarSesion");
         Entrar();
         async Task Avisar(string id)
         {
@@ -227,7 +227,7 @@ public class InstaladorTests : PruebaDeApp
     [Fact]
     public void I8_SubirLasFotosLasDejaPorAutorizarYAvisaAlCliente()
     {
-        Abrir("cliente", "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar ScriptRegistro.Login");
+        Abrir("cliente", "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar BotonIniciarSesion");
         string cliente = Servidor.Datos.ClientePorId(1001).DISPCLAVE;
         var ver = EnLasFotos("tocar BotonSubirFotos");
         Assert.DoesNotContain("PopUp: 12", ver);

@@ -11,7 +11,7 @@ public class SesionTests : PruebaDeApp
         Assert.Contains("PopUp: 39", ver);
         Assert.Contains("inputUserLogin: []", ver);
 
-        ver = Hacer("escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar ScriptRegistro.Login");
+        ver = Hacer("escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar BotonIniciarSesion");
         Assert.True(File.Exists(Path.Combine(Datos("cliente"), "usr.json")));
         Assert.Contains("LabelNombreUsuario: Ana López Ruiz", ver);
 
@@ -29,7 +29,7 @@ public class SesionTests : PruebaDeApp
     public void C4_LoginDelClienteConDatosMalosDaSuMensaje(string correo, string clave, string mensaje)
     {
         Abrir("cliente", "tocar BotonCerrarPopUp");
-        var ver = Hacer("escribir inputUserLogin " + correo, "escribir inputPassLogin " + clave, "tocar ScriptRegistro.Login");
+        var ver = Hacer("escribir inputUserLogin " + correo, "escribir inputPassLogin " + clave, "tocar BotonIniciarSesion");
         Assert.Contains("PopUp: 15", ver);
         Assert.Contains("LabelErrores: " + mensaje, ver);
         Assert.False(File.Exists(Path.Combine(Datos("cliente"), "usr.json")));
@@ -42,7 +42,7 @@ public class SesionTests : PruebaDeApp
         Assert.Contains("PopUp: 24", ver);
         Assert.Contains("inputUser: []", ver);
 
-        Hacer("escribir inputUser 501", "escribir inputPassword pedro123", "tocar AdminInstalador.ComprobarLogin");
+        Hacer("escribir inputUser 501", "escribir inputPassword pedro123", "tocar BotonIniciarSesion");
         Assert.True(File.Exists(Path.Combine(Datos("instalador"), "instalador.json")));
 
         ver = Abrir("instalador");
@@ -58,7 +58,7 @@ public class SesionTests : PruebaDeApp
     public void I2_LoginDelInstaladorConDatosMalosDaSuPopUp(string usuario, string clave, int popup)
     {
         Abrir("instalador", "tocar BotonCerrarPopUp");
-        var ver = Hacer("escribir inputUser " + usuario, "escribir inputPassword " + clave, "tocar AdminInstalador.ComprobarLogin");
+        var ver = Hacer("escribir inputUser " + usuario, "escribir inputPassword " + clave, "tocar BotonIniciarSesion");
         Assert.Contains("PopUp: " + popup, ver);
         Assert.False(File.Exists(Path.Combine(Datos("instalador"), "instalador.json")));
     }

@@ -8,7 +8,7 @@ public class SolicitudTests : PruebaDeApp
     /// <summary>Sesión de Ana, los dos productos de la factura 70001 confirmados y la pantalla de la dirección.</summary>
     string HastaLaDireccion(params string[] lineas) => Abrir("cliente", new[]
     {
-        "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar ScriptRegistro.Login",
+        "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar BotonIniciarSesion",
         "tocar BotonCentral", "escribir InputFactura 70001", "tocar BotonConsultarFactura",
         "escribir PadreListadoProductos/0/Togle true", "escribir PadreListadoProductos/1/Togle true", "tocar ScriptProductos.ConfirmarProductos",
     }.Concat(lineas).ToArray());
@@ -89,7 +89,7 @@ public class SolicitudTests : PruebaDeApp
     [Fact]
     public void C18_LaSolicitudQuedaPendienteYLlegaAlDispositivoDelInstalador()
     {
-        var ver = Abrir("instalador", "escribir inputUser 501", "escribir inputPassword pedro123", "tocar AdminInstalador.ComprobarLogin");
+        var ver = Abrir("instalador", "escribir inputUser 501", "escribir inputPassword pedro123", "tocar BotonIniciarSesion");
         Assert.Contains("TextoInstalacionesSolicitadas: 2", ver);
         string dispositivo = Servidor.Datos.InstaladorPorClave("501").DISPCLAVE;
 
