@@ -40,7 +40,9 @@ namespace Ejemplo
             Ubicar(PopUp(10), "FechaAgendadaPopUp", "NombreInstaladorPopUp", "PadrePopUp", "ImagenMapaInstalacionPopUp", "objetoCargandoPoUp");
             instalaciones.PadreProductosPopUp = Nuevo("PadreProductosPopUp", Nuevo("ProductosPopUp", PopUp(10)).AddComponent<LayoutElement>().transform).AddComponent<VerticalLayoutGroup>();
             Ubicar(PopUp(18), "imagenFotosIndividual", "textoProgresoFotoIndividual", "textoDescargaStatusImagen");
-            Ubicar(PopUp(22), "ImagenPreviewDescargadas", "BotonAvanzarFotoDescargada", "BotonAtrasFotoDescargada", "BotonAvanzarFoto", "BotonAtrasFoto");
+            Ubicar(PopUp(22), "ImagenPreviewDescargadas", "BotonAvanzarFotoDescargada", "BotonAtrasFotoDescargada");
+            // Las flechas del pop up 22 son las mismas para VerFotoDescargada* (BotonAvanzarFoto) y MostrarOtraFotoDescargada
+            Omitir.UnionWith(new[] { "GestorInstalaciones.BotonAvanzarFoto", "GestorInstalaciones.BotonAtrasFoto" });
             Ubicar(PopUp(31), "toggleCalificacion", "inputComentariosCalificacion", "botonEnviarCalificacion");
             Ubicar(Pantalla(13), "AgendaCliente");
             Ubicar(Pantalla(15), "imagenesCargandoAntes", "imagenesCargandoDurante", "imagenesCargandoDespues", "objetosFotosDespues");
@@ -165,6 +167,7 @@ namespace Ejemplo
             Conectar(gestor.consultaDescargaFotoIndividual.EventoExito, gestor, "ActualizarFotoIndividual");
             Conectar(gestor.ConsultaDescargaFoto.EventoExito, gestor, "FotoDescargada");
             Consulta("ConsultaCargaImagenes", "/api/instalaciones/imagen", "pInstalacion_id");
+            (gestor.BotonAvanzarFoto, gestor.BotonAtrasFoto) = (gestor.BotonAvanzarFotoDescargada, gestor.BotonAtrasFotoDescargada);
             Conectar(gestor.BotonAvanzarFotoDescargada.onClick, gestor, "MostrarOtraFotoDescargada", true);
             Conectar(gestor.BotonAtrasFotoDescargada.onClick, gestor, "MostrarOtraFotoDescargada", false);
 

@@ -208,6 +208,7 @@ public class InstalacionesTests : PruebaDeApp
         Assert.False(gestor.DescargadasDespues[0].gameObject.activeInHierarchy);
         Assert.Contains("PopUp: 22", Hacer("tocar DescargadasDurante0"));
         Assert.Same(gestor.DescargadasDurante[0].texture, gestor.ImagenPreviewDescargadas.texture);
+        Assert.Contains("BotonAtrasFotoDescargada: inactivo", App.Ejecutar("ver"));
         Hacer("tocar BotonAvanzarFotoDescargada");
         Assert.Same(gestor.DescargadasDurante[1].texture, gestor.ImagenPreviewDescargadas.texture);
     }
