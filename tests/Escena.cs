@@ -1,6 +1,9 @@
 // Ayudas de las pruebas: cada prueba arma su escena sobre el motor sustituto y la descarga al terminar.
 using System;
 using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
 using Ejemplo;
 using ServidorAPI;
 using UnityEngine;
@@ -58,6 +61,14 @@ public abstract class PruebaDeApp : PruebaConEscena
     {
         foreach (var l in lineas) App.Ejecutar(l);
         return App.Ejecutar("ver");
+    }
+
+    /// <summary>Manda al servicio de push del reemplazo un aviso para ese dispositivo con la instalación y el tipo dados.</summary>
+    protected async Task Avisar(string dispositivo, string mensaje, string id, string tipo)
+    {
+        var aviso = "{\"include_player_ids\":[\"" + dispositivo + "\"],\"contents\":{\"en\":\"" + mensaje + "\"},\"data\":{\"id\":\"" + id + "\",\"tipo\":\"" + tipo + "\"}}";
+        using (var http = new HttpClient())
+            (await http.PostAsync(Servidor.DireccionBase + "/api/v1/notifications", new StringContent(aviso, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
     }
 
     public override void Dispose()

@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -150,10 +148,7 @@ public class InstalacionesTests : PruebaDeApp
     {
         Servidor.Datos.InstalacionPorId(3002).FECHAAGENDADA = Fecha(DateTime.Today.AddDays(-1).AddHours(9));
         Entrar();
-        string dispositivo = Servidor.Datos.ClientePorId(1001).DISPCLAVE;
-        var aviso = "{\"include_player_ids\":[\"" + dispositivo + "\"],\"contents\":{\"en\":\"Tu instalación fue agendada\"},\"data\":{\"id\":\"3002\",\"tipo\":\"AG\"}}";
-        using (var http = new HttpClient())
-            (await http.PostAsync(Servidor.DireccionBase + "/api/v1/notifications", new StringContent(aviso, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+        await Avisar(Servidor.Datos.ClientePorId(1001).DISPCLAVE, "Tu instalación fue agendada", "3002", "AG");
         var ver = Hacer("esperar 2.5");
         Assert.StartsWith("Pantalla: 12", ver);
         Assert.Contains("Titulo: Baño principal", ver);

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 using UnityEngine.UI;
 using Xunit;
@@ -119,9 +118,7 @@ public class InstaladorTests : PruebaDeApp
 
         // Desde el aviso (pop up 25), Reagendar abre el pop up 10, donde se eligen el día y la hora
         (i.FECHAREAGENDA, i.REAGENDO) = ("21/02/2030 09:00:00", "CTE");
-        var aviso = "{\"include_player_ids\":[\"" + Servidor.Datos.InstaladorPorClave("501").DISPCLAVE + "\"],\"contents\":{\"en\":\"Otra fecha\"},\"data\":{\"id\":\"3002\",\"tipo\":\"AG\"}}";
-        using (var http = new HttpClient())
-            (await http.PostAsync(Servidor.DireccionBase + "/api/v1/notifications", new StringContent(aviso, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+        await Avisar(Servidor.Datos.InstaladorPorClave("501").DISPCLAVE, "Otra fecha", "3002", "AG");
         Assert.Contains("PopUp: 25", Hacer("tocar BotonCerrarPopUp", "esperar 2.5"));
         Assert.Contains("PopUp: 10", Hacer("tocar BotonReagendarPopUp"));
         Hacer("escribir scrollHora/Scroll 0.5217", "escribir scrollMinuto/Scroll 0.5", "tocar BotonReagendarPropuesta");
@@ -161,13 +158,7 @@ public class InstaladorTests : PruebaDeApp
     {
         Abrir("cliente", "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar BotonIniciarSesion");
         Entrar();
-        async Task Avisar(string id)
-        {
-            var aviso = "{\"include_player_ids\":[\"" + Servidor.Datos.InstaladorPorClave("501").DISPCLAVE + "\"],\"contents\":{\"en\":\"Aviso\"},\"data\":{\"id\":\"" + id + "\",\"tipo\":\"PE\"}}";
-            using (var http = new HttpClient())
-                (await http.PostAsync(Servidor.DireccionBase + "/api/v1/notifications", new StringContent(aviso, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
-        }
-        await Avisar("3001");
+        await Avisar(Servidor.Datos.InstaladorPorClave("501").DISPCLAVE, "Aviso", "3001", "PE");
         var ver = Hacer("esperar 2.5");
         Assert.StartsWith("Pantalla: 9", ver);
         Assert.Contains("Titulo: Piso de la cocina", ver);
@@ -181,7 +172,7 @@ public class InstaladorTests : PruebaDeApp
 
         // El aviso al instalador de una agendada retrasada también abre su detalle
         Entrar();
-        await Avisar("3001");
+        await Avisar(Servidor.Datos.InstaladorPorClave("501").DISPCLAVE, "Aviso", "3001", "PE");
         Assert.Contains("Titulo: Piso de la cocina", Hacer("esperar 2.5"));
     }
 
