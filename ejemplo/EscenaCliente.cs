@@ -90,8 +90,13 @@ namespace Ejemplo
             Conectar(alMenu.onValueChanged, Componente<ErroresYUtilidades>(), "IrAMenu", alMenu);
             Conectar(registro.BotonPerfil.onClick, registro, "PasarPantallas");
             Conectar(registro.BotonCentral.onClick, Vista, "goToIndexNoMov", 2);
+            // El calendario abre la agenda también con su toggle encendido; dejar una pantalla por la barra o por atrás
+            // vuelve a habilitar el perfil, y la agenda salvo si es la que se abre
             Conectar(registro.BotonCalendario.onClick, agenda, "set_isOn", true);
-            Conectar(Vista.BotonAtras.onClick, registro.BotonPerfil, "set_interactable", true);
+            Conectar(registro.BotonCalendario.onClick, Componente<ScriptInstalaciones>().AgendaCliente, "PreguntarPorAgenda", agenda);
+            foreach (var boton in new[] { registro.BotonCentral, registro.BotonCalendario, Vista.BotonAtras })
+                Conectar(boton.onClick, registro.BotonPerfil, "set_interactable", true);
+            foreach (var boton in new[] { registro.BotonCentral, Vista.BotonAtras }) Conectar(boton.onClick, agenda, "set_interactable", true);
             GrupoDelMenu(new Selectable[] { registro.BotonPerfil }, alMenu, agenda, Objeto<Toggle>("TogEditarCuenta"));
         }
 
@@ -116,8 +121,12 @@ namespace Ejemplo
                 Conectar(lista.onValueChanged, r, manejador);
                 Conectar(lista.onValueChanged, consulta, "ConsultaConHeaders");
             }
-            Conectar(r.CampoEntradaCP.onEndEdit, r, "CambiandoCiudad");
-            Conectar(r.CampoEntradaCP.onEndEdit, colonias, "ConsultaConHeaders");
+            // El código postal del registro (1) y el de la edición (14) piden sus colonias
+            foreach (var cp in new[] { r.CampoEntradaCP, r.InputCP })
+            {
+                Conectar(cp.onEndEdit, r, "CambiandoCiudad");
+                Conectar(cp.onEndEdit, colonias, "ConsultaConHeaders");
+            }
 
             // Registro: nombre completo a la vista; el botón pasa los lugares y la fecha de nacimiento a la consulta y valida
             Conectar(r.InputRegistroNombreUsuario.onEndEdit, r, "LlenarNombreCompleto");
@@ -159,6 +168,7 @@ namespace Ejemplo
             Conectar(editarCuenta.onValueChanged, paises, "ConsultaConHeaders");
             var cerrar = Boton("BotonCerrarSesion", Pantalla(13), "Cerrar sesión");
             Conectar(cerrar.onClick, r, "CerrarSesion");
+            Conectar(cerrar.onClick, r.BotonPerfil, "set_interactable", true);
             Conectar(cerrar.onClick, Componente<GestorInstalaciones>(), "LimpiarNotificacionesInstalaciones");
             ConectarActivar(cerrar.onClick, r.PantallaLogin, true);
             var guardar = Boton("BotonGuardarEdicion", Pantalla(14), "Guardar");

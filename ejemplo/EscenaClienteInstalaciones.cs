@@ -115,6 +115,7 @@ namespace Ejemplo
             Conectar(cambioNombre.EventoExito, gestor, "CambioNombreInstalacion", nombre);
             Conectar(cambioNombre.EventoExito, Vista, "DesactivarPantallaBloqueo");
             Conectar(cambioNombre.EventoExito, Emergentes, "hidePopUp");
+            Conectar(cambioNombre.EventoError, Vista, "DesactivarPantallaBloqueo");
 
             // Cancelar (pop up 8) y reagendar (pop up 9); el aviso al instalador sale con su dispositivo
             Conectar(gestor.CampoComentarios.onEndEdit, instalaciones, "ComprobarInputVacio", gestor.CampoComentarios);

@@ -1,6 +1,5 @@
 // La escena "cliente", productos: factura (pantalla 2), QR (16), catálogo (3) y lista de productos (4) de ScriptProductos,
 // y las mismas pantallas en la versión de ConsultadorProductos (varias facturas con franquicia y forma de pago, filtros por niveles, carrito).
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -149,18 +148,15 @@ namespace Ejemplo
             Conectar(Consulta("ConsultaSegundoFiltro", "/api/productos/grupos", "pTipClave").EventoExito, consultador, "CrearFiltroSegundoNivel");
             Conectar(Consulta("ConsultaMedidas", "/api/productos/medidas", "pTipClave", "pMedida2", "pMedida1").EventoExito, consultador, "CrearFiltroMedidas");
             Conectar(Consulta("ConsultaLineas", "/api/productos/lineas", "pTipClave", "pGpoClave").EventoExito, consultador, "CrearFiltroLineas");
-            // Los toggles del nivel final (ListaFinal; los demás niveles usan el mismo prefab) crean su producto en la lista
-            var final = Consulta("ConsultaFinal", "/api/productos/lineas", "pMedClave");
-            Conectar(final.EventoExito, consultador, "CrearFiltroFinal");
-            final.EventoExito.AddListener(() =>
-            {
-                foreach (var t in consultador.ListaFinal.Select(o => o.GetComponent<Toggle>()).Where(t => t.onValueChanged.GetPersistentEventCount() == 1))
-                    Conectar(t.onValueChanged, consultador, "CrearProductosDesdeToggle", t);
-            });
+            Conectar(Consulta("ConsultaFinal", "/api/productos/lineas", "pMedClave").EventoExito, consultador, "CrearFiltroFinal");
             var consultadorPantalla = consultador.Pantalla3.transform.Find("Consultador");
             Conectar(Boton("BotonAgregarFactura", consultadorPantalla, "Agregar factura").onClick, consultador, "AgregarNuevoCampoEntrada");
-            Conectar(Boton("BotonLimpiarFacturas", consultadorPantalla, "Limpiar").onClick, consultador, "LimpiarPantalla");
-            Conectar(Boton("BotonReiniciar", consultadorPantalla, "Reiniciar").onClick, consultador, "ReiniciarTodo");
+            // Limpiar y reiniciar vacían el carrito: sus botones también actualizan su cuenta
+            foreach (var (boton, texto, metodo) in new[] { ("BotonLimpiarFacturas", "Limpiar", "LimpiarPantalla"), ("BotonReiniciar", "Reiniciar", "ReiniciarTodo") })
+            {
+                var vaciar = Boton(boton, consultadorPantalla, texto);
+                foreach (var m in new[] { metodo, "ActualizarCarritoCompras", "ActualizarBotonCarrito" }) Conectar(vaciar.onClick, consultador, m);
+            }
             var agregarQuitar = Boton("BotonInfoProductoFactura", PopUp(1));
             consultador.LabelBotonInfoProductoFactura.transform.SetParent(agregarQuitar.transform, false);
             Conectar(agregarQuitar.onClick, consultador, "CambiarToggleBotonPresionado");

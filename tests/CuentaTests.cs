@@ -113,6 +113,9 @@ public class CuentaTests : PruebaDeApp
         Assert.Equal((14, 39), (ana.ESTADO, ana.MUNICIPIO));
         Assert.Contains("\"CELULAR\":\"5599887766\"", UsuarioLocal);
         Assert.Contains("\"CP\":\"06700\"", UsuarioLocal);
+        // Otro código postal pide sus colonias
+        Hacer("escribir EditorCiudad 1", "escribir InputCP 45010", "tocar BotonGuardarEdicion");
+        Assert.Equal((120, "7", "45010"), (ana.MUNICIPIO, ana.LOCALIDAD, ana.CP));
 
         ver = Hacer("escribir InputMail", "tocar BotonGuardarEdicion");
         Assert.Contains("LabelErrores: El email no puede ser nulo.", ver);
@@ -155,6 +158,15 @@ public class CuentaTests : PruebaDeApp
         ver = Hacer("tocar TogMenu");
         Assert.StartsWith("Pantalla: 0", ver);
         Assert.StartsWith("Pantalla: 14", Hacer("tocar BotonPerfil", "tocar TogEditarCuenta"));
+
+        // Dejar una pantalla por la barra o cerrar sesión vuelve a habilitar el perfil y la agenda
+        Assert.StartsWith("Pantalla: 13", Hacer("tocar BotonPerfil", "tocar BotonCentral", "tocar BotonPerfil"));
+        Assert.DoesNotContain("TogAgenda: (x) inactivo", Hacer("tocar BotonCentral", "tocar BotonCalendario", "tocar BotonCentral"));
+        Assert.Contains("TogAgenda: (x) inactivo", Hacer("tocar BotonCalendario"));
+        Assert.DoesNotContain("TogAgenda: (x) inactivo", Hacer("tocar BotonAtras"));
+        Assert.DoesNotContain("BotonPerfil: inactivo", Hacer("tocar BotonPerfil", "tocar BotonCalendario"));
+        Hacer("tocar BotonPerfil", "tocar BotonCerrarSesion", "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar BotonIniciarSesion");
+        Assert.Null(App.Ejecutar("tocar BotonPerfil"));
 
         Servidor.Datos.CLIENTES.RemoveAll(c => c.CONTACTO_ID == 1001);
         ver = Abrir("cliente");

@@ -50,6 +50,12 @@ public class InstalacionesTests : PruebaDeApp
         Assert.Equal(640, gestor.ImagenMapaInstalacion.texture.width);
         Assert.Contains("[OpenURL] tel://5511112222", Registro.ToString());
         Assert.DoesNotContain("Lista/0", Hacer("tocar BotonOcultarProductos"));
+
+        // Con los productos ocultos otra instalación abre su detalle, y al mostrarlos solo están los suyos
+        Assert.Contains("Titulo: Piso de la cocina", Hacer("tocar BotonAtras", "tocar PadreInstalacionesSolicitadas/1"));
+        ver = Hacer("tocar BotonOcultarProductos");
+        Assert.Contains("Lista/0: Loseta Cerámica Gris 45x45", ver);
+        Assert.DoesNotContain("Lista/1", ver);
     }
 
     [Fact]
@@ -114,6 +120,10 @@ public class InstalacionesTests : PruebaDeApp
         ver = Hacer("escribir InputNombreInstalacion Baño de visitas", "tocar BotonAceptarNombre");
         Assert.Equal("Baño de visitas", Servidor.Datos.InstalacionPorId(3002).DESCRIPCION);
         Assert.Contains("Titulo: Baño de visitas", ver);
+
+        // Un nombre que el servidor rechaza quita el bloqueo
+        Assert.DoesNotContain("TextoBloqueo", Hacer("tocar BotonRenombrar", "escribir InputNombreInstalacion \"  \"", "tocar BotonAceptarNombre"));
+        Assert.Equal("Baño de visitas", Servidor.Datos.InstalacionPorId(3002).DESCRIPCION);
     }
 
     [Fact]
@@ -173,18 +183,22 @@ public class InstalacionesTests : PruebaDeApp
 
         ver = Hacer("tocar BotonVerFotosPendientes");
         Assert.Contains("Antes de la instalación", ver);
-        Assert.Equal(200, UnityEngine.Object.FindObjectOfType<GestorInstalaciones>().imagenFotosIndividual.texture.width);
+        Assert.Equal(640, UnityEngine.Object.FindObjectOfType<GestorInstalaciones>().imagenFotosIndividual.texture.width);
         ver = Hacer("tocar BotonAutorizarFoto");
         Assert.Contains("Después de la instalación", ver);
+        // La respuesta de una sola foto no sigue con las demás pendientes
+        Assert.Equal(new[] { "AU", "PA" }, Servidor.Datos.InstalacionPorId(3002).EVIDENCIA.Select(e => e.STATUS));
         ver = Hacer("tocar BotonRechazarFoto");
         Assert.DoesNotContain("PopUp:", ver);
         Assert.Equal(new[] { "AU", "NA" }, Servidor.Datos.InstalacionPorId(3002).EVIDENCIA.Select(e => e.STATUS));
 
-        // Rechazar todas: cada respuesta pasa a la siguiente pendiente
-        foreach (var e in Servidor.Datos.InstalacionPorId(3002).EVIDENCIA) e.STATUS = "PA";
+        // Rechazar todas: cada respuesta pasa a la siguiente pendiente, saltando las que ya no lo están
+        var evidencia = Servidor.Datos.InstalacionPorId(3002).EVIDENCIA;
+        evidencia[1].STATUS = "PA";
+        evidencia.Add(new ServidorAPI.Evidencia { IMAGEN_ID = "3", STATUS = "PA", MOMENTO = "DE", Datos = evidencia[0].Datos });
         Assert.Contains("PopUp: 18", Hacer("tocar BotonAtras", "tocar BotonAtras", "tocar BotonesMenuPrincipal1", "tocar PadreInstalacionesEnCurso/0"));
         Hacer("tocar BotonRechazarTodas");
-        Assert.Equal(new[] { "NA", "NA" }, Servidor.Datos.InstalacionPorId(3002).EVIDENCIA.Select(e => e.STATUS));
+        Assert.Equal(new[] { "AU", "NA", "NA" }, evidencia.Select(e => e.STATUS));
     }
 
     [Fact]
@@ -195,8 +209,8 @@ public class InstalacionesTests : PruebaDeApp
         var ver = Entrar(lineas: new[] { "tocar BotonesMenuPrincipal1", "tocar PadreInstalacionesEnCurso/0", "tocar BotonFotos" });
         Assert.StartsWith("Pantalla: 15", ver);
         var gestor = UnityEngine.Object.FindObjectOfType<GestorInstalaciones>();
-        Assert.Equal(200, gestor.DescargadasAntes[0].texture.width);
-        Assert.Equal(200, gestor.DescargadasDurante[1].texture.width);
+        Assert.Equal(640, gestor.DescargadasAntes[0].texture.width);
+        Assert.Equal(640, gestor.DescargadasDurante[1].texture.width);
         Assert.Same(gestor.TexturaDefault, gestor.DescargadasAntes[1].texture);
         Assert.DoesNotContain("Excepción", Registro.ToString());
 

@@ -240,14 +240,20 @@ public class InstaladorTests : PruebaDeApp
         {
             new ServidorAPI.Evidencia { IMAGEN_ID = "1", STATUS = "AU", MOMENTO = "AN", Datos = imagen },
             new ServidorAPI.Evidencia { IMAGEN_ID = "2", STATUS = "PA", MOMENTO = "DU", Datos = imagen },
+            new ServidorAPI.Evidencia { IMAGEN_ID = "3", STATUS = "PA", MOMENTO = "DU", Datos = imagen },
         });
         Assert.StartsWith("Pantalla: 6", EnLasFotos());
         var admin = UnityEngine.Object.FindObjectOfType<AdminInstalador>();
-        Assert.Equal(200, admin.DescargadasAntes[0].texture.width);
-        Assert.Equal(200, admin.DescargadasDurante[0].texture.width);
+        Assert.Equal(640, admin.DescargadasAntes[0].texture.width);
+        Assert.Equal(640, admin.DescargadasDurante[0].texture.width);
         Assert.Same(admin.TexturaDefault, admin.DescargadasDespues[0].texture);
 
-        Assert.Contains("PopUp: 20", Hacer("tocar DescargadasAntes0"));
+        var ver = Hacer("tocar DescargadasAntes0");
+        Assert.Contains("PopUp: 20", ver);
         Assert.Same(admin.DescargadasAntes[0].texture, admin.ImagenPreviewDescargadas.texture);
+        // Las flechas del pop up 20 recorren el momento de la foto abierta
+        Assert.Contains("BotonAtrasFotoDescargada: inactivo", ver);
+        Assert.Contains("PopUp: 20", Hacer("tocar BotonCerrarPopUp", "tocar DescargadasDurante0", "tocar BotonAvanzarFotoDescargada"));
+        Assert.Same(admin.DescargadasDurante[1].texture, admin.ImagenPreviewDescargadas.texture);
     }
 }

@@ -96,4 +96,19 @@ public class ProductosTests : PruebaDeApp
         Assert.Contains("PadreInstanciaListadoProductos/0/InstanciaTituloListadoProductos/Text: Lavabos Ovalín Blanco", ver);
         Assert.DoesNotContain("Ovalín Blanco de sobreponer", ver.Split("PadreInstanciaListadoProductos/0")[1]);
     }
+
+    [Fact]
+    public void C13_ElUltimoNivelSeAgregaConSuBotonYReiniciarVaciaLaCuenta()
+    {
+        var ver = AbrirEnProductos("tocar BotonCatalogo", "tocar 0001", "tocar 60", "tocar 6060", "tocar \"Porcelanato Madera\"");
+        Assert.DoesNotContain("LabelCantidadProductosEnCarrito", ver);
+        ver = Hacer("tocar BotonAgregarProducto");
+        Assert.DoesNotContain("PopUp:", ver);
+        Assert.Contains("LabelCantidadProductosEnCarrito2: 1", ver);
+        Assert.Contains("InstanciaTituloListadoProductos/Text: Loseta Porcelanato Madera", Hacer("tocar BotonVerCarrito2"));
+
+        ver = Hacer("tocar BotonAtras", "tocar BotonReiniciar");
+        Assert.DoesNotContain("LabelCantidadProductosEnCarrito", ver);
+        Assert.Contains("BotonVerCarrito2: inactivo", ver);
+    }
 }

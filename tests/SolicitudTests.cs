@@ -73,7 +73,7 @@ public class SolicitudTests : PruebaDeApp
         var ver = Hacer("tocar PadreInstalacionConProductos/0/BotonVerInstaladores", "tocar BotonCambiarNombre", "tocar PadrePrefabInstalador/0");
         Assert.Contains("PopUp: 35", ver);
         var fotos = UnityEngine.Object.FindObjectOfType<ManagerFotos>();
-        Assert.All(fotos.TexturasBase.Take(3), t => Assert.Equal(200, t.width));
+        Assert.All(fotos.TexturasBase.Take(3), t => Assert.Equal(640, t.width));
         var galeria = UnityEngine.Object.FindObjectOfType<ScriptInstalador>().controladorGaleria;
         Assert.Same(fotos.TexturaAtlas, galeria.ImagenesRaw[2].texture);
         // Un marco y un círculo por foto, y ningún avance sobre las fotos que ya llegaron

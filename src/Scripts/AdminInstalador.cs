@@ -2472,6 +2472,7 @@ public class AdminInstalador : MonoBehaviour {
             if (string.IsNullOrEmpty(DescargadasAntes[Indice].texture.name))
             {
                 IndiceFoto = Indice;
+                IndiceTipoFotosCapturando = 0;
                 _viewManager.showPopUp(20);
                 ImagenPreviewDescargadas.texture = DescargadasAntes[Indice].texture;
                 ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreviewDescargadas.texture.width / (float)ImagenPreviewDescargadas.texture.height);
@@ -2479,18 +2480,18 @@ public class AdminInstalador : MonoBehaviour {
 
                 if (Indice == 0)
                 {
-                    BotonAvanzarFoto.interactable = (!DescargadasAntes[Indice + 1].texture.Equals(TexturaDefault));
-                    BotonAtrasFoto.interactable = false;
+                    BotonAvanzarFotoDescargada.interactable = (!DescargadasAntes[Indice + 1].texture.Equals(TexturaDefault));
+                    BotonAtrasFotoDescargada.interactable = false;
                 }
                 else if (Indice == 4)
                 {
-                    BotonAvanzarFoto.interactable = false;
-                    BotonAtrasFoto.interactable = true;
+                    BotonAvanzarFotoDescargada.interactable = false;
+                    BotonAtrasFotoDescargada.interactable = true;
                 }
                 else
                 {
-                    BotonAvanzarFoto.interactable = (!DescargadasAntes[Indice + 1].texture.Equals(TexturaDefault));
-                    BotonAtrasFoto.interactable = true;
+                    BotonAvanzarFotoDescargada.interactable = (!DescargadasAntes[Indice + 1].texture.Equals(TexturaDefault));
+                    BotonAtrasFotoDescargada.interactable = true;
                 }
             }
         }
@@ -2499,24 +2500,25 @@ public class AdminInstalador : MonoBehaviour {
             if (DescargadasDurante[Indice].texture.width > 512)
             {
                 IndiceFoto = Indice;
+                IndiceTipoFotosCapturando = 1;
                 _viewManager.showPopUp(20);
                 ImagenPreviewDescargadas.texture = DescargadasDurante[Indice].texture;
                 ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreviewDescargadas.texture.width / (float)ImagenPreviewDescargadas.texture.height);
                 ImagenPreviewDescargadas.uvRect = DescargadasDurante[Indice].uvRect;
                 if (Indice == 0)
                 {
-                    BotonAvanzarFoto.interactable = (!DescargadasDurante[Indice + 1].texture.Equals(TexturaDefault));
-                    BotonAtrasFoto.interactable = false;
+                    BotonAvanzarFotoDescargada.interactable = (!DescargadasDurante[Indice + 1].texture.Equals(TexturaDefault));
+                    BotonAtrasFotoDescargada.interactable = false;
                 }
                 else if (Indice == 4)
                 {
-                    BotonAvanzarFoto.interactable = false;
-                    BotonAtrasFoto.interactable = true;
+                    BotonAvanzarFotoDescargada.interactable = false;
+                    BotonAtrasFotoDescargada.interactable = true;
                 }
                 else
                 {
-                    BotonAvanzarFoto.interactable = (!DescargadasDurante[Indice + 1].texture.Equals(TexturaDefault));
-                    BotonAtrasFoto.interactable = true;
+                    BotonAvanzarFotoDescargada.interactable = (!DescargadasDurante[Indice + 1].texture.Equals(TexturaDefault));
+                    BotonAtrasFotoDescargada.interactable = true;
                 }
             }
         }
@@ -2525,24 +2527,25 @@ public class AdminInstalador : MonoBehaviour {
             if (DescargadasDespues[Indice].texture.width > 512)
             {
                 IndiceFoto = Indice;
+                IndiceTipoFotosCapturando = 2;
                 _viewManager.showPopUp(20);
                 ImagenPreviewDescargadas.texture = DescargadasDespues[Indice].texture;
                 ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreviewDescargadas.texture.width / (float)ImagenPreviewDescargadas.texture.height);
                 ImagenPreviewDescargadas.uvRect = DescargadasDespues[Indice].uvRect;
                 if (Indice == 0)
                 {
-                    BotonAvanzarFoto.interactable = (!DescargadasDespues[Indice + 1].texture.Equals(TexturaDefault));
-                    BotonAtrasFoto.interactable = false;
+                    BotonAvanzarFotoDescargada.interactable = (!DescargadasDespues[Indice + 1].texture.Equals(TexturaDefault));
+                    BotonAtrasFotoDescargada.interactable = false;
                 }
                 else if (Indice == 4)
                 {
-                    BotonAvanzarFoto.interactable = false;
-                    BotonAtrasFoto.interactable = true;
+                    BotonAvanzarFotoDescargada.interactable = false;
+                    BotonAtrasFotoDescargada.interactable = true;
                 }
                 else
                 {
-                    BotonAvanzarFoto.interactable = (!DescargadasDespues[Indice + 1].texture.Equals(TexturaDefault));
-                    BotonAtrasFoto.interactable = true;
+                    BotonAvanzarFotoDescargada.interactable = (!DescargadasDespues[Indice + 1].texture.Equals(TexturaDefault));
+                    BotonAtrasFotoDescargada.interactable = true;
                 }
             }
         }

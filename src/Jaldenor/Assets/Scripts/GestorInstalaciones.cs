@@ -609,7 +609,7 @@ public class GestorInstalaciones : MonoBehaviour
 		}
 		//Comenzar a llenar la lista de productos y acomodar las cosas
 		PadreProductos.GetComponent<LayoutElement>().minHeight = 75 * InstalacionObjetivo.PRODUCTOS.Length;
-		Text[] instanciasTexto = PadreProductos.transform.parent.GetComponentsInChildren<Text>();
+		Text[] instanciasTexto = PadreProductos.transform.parent.GetComponentsInChildren<Text>(true);
 		for (int i = 0; i < instanciasTexto.Length; i++)
 		{
 			Destroy(instanciasTexto[i].gameObject);
@@ -617,7 +617,7 @@ public class GestorInstalaciones : MonoBehaviour
 		//Ahora sí agregar la informacion a las instancias
 		for (int i = 0; i < InstalacionObjetivo.PRODUCTOS.Length; i++)
 		{
-			GameObject nuevoElemento = Instantiate(PrefabProducto,PadreProductos.GetComponentInChildren<VerticalLayoutGroup>().transform,false) as GameObject;
+			GameObject nuevoElemento = Instantiate(PrefabProducto,PadreProductos.GetComponentInChildren<VerticalLayoutGroup>(true).transform,false) as GameObject;
 			nuevoElemento.GetComponent<Text>().text = string.IsNullOrEmpty(InstalacionObjetivo.PRODUCTOS[i].ARTNUM_NOMBRE) ? InstalacionObjetivo.PRODUCTOS[i].TIPO_NOMBRE : InstalacionObjetivo.PRODUCTOS[i].ARTNUM_NOMBRE;
 
 			if(!string.IsNullOrEmpty(InstalacionObjetivo.PRODUCTOS[i].DOCUMENTO))
@@ -710,7 +710,7 @@ public class GestorInstalaciones : MonoBehaviour
 		default:
 			break;
 		}
-		Text[] instanciasTexto = PadreProductos.transform.parent.GetComponentsInChildren<Text>();
+		Text[] instanciasTexto = PadreProductos.transform.parent.GetComponentsInChildren<Text>(true);
 		for (int i = 0; i < instanciasTexto.Length; i++)
 		{
 			Destroy(instanciasTexto[i].gameObject);
@@ -718,7 +718,7 @@ public class GestorInstalaciones : MonoBehaviour
 		//Ahora sí agregar la informacion a las instancias
 		for (int i = 0; i < InstalacionSeleccionada.PRODUCTOS.Length; i++)
 		{
-			GameObject nuevoElemento = Instantiate(PrefabProducto,PadreProductos.GetComponentInChildren<VerticalLayoutGroup>().transform,false) as GameObject;
+			GameObject nuevoElemento = Instantiate(PrefabProducto,PadreProductos.GetComponentInChildren<VerticalLayoutGroup>(true).transform,false) as GameObject;
 			nuevoElemento.GetComponent<Text>().text = InstalacionSeleccionada.PRODUCTOS[i].ARTNUM_NOMBRE.ToString();
 			if(!string.IsNullOrEmpty(InstalacionSeleccionada.PRODUCTOS[i].DOCUMENTO))
 			{
@@ -911,6 +911,8 @@ public class GestorInstalaciones : MonoBehaviour
 				ConsultaAutorizarFoto.ReemplazarCabecera ("pInstalacion_id", InstalacionSeleccionada.INSTALACION_ID.ToString ());
 				ConsultaAutorizarFoto.ReemplazarCabecera ("pImagen_id", arregloPivote [i].IMAGEN_ID);
 				ConsultaAutorizarFoto.ReemplazarCabecera ("pStatus", autorizar ? "AU" : "NA");
+				//La respuesta de una sola foto no sigue el recorrido de AutorizarFotos
+				IndiceFotosPermitidas = InstalacionSeleccionada.EVIDENCIA.Length;
 				ConsultaAutorizarFoto.ConsultaHeadersPost ();
 
 				InstalacionSeleccionada.EVIDENCIA = arregloPivote;
@@ -933,6 +935,9 @@ public class GestorInstalaciones : MonoBehaviour
 	//Metodo para actualizar el estatus de las fotos
 	public void ActualizarStatusFotos()
 	{
+		//Las que ya no estan pendientes se saltan
+		while (IndiceFotosPermitidas < InstalacionSeleccionada.EVIDENCIA.Length && !InstalacionSeleccionada.EVIDENCIA [IndiceFotosPermitidas].STATUS.Equals ("PA"))
+			IndiceFotosPermitidas++;
 		if(IndiceFotosPermitidas >= InstalacionSeleccionada.EVIDENCIA.Length)
 		{
 			return;
