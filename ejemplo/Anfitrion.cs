@@ -122,12 +122,12 @@ namespace Ejemplo
 
         // ---------- Objetos ----------
 
-        /// <summary>El objeto de la escena con ese nombre (el activo primero), o Padre/índice para un hijo (un clon).</summary>
+        /// <summary>El objeto de la escena con ese nombre (el que está a la mano primero), o Padre/índice para un hijo (un clon).</summary>
         public static GameObject Buscar(string nombre)
         {
             var partes = nombre.Split('/');
             var objetos = Motor.ObjetosEnOrden();
-            var g = objetos.Where(o => o.name == partes[0]).OrderBy(o => o.activeInHierarchy ? 0 : 1).FirstOrDefault()
+            var g = objetos.Where(o => o.name == partes[0]).OrderBy(Cercania).FirstOrDefault()
                     ?? throw new ArgumentException("No hay un objeto llamado " + partes[0]);
             foreach (var p in partes.Skip(1))
             {
@@ -135,6 +135,17 @@ namespace Ejemplo
                 g = t?.gameObject ?? throw new ArgumentException("No hay " + p + " en " + g.name);
             }
             return g;
+        }
+
+        /// <summary>Qué tan a la mano del usuario está el objeto: en el pop up abierto (0), en la pantalla a la vista (1), otro
+        /// activo (2) o inactivo (3).</summary>
+        static int Cercania(GameObject o)
+        {
+            if (!o.activeInHierarchy) return 3;
+            var popup = Motor.Buscar<ViewsManager>(true).FirstOrDefault()?.PopUps.FirstOrDefault(p => p.activeSelf);
+            if (popup && o.transform.IsChildOf(popup.transform)) return 0;
+            var vista = Motor.Buscar<View>(true).FirstOrDefault();
+            return vista && o.transform.IsChildOf(vista.childrenViews[vista.activeView].transform) ? 1 : 2;
         }
 
         /// <summary>Lo que hace escribir en el objeto (se resuelve antes y corre como entrada del frame).</summary>

@@ -88,16 +88,17 @@ namespace Ejemplo
             var agenda = Objeto<Toggle>("TogAgenda");
             var alMenu = Interruptor("TogMenu", agenda.transform.parent);
             Conectar(alMenu.onValueChanged, Componente<ErroresYUtilidades>(), "IrAMenu", alMenu);
+            // Dejar una pantalla por la barra, por atrás o por el detalle de un día de la agenda apaga los toggles (antes de
+            // cambiar de pantalla, con la del toggle aún a la vista)
+            GrupoDelMenu(new Selectable[] { registro.BotonPerfil },
+                new[] { registro.BotonPerfil, registro.BotonCentral, registro.BotonCalendario, Vista.BotonAtras, Objeto<Button>("BotonVerDia") },
+                alMenu, agenda, Objeto<Toggle>("TogEditarCuenta"));
             Conectar(registro.BotonPerfil.onClick, registro, "PasarPantallas");
             Conectar(registro.BotonCentral.onClick, Vista, "goToIndexNoMov", 2);
-            // El calendario abre la agenda también con su toggle encendido; dejar una pantalla por la barra o por atrás
-            // vuelve a habilitar el perfil, y la agenda salvo si es la que se abre
+            // El calendario enciende el toggle de la agenda; dejar una pantalla por la barra o por atrás vuelve a habilitar el perfil
             Conectar(registro.BotonCalendario.onClick, agenda, "set_isOn", true);
-            Conectar(registro.BotonCalendario.onClick, Componente<ScriptInstalaciones>().AgendaCliente, "PreguntarPorAgenda", agenda);
             foreach (var boton in new[] { registro.BotonCentral, registro.BotonCalendario, Vista.BotonAtras })
                 Conectar(boton.onClick, registro.BotonPerfil, "set_interactable", true);
-            foreach (var boton in new[] { registro.BotonCentral, Vista.BotonAtras }) Conectar(boton.onClick, agenda, "set_interactable", true);
-            GrupoDelMenu(new Selectable[] { registro.BotonPerfil }, alMenu, agenda, Objeto<Toggle>("TogEditarCuenta"));
         }
 
         /// <summary>Países, estados, ciudades y colonias: cada nivel se pide con las claves elegidas arriba de él.</summary>

@@ -59,12 +59,13 @@ namespace Ejemplo
             Conectar(admin.togPerfil.onValueChanged, admin, "IrAEditarCuenta", admin.togPerfil);
             Conectar(admin.togMenu.onValueChanged, admin, "IrAMenu", admin.togMenu);
             Conectar(admin.togCalendario.onValueChanged, agenda, "PreguntarPorAgendaInstalador", admin.togCalendario);
-            GrupoDelMenu(new Selectable[0], admin.togMenu, admin.togPerfil, admin.togCalendario);
             Conectar(agenda.ConsultaAgenda.EventoExito, agenda, "ResultadoConsultaInstalacionesInstaladorAGRE");
             Conectar(agenda.ConsultaAgenda.EventoExito, agenda, "ConsultarMesAgendaInstalador");
             ConectarCalendario(agenda, "ConsultarMesAgendaInstalador", admin, "VerPopUpInstalacion");
-            // El pop up del día (19) abre en el detalle la instalación que muestra
+            // El pop up del día (19) abre en el detalle la instalación que muestra; dejar la agenda por él o una pantalla por
+            // atrás apaga los toggles (antes de cambiar de pantalla, con la agenda aún a la vista)
             var verDia = Boton("BotonVerDia", PopUp(19), "Ver");
+            GrupoDelMenu(new Selectable[0], new[] { Vista.BotonAtras, verDia }, admin.togMenu, admin.togPerfil, admin.togCalendario);
             Conectar(verDia.onClick, admin, "LlenarCampos");
             Conectar(verDia.onClick, Emergentes, "hidePopUp");
 

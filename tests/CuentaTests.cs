@@ -120,6 +120,11 @@ public class CuentaTests : PruebaDeApp
         ver = Hacer("escribir InputMail", "tocar BotonGuardarEdicion");
         Assert.Contains("LabelErrores: El email no puede ser nulo.", ver);
         Assert.Equal("ana.lopez@correo.mx", ana.EMAIL);
+
+        // Dejar la edición por atrás apaga y habilita su toggle, también con el perfil oculto (lo oculta ListenerTransicion un
+        // segundo después de dejarlo, aquí tras volver a él enseguida): el perfil vuelve a abrirla
+        Assert.StartsWith("Pantalla: 14", Hacer("tocar BotonCerrarPopUp", "tocar BotonPerfil", "tocar BotonCentral", "tocar BotonPerfil", "tocar TogEditarCuenta",
+            "esperar 1.5", "tocar BotonAtras", "tocar BotonPerfil", "tocar TogEditarCuenta"));
     }
 
     [Fact]
@@ -159,9 +164,10 @@ public class CuentaTests : PruebaDeApp
         Assert.StartsWith("Pantalla: 0", ver);
         Assert.StartsWith("Pantalla: 14", Hacer("tocar BotonPerfil", "tocar TogEditarCuenta"));
 
-        // Dejar una pantalla por la barra o cerrar sesión vuelve a habilitar el perfil y la agenda
-        Assert.StartsWith("Pantalla: 13", Hacer("tocar BotonPerfil", "tocar BotonCentral", "tocar BotonPerfil"));
-        Assert.DoesNotContain("TogAgenda: (x) inactivo", Hacer("tocar BotonCentral", "tocar BotonCalendario", "tocar BotonCentral"));
+        // Dejar una pantalla por la barra o cerrar sesión vuelve a habilitar el perfil y la agenda (a paso de usuario: el perfil
+        // que se deja se oculta un segundo después, ScriptRegistro.ListenerTransicion)
+        Assert.StartsWith("Pantalla: 13", Hacer("tocar BotonPerfil", "tocar BotonCentral", "esperar 1.5", "tocar BotonPerfil"));
+        Assert.DoesNotContain("TogAgenda: (x) inactivo", Hacer("tocar BotonCentral", "esperar 1.5", "tocar BotonCalendario", "tocar BotonCentral", "esperar 1.5"));
         Assert.Contains("TogAgenda: (x) inactivo", Hacer("tocar BotonCalendario"));
         Assert.DoesNotContain("TogAgenda: (x) inactivo", Hacer("tocar BotonAtras"));
         Assert.DoesNotContain("BotonPerfil: inactivo", Hacer("tocar BotonPerfil", "tocar BotonCalendario"));

@@ -72,9 +72,12 @@ public class InstalacionesTests : PruebaDeApp
     [Fact]
     public void C22_ReagendarGuardaLaNuevaFecha()
     {
-        var ver = EnElDetalle("tocar BotonReagendar", "escribir ScrollHora/Scroll 0.478", "escribir ScrollMin/Scroll 0.4915", "tocar BotonEnviarReagenda");
+        // BotonAdelante y Dia20 son los del pop up abierto (la agenda oculta tiene los mismos nombres)
+        var ver = EnElDetalle("tocar BotonReagendar", "tocar BotonAdelante", "tocar Dia20", "escribir ScrollHora/Scroll 0.478", "escribir ScrollMin/Scroll 0.4915", "tocar BotonEnviarReagenda");
         var i = Servidor.Datos.InstalacionPorId(3002);
-        Assert.StartsWith(DateTime.Today.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + " 12:30", i.FECHAREAGENDA);
+        var mes = DateTime.Today.AddMonths(1);
+        int dia = int.Parse(Ejemplo.Anfitrion.Buscar("CalendarioReagendador/Contenedor/Dia20").GetComponent<Text>().text);
+        Assert.StartsWith(new DateTime(mes.Year, mes.Month, dia).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + " 12:30", i.FECHAREAGENDA);
         Assert.Equal("CTE", i.REAGENDO);
         Assert.Contains("TextoFechaAgenda: " + i.FECHAREAGENDA, ver);
     }
@@ -147,6 +150,8 @@ public class InstalacionesTests : PruebaDeApp
         Assert.Contains("Titulo: Piso de la cocina", ver);
         Assert.StartsWith("Pantalla: 13", Hacer("tocar BotonAtras"));
         Assert.StartsWith("Pantalla: 13", Hacer("tocar TogMenu", "tocar TogAgenda"));
+        // Dejar la agenda por la barra apaga su toggle, que vuelve a abrirla
+        Assert.StartsWith("Pantalla: 13", Hacer("tocar BotonCentral", "tocar TogAgenda"));
 
         Hacer("tocar AgendaCliente/BotonAdelante");
         Assert.True(Marcado(15));

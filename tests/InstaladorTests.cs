@@ -78,10 +78,13 @@ public class InstaladorTests : PruebaDeApp
         Abrir("cliente", "escribir inputUserLogin ana.lopez@correo.mx", "escribir inputPassLogin Clave2024!", "tocar BotonIniciarSesion");
         string cliente = Servidor.Datos.ClientePorId(1001).DISPCLAVE;
 
-        var ver = Entrar("tocar BotonSolicitadas", "tocar PadreInstalacionesSolicitadas/1", "tocar BotonAsignarFecha",
+        // Dia20 es el del pop up abierto, no el de la agenda oculta
+        var ver = Entrar("tocar BotonSolicitadas", "tocar PadreInstalacionesSolicitadas/1", "tocar BotonAsignarFecha", "tocar BotonAdelante", "tocar Dia20",
             "escribir scrollHora/Scroll 0.5217", "escribir scrollMinuto/Scroll 0.5", "tocar BotonAgendar");
         var i = Servidor.Datos.InstalacionPorId(3001);
-        Assert.Equal(("AG", DateTime.Today.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + " 12:30:00"), (i.STATUS, i.FECHAAGENDADA));
+        var mes = DateTime.Today.AddMonths(1);
+        var dia = new DateTime(mes.Year, mes.Month, int.Parse(Ejemplo.Anfitrion.Buscar("CalendarioInstalador/Contenedor/Dia20").GetComponent<Text>().text));
+        Assert.Equal(("AG", dia.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + " 12:30:00"), (i.STATUS, i.FECHAAGENDADA));
         var hora = UnityEngine.Object.FindObjectOfType<AdminInstalador>().scrollHora;
         Assert.Equal("12", hora.EsteScroll.content.GetChild(hora.IndiceHijoActivo + 1).GetComponent<Text>().text);
         Assert.Contains("TextoAgendada: Se ha enviado la propuesta de fecha de la instalación Piso de la cocina", ver);
@@ -102,7 +105,7 @@ public class InstaladorTests : PruebaDeApp
 
         ver = Abrir("cliente", "tocar BotonesMenuPrincipal2");
         Assert.Contains("/Texto: Pedro Sánchez", ver);
-        Assert.Contains(DateTime.Today.ToString("dd-MM-yyyy", CultureInfo.InvariantCulture) + " 12:30:00 Pedro Sánche...", ver);
+        Assert.Contains(dia.ToString("dd-MM-yyyy", CultureInfo.InvariantCulture) + " 12:30:00 Pedro Sánche...", ver);
     }
 
     [Fact]
@@ -183,6 +186,7 @@ public class InstaladorTests : PruebaDeApp
         Assert.Contains("togPerfil: (x) inactivo", Hacer("tocar togPerfil"));
         Assert.StartsWith("Pantalla: 0", Hacer("tocar togMenu"));
         Assert.StartsWith("Pantalla: 5", Hacer("tocar togPerfil"));
+        Assert.StartsWith("Pantalla: 5", Hacer("tocar BotonAtras", "tocar togPerfil"));
     }
 
     /// <summary>La cámara reproduce la imagen en blanco del servidor; la 3002 está en curso y Pedro en su pantalla de fotos.</summary>
