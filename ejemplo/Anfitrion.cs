@@ -127,7 +127,10 @@ namespace Ejemplo
         {
             var partes = nombre.Split('/');
             var objetos = Motor.ObjetosEnOrden();
-            var g = objetos.Where(o => o.name == partes[0]).OrderBy(Cercania).FirstOrDefault()
+            var popup = Motor.Buscar<ViewsManager>(true).FirstOrDefault()?.PopUps.FirstOrDefault(p => p.activeSelf);
+            var vista = Motor.Buscar<View>(true).FirstOrDefault();
+            var pantalla = vista ? vista.childrenViews[vista.activeView] : null;
+            var g = objetos.Where(o => o.name == partes[0]).OrderBy(o => Cercania(o, popup, pantalla)).FirstOrDefault()
                     ?? throw new ArgumentException("No hay un objeto llamado " + partes[0]);
             foreach (var p in partes.Skip(1))
             {
@@ -139,13 +142,11 @@ namespace Ejemplo
 
         /// <summary>Qué tan a la mano del usuario está el objeto: en el pop up abierto (0), en la pantalla a la vista (1), otro
         /// activo (2) o inactivo (3).</summary>
-        static int Cercania(GameObject o)
+        static int Cercania(GameObject o, GameObject popup, GameObject pantalla)
         {
             if (!o.activeInHierarchy) return 3;
-            var popup = Motor.Buscar<ViewsManager>(true).FirstOrDefault()?.PopUps.FirstOrDefault(p => p.activeSelf);
             if (popup && o.transform.IsChildOf(popup.transform)) return 0;
-            var vista = Motor.Buscar<View>(true).FirstOrDefault();
-            return vista && o.transform.IsChildOf(vista.childrenViews[vista.activeView].transform) ? 1 : 2;
+            return pantalla && o.transform.IsChildOf(pantalla.transform) ? 1 : 2;
         }
 
         /// <summary>Lo que hace escribir en el objeto (se resuelve antes y corre como entrada del frame).</summary>

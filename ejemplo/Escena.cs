@@ -365,13 +365,15 @@ namespace Ejemplo
         }
 
         /// <summary>Los toggles del menú en un grupo que deja apagarlos todos, el primero encendido: elegir uno vuelve a habilitar los
-        /// demás y los controles dados, que el código bloquea al abrir su pantalla; los botones que dejan su pantalla (salir) los
-        /// habilitan y apagan todos (también el de una pantalla inactiva, que el grupo no ve).</summary>
+        /// demás y los controles dados, que el código bloquea al abrir su pantalla; los botones que dejan su pantalla (salir) habilitan
+        /// los controles dados y los toggles, y apagan todos estos (también el de una pantalla inactiva, que el grupo no ve).</summary>
         protected static void GrupoDelMenu(Selectable[] habilitar, Button[] salir, params Toggle[] toggles)
         {
             var grupo = toggles[0].transform.parent.gameObject.AddComponent<ToggleGroup>();
             grupo.allowSwitchOff = true;
             toggles[0].SetIsOnWithoutNotify(true);
+            foreach (var boton in salir)
+                foreach (var control in habilitar) Conectar(boton.onClick, control, "set_interactable", true);
             foreach (var t in toggles)
             {
                 t.group = grupo;

@@ -88,17 +88,15 @@ namespace Ejemplo
             var agenda = Objeto<Toggle>("TogAgenda");
             var alMenu = Interruptor("TogMenu", agenda.transform.parent);
             Conectar(alMenu.onValueChanged, Componente<ErroresYUtilidades>(), "IrAMenu", alMenu);
-            // Dejar una pantalla por la barra, por atrás o por el detalle de un día de la agenda apaga los toggles (antes de
-            // cambiar de pantalla, con la del toggle aún a la vista)
+            // Dejar una pantalla por la barra, por atrás o por el detalle de un día de la agenda habilita el perfil y apaga los
+            // toggles (antes de cambiar de pantalla, con la del toggle aún a la vista; el perfil se bloquea después al abrirlo)
             GrupoDelMenu(new Selectable[] { registro.BotonPerfil },
                 new[] { registro.BotonPerfil, registro.BotonCentral, registro.BotonCalendario, Vista.BotonAtras, Objeto<Button>("BotonVerDia") },
                 alMenu, agenda, Objeto<Toggle>("TogEditarCuenta"));
             Conectar(registro.BotonPerfil.onClick, registro, "PasarPantallas");
             Conectar(registro.BotonCentral.onClick, Vista, "goToIndexNoMov", 2);
-            // El calendario enciende el toggle de la agenda; dejar una pantalla por la barra o por atrás vuelve a habilitar el perfil
+            // El calendario enciende el toggle de la agenda
             Conectar(registro.BotonCalendario.onClick, agenda, "set_isOn", true);
-            foreach (var boton in new[] { registro.BotonCentral, registro.BotonCalendario, Vista.BotonAtras })
-                Conectar(boton.onClick, registro.BotonPerfil, "set_interactable", true);
         }
 
         /// <summary>Países, estados, ciudades y colonias: cada nivel se pide con las claves elegidas arriba de él.</summary>
