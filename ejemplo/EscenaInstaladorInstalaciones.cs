@@ -71,7 +71,11 @@ namespace Ejemplo
 
             // Perfil: cambiar la contraseña y cerrar sesión; en el inicio de sesión, recuperar la contraseña
             Conectar(Boton("BotonCambiarContrasenia", Pantalla(5), "Cambiar contraseña").onClick, admin, "ComprobarCambioContrasenia");
-            Conectar(Boton("BotonCerrarSesion", Pantalla(5), "Cerrar sesión").onClick, admin, "CerrarSesion");
+            var cerrar = Boton("BotonCerrarSesion", Pantalla(5), "Cerrar sesión");
+            Conectar(cerrar.onClick, admin, "CerrarSesion");
+            // Detrás del inicio de sesión queda el menú, con togMenu encendido (que apaga y habilita los otros toggles)
+            Conectar(cerrar.onClick, Vista, "goBackTo", 0);
+            Conectar(cerrar.onClick, admin.togMenu, "set_isOn", true);
             var correo = Entrada("inputMailPass", PantallaLogin);
             Conectar(Boton("BotonRecuperarContrasenia", PantallaLogin, "¿Olvidaste tu contraseña?").onClick, admin, "RecuperarContrasenia", correo);
             var cambia = Consulta("ConsultaCambiaPass", "/api/instaladores/contrasena", "pContrasenaAnt", "pContrasenaNva", "pUsuClave");

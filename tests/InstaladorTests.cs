@@ -187,6 +187,9 @@ public class InstaladorTests : PruebaDeApp
         Assert.StartsWith("Pantalla: 0", Hacer("tocar togMenu"));
         Assert.StartsWith("Pantalla: 5", Hacer("tocar togPerfil"));
         Assert.StartsWith("Pantalla: 5", Hacer("tocar BotonAtras", "tocar togPerfil"));
+        // Cerrar sesión deja el menú detrás del inicio de sesión: tras otro inicio, la barra lleva al perfil y de vuelta
+        Assert.StartsWith("Pantalla: 0", Hacer("tocar BotonCerrarSesion", "escribir inputUser 502", "escribir inputPassword lucia456",
+            "tocar BotonIniciarSesion", "tocar togPerfil", "tocar togMenu"));
     }
 
     /// <summary>La cámara reproduce la imagen en blanco del servidor; la 3002 está en curso y Pedro en su pantalla de fotos.</summary>
