@@ -50,6 +50,13 @@ public abstract class PruebaDeApp : PruebaConEscena
 
     protected string Datos(string app) => Directory.CreateDirectory(Path.Combine(carpeta, app)).FullName;
 
+    /// <summary>La fecha que muestra la celda Dia20 del calendario dado tras BotonAdelante (en el mes siguiente).</summary>
+    protected static DateTime Dia20DelMesSiguiente(string calendario)
+    {
+        var mes = DateTime.Today.AddMonths(1);
+        return new DateTime(mes.Year, mes.Month, int.Parse(Anfitrion.Buscar(calendario + "/Contenedor/Dia20").GetComponent<UnityEngine.UI.Text>().text));
+    }
+
     /// <summary>Abre la app (cliente o instalador) y corre las líneas dadas; devuelve lo que muestra al final.</summary>
     protected string Abrir(string app, params string[] lineas)
     {

@@ -75,9 +75,7 @@ public class InstalacionesTests : PruebaDeApp
         // BotonAdelante y Dia20 son los del pop up abierto (la agenda oculta tiene los mismos nombres)
         var ver = EnElDetalle("tocar BotonReagendar", "tocar BotonAdelante", "tocar Dia20", "escribir ScrollHora/Scroll 0.478", "escribir ScrollMin/Scroll 0.4915", "tocar BotonEnviarReagenda");
         var i = Servidor.Datos.InstalacionPorId(3002);
-        var mes = DateTime.Today.AddMonths(1);
-        int dia = int.Parse(Ejemplo.Anfitrion.Buscar("CalendarioReagendador/Contenedor/Dia20").GetComponent<Text>().text);
-        Assert.StartsWith(new DateTime(mes.Year, mes.Month, dia).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + " 12:30", i.FECHAREAGENDA);
+        Assert.StartsWith(Dia20DelMesSiguiente("CalendarioReagendador").ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + " 12:30", i.FECHAREAGENDA);
         Assert.Equal("CTE", i.REAGENDO);
         Assert.Contains("TextoFechaAgenda: " + i.FECHAREAGENDA, ver);
     }

@@ -82,8 +82,7 @@ public class InstaladorTests : PruebaDeApp
         var ver = Entrar("tocar BotonSolicitadas", "tocar PadreInstalacionesSolicitadas/1", "tocar BotonAsignarFecha", "tocar BotonAdelante", "tocar Dia20",
             "escribir scrollHora/Scroll 0.5217", "escribir scrollMinuto/Scroll 0.5", "tocar BotonAgendar");
         var i = Servidor.Datos.InstalacionPorId(3001);
-        var mes = DateTime.Today.AddMonths(1);
-        var dia = new DateTime(mes.Year, mes.Month, int.Parse(Ejemplo.Anfitrion.Buscar("CalendarioInstalador/Contenedor/Dia20").GetComponent<Text>().text));
+        var dia = Dia20DelMesSiguiente("CalendarioInstalador");
         Assert.Equal(("AG", dia.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + " 12:30:00"), (i.STATUS, i.FECHAAGENDADA));
         var hora = UnityEngine.Object.FindObjectOfType<AdminInstalador>().scrollHora;
         Assert.Equal("12", hora.EsteScroll.content.GetChild(hora.IndiceHijoActivo + 1).GetComponent<Text>().text);
