@@ -80,6 +80,7 @@ namespace Ejemplo
             Conectar(Boton("BotonRecuperarContrasenia", PantallaLogin, "¿Olvidaste tu contraseña?").onClick, admin, "RecuperarContrasenia", correo);
             var cambia = Consulta("ConsultaCambiaPass", "/api/instaladores/contrasena", "pContrasenaAnt", "pContrasenaNva", "pUsuClave");
             var olvida = Consulta("ConsultaOlvidarPass", "/api/instaladores/recuperar", "pEmail");
+            Conectar(cambia.EventoExito, admin, "ContraseniaCambiada");
             foreach (var (c, exito, error) in new[] { (cambia, "Tu contraseña se cambió.", "No se pudo cambiar la contraseña."),
                 (olvida, "Te enviamos un correo para recuperar tu contraseña.", "El correo no es de ningún instalador.") })
             {

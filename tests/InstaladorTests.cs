@@ -32,6 +32,10 @@ public class InstaladorTests : PruebaDeApp
         var ver = Hacer("escribir PassAnterior pedro123", "escribir PassNueva nueva123", "escribir PassConfirmar nueva123", "tocar BotonCambiarContrasenia");
         Assert.Contains("TextoNotificacion: Tu contraseña se cambió.", ver);
         Assert.Equal("nueva123", Servidor.Datos.InstaladorPorClave("501").PASS);
+        // La nueva queda guardada (su huella, no ella): tras volver a abrir la app se cambia otra vez con ella
+        Assert.Contains("TextoNotificacion: Tu contraseña se cambió.", Abrir("instalador", "tocar togPerfil", "escribir PassAnterior nueva123",
+            "escribir PassNueva otra1234", "escribir PassConfirmar otra1234", "tocar BotonCambiarContrasenia"));
+        Assert.DoesNotContain("otra1234", File.ReadAllText(Path.Combine(Datos("instalador"), "instalador.json")));
 
         ver = Hacer("tocar BotonCerrarSesion", "escribir inputMailPass nadie@correo.mx", "tocar BotonRecuperarContrasenia");
         Assert.False(File.Exists(Path.Combine(Datos("instalador"), "instalador.json")));
@@ -132,6 +136,7 @@ public class InstaladorTests : PruebaDeApp
     {
         var siguiente = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 15).AddMonths(1);
         Servidor.Datos.InstalacionPorId(3002).FECHAAGENDADA = siguiente.AddHours(10).ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+        Servidor.Datos.InstalacionPorId(3002).COORDENADAS = "";
         var otra = Servidor.Datos.InstalacionPorId(3001);
         (otra.STATUS, otra.FECHAAGENDADA) = ("AG", siguiente.AddDays(1).AddHours(9).ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
         Assert.StartsWith("Pantalla: 4", Entrar("tocar togCalendario", "tocar togMenu", "tocar togCalendario"));
@@ -145,6 +150,8 @@ public class InstaladorTests : PruebaDeApp
         Assert.Contains("PopUp: 19", ver);
         Assert.Contains("NombreInstaladorPopUp: Ana López Ruiz", ver);
         Assert.Contains("Azulejo Blanco 30x60", ver);
+        // Sin coordenadas, el mapa del pop up se pide en 0,0
+        Assert.Equal(512, UnityEngine.Object.FindObjectOfType<AdminInstalador>().imagenGooglePopUp.texture.width);
 
         // El pop up de otro día solo lista los productos de su instalación
         ver = Hacer("tocar BotonCerrarPopUp", "tocar " + agenda.BotonesCalendario[Array.IndexOf(agenda.BotonesCalendario, dia) + 1].name);
@@ -208,11 +215,13 @@ public class InstaladorTests : PruebaDeApp
         for (int i = 0; i < 6; i++) Hacer("tocar ScriptFotos/BotonCaptura");
         Assert.Equal(5, FotosGuardadas("AN").Length);
         Assert.False(Ejemplo.Anfitrion.Buscar("ScriptFotos/BotonCaptura").GetComponent<Button>().interactable);
+        var admin = UnityEngine.Object.FindObjectOfType<AdminInstalador>();
+        var borrada = admin.ScriptFotos.FotosGuardadas[0];
 
         var ver = Hacer("tocar BotonListoFotos", "tocar BotonBorrarAceptadas0");
         Assert.StartsWith("Pantalla: 6", ver);
         Assert.Equal(4, FotosGuardadas("AN").Length);
-        var admin = UnityEngine.Object.FindObjectOfType<AdminInstalador>();
+        Assert.True(borrada == null);
         Assert.Same(admin.ScriptFotos.TexturaAtlas, admin.ImagenesAceptadas[3].texture);
         Assert.Same(admin.TexturaDefault, admin.ImagenesAceptadas[4].texture);
 

@@ -44,6 +44,7 @@ public class SesionTests : PruebaDeApp
 
         Hacer("escribir inputUser 501", "escribir inputPassword pedro123", "tocar BotonIniciarSesion");
         Assert.True(File.Exists(Path.Combine(Datos("instalador"), "instalador.json")));
+        Assert.DoesNotContain("pedro123", File.ReadAllText(Path.Combine(Datos("instalador"), "instalador.json")) + File.ReadAllText(Path.Combine(Datos("instalador"), "playerprefs.json")));
 
         ver = Abrir("instalador");
         Assert.DoesNotContain("inputUser", ver);

@@ -268,8 +268,8 @@ public class AdminInstalador : MonoBehaviour {
             }
         }
         string[] coordenadas = InstalacionSeleccionada.COORDENADAS.Split(',');
-        LongitudInstalacion = coordenadas[0];
-        LatitudInstalacion = coordenadas[1];
+        LongitudInstalacion = coordenadas.Length < 2 ? "0" : coordenadas[0];
+        LatitudInstalacion = coordenadas.Length < 2 ? "0" : coordenadas[1];
 
         StopAllCoroutines();
         intentosDescargaMapa = 0;
@@ -309,8 +309,8 @@ public class AdminInstalador : MonoBehaviour {
     public void GuardarInstaladorEnLocal()
     {
         logInInstalador = JsonUtility.FromJson<LoginInstalador>(ConsultaLogin.Resultado);
-        PassActual = inputPassword.text;
-        logInInstalador.PASS = inputPassword.text;
+        PassActual = HuellaContrasenia(inputPassword.text);
+        logInInstalador.PASS = PassActual;
         NombreCompletoInstalador = logInInstalador.NOMBRE;
         textoNombreInstalador.text = logInInstalador.NOMBRE;
         textoNombreInstalador1.text = logInInstalador.NOMBRE;
@@ -348,7 +348,7 @@ public class AdminInstalador : MonoBehaviour {
     public Text TextoNotificacion;
     public void ComprobarCambioContrasenia()
     {
-        if (! Convert.ToBase64String(Encoding.UTF8.GetBytes(PassAnterior.text)).Equals(Convert.ToBase64String(Encoding.UTF8.GetBytes(PassActual))))
+        if (! HuellaContrasenia(PassAnterior.text).Equals(PassActual))
         {
             TextoNotificacion.text = "Tu contraseña anterior no coincide";
             _viewManager.showPopUp(3);
@@ -362,15 +362,29 @@ public class AdminInstalador : MonoBehaviour {
             _viewManager.showPopUp(3);
         }else
         {
-            ConsultaCambiaPass.ReemplazarCabecera("pContrasenaAnt", Convert.ToBase64String(Encoding.UTF8.GetBytes(PassActual)));
+            ConsultaCambiaPass.ReemplazarCabecera("pContrasenaAnt", Convert.ToBase64String(Encoding.UTF8.GetBytes(PassAnterior.text)));
             ConsultaCambiaPass.ReemplazarCabecera("pContrasenaNva", Convert.ToBase64String(Encoding.UTF8.GetBytes(PassNueva.text)));
             ConsultaCambiaPass.ReemplazarCabecera("pUsuClave", logInInstalador.USUCLAVE);
-            PassActual = PassNueva.text;
-            logInInstalador.PASS = PassActual;
-            PlayerPrefs.SetString("PasswordActual", PassActual);
             ConsultaCambiaPass.ConsultaHeadersPost();
             
         }
+    }
+    /// <summary>
+    /// metodo que se llama cuando la API confirma el cambio de contraseña: guarda la nueva en local
+    /// </summary>
+    public void ContraseniaCambiada()
+    {
+        PassActual = HuellaContrasenia(PassNueva.text);
+        logInInstalador.PASS = PassActual;
+        PlayerPrefs.SetString("PasswordActual", PassActual);
+        File.WriteAllText(Application.persistentDataPath + "/instalador.json", JsonUtility.ToJson(logInInstalador, true));
+    }
+    /// <summary>
+    /// huella (PBKDF2 con la clave del instalador como sal) que se guarda en local en lugar de la contraseña
+    /// </summary>
+    string HuellaContrasenia(string pass)
+    {
+        return Convert.ToBase64String(System.Security.Cryptography.Rfc2898DeriveBytes.Pbkdf2(pass, Encoding.UTF8.GetBytes("Syrorel" + logInInstalador.USUCLAVE), 100000, System.Security.Cryptography.HashAlgorithmName.SHA256, 32));
     }
     /// <summary>
     /// metodo para consultar todas las instalaciones del instalador
@@ -654,6 +668,7 @@ public class AdminInstalador : MonoBehaviour {
         StartCoroutine("RutinaDescargaMapaGoogle");
 
 
+        TextoFechaAgenda.gameObject.SetActive(true);
         switch (InstalacionSeleccionada.TipoInstalacion)
         {
             case 0:
@@ -834,12 +849,13 @@ public class AdminInstalador : MonoBehaviour {
         InstalacionSeleccionada = InstalacionObjetivo;
 
         string[] coordenadas = InstalacionSeleccionada.COORDENADAS.Split(',');
-        LongitudInstalacion = coordenadas[0];
-        LatitudInstalacion = coordenadas[1];
+        LongitudInstalacion = coordenadas.Length < 2 ? "0" : coordenadas[0];
+        LatitudInstalacion = coordenadas.Length < 2 ? "0" : coordenadas[1];
         StopAllCoroutines();
         intentosDescargaMapa = 0;
         labelCargandoImagen.text = "Cargando imágen...";
         StartCoroutine("RutinaDescargaMapaGoogle");
+        TextoFechaAgenda.gameObject.SetActive(true);
         switch (InstalacionObjetivo.TipoInstalacion)
         {
             case 0:
@@ -1028,10 +1044,11 @@ public class AdminInstalador : MonoBehaviour {
     {
         //Conf Mapa de google
         string[] coordenadas = InstalacionObjetivo.COORDENADAS.Split(',');
-        LongitudInstalacion = coordenadas[0];
-        LatitudInstalacion = coordenadas[1];
+        LongitudInstalacion = coordenadas.Length < 2 ? "0" : coordenadas[0];
+        LatitudInstalacion = coordenadas.Length < 2 ? "0" : coordenadas[1];
         DescargarMapa();
         Id_InstalacionActiva = InstalacionObjetivo.INSTALACION_ID.ToString();
+        TextoFechaAgenda.gameObject.SetActive(true);
         switch (TipoInstalacion)
         {
             case ScriptInstalaciones.EnumEstadoInstalacion.Pendiente:
@@ -1171,7 +1188,7 @@ public class AdminInstalador : MonoBehaviour {
         }
         PadreProductos.preferredHeight = 60 * InstalacionObjetivo.PRODUCTOS.Length;
         NumeroTelefonico = InstalacionObjetivo.INSTALADOR[0].TELEFONO;
-        _view.goToIndex2Screens(3);
+        _view.goToIndex2Screens(9);
     }
 
     public void AbrirUbicacion()
@@ -1212,6 +1229,7 @@ public class AdminInstalador : MonoBehaviour {
             Debug.Log(www.error);
         }
         Debug.Log(www.downloadHandler.text);
+        www.Dispose();
         if (!cargadoCorrectamente)
         {
             intentosDescargaMapa++;
@@ -1241,14 +1259,14 @@ public class AdminInstalador : MonoBehaviour {
     public ScrollController scrollHora,scrollMinuto;
     public void ArreglarFormatosHoras(InputField inputHoras)
     {
-        if (int.Parse(inputHoras.text) > 23)
+        if (!int.TryParse(inputHoras.text, out int horas) || horas > 23)
         {
             inputHoras.text = "12";
         }
     }
     public void ArreglarFormatosMinutos(InputField inputMinutos)
     {
-        if (int.Parse(inputMinutos.text) > 59)
+        if (!int.TryParse(inputMinutos.text, out int minutos) || minutos > 59)
         {
             inputMinutos.text = "00";
         }
@@ -1320,7 +1338,7 @@ public class AdminInstalador : MonoBehaviour {
         {
             if (InstalacionSeleccionada.TipoInstalacion == 0)
             {
-            ConsultaAgendar.ReemplazarCabecera("pFecha", calendario.FechaSeleccionada.ToString("dd/MM/yyyy") + " " + ((scrollHora.IndiceHijoActivo < 9) ? "0" : string.Empty) + ((scrollHora.IndiceHijoActivo >= 23) ? 0 : scrollHora.IndiceHijoActivo + 1) + ":" + ((scrollMinuto.IndiceHijoActivo < 10) ? "0" : string.Empty) + ((scrollMinuto.IndiceHijoActivo == 60) ? 59 : scrollMinuto.IndiceHijoActivo) + ":00");
+            ConsultaAgendar.ReemplazarCabecera("pFecha", calendario.FechaSeleccionada.ToString("dd/MM/yyyy") + " " + ((scrollHora.IndiceHijoActivo < 9 || scrollHora.IndiceHijoActivo >= 23) ? "0" : string.Empty) + ((scrollHora.IndiceHijoActivo >= 23) ? 0 : scrollHora.IndiceHijoActivo + 1) + ":" + ((scrollMinuto.IndiceHijoActivo < 10) ? "0" : string.Empty) + ((scrollMinuto.IndiceHijoActivo == 60) ? 59 : scrollMinuto.IndiceHijoActivo) + ":00");
             ConsultaAgendar.ReemplazarCabecera("pInstalacion_id", InstalacionSeleccionada.INSTALACION_ID.ToString());
             ConsultaAgendar.ConsultaHeadersPost();
             MensajePendiente = NombreCompletoInstalador + " ha agendado tu instalación pendiente";
@@ -1329,7 +1347,7 @@ public class AdminInstalador : MonoBehaviour {
         }
             else
             {
-                ConsultaReagendar.ReemplazarCabecera("pFecha", calendario.FechaSeleccionada.ToString("dd/MM/yyyy") + " " + ((scrollHora.IndiceHijoActivo < 9) ? "0" : string.Empty) + ((scrollHora.IndiceHijoActivo >= 23) ? 0 : scrollHora.IndiceHijoActivo + 1) + ":" + ((scrollMinuto.IndiceHijoActivo < 10) ? "0" : string.Empty) + ((scrollMinuto.IndiceHijoActivo == 60) ? 59 : scrollMinuto.IndiceHijoActivo) + ":00");
+                ConsultaReagendar.ReemplazarCabecera("pFecha", calendario.FechaSeleccionada.ToString("dd/MM/yyyy") + " " + ((scrollHora.IndiceHijoActivo < 9 || scrollHora.IndiceHijoActivo >= 23) ? "0" : string.Empty) + ((scrollHora.IndiceHijoActivo >= 23) ? 0 : scrollHora.IndiceHijoActivo + 1) + ":" + ((scrollMinuto.IndiceHijoActivo < 10) ? "0" : string.Empty) + ((scrollMinuto.IndiceHijoActivo == 60) ? 59 : scrollMinuto.IndiceHijoActivo) + ":00");
                 ConsultaReagendar.ReemplazarCabecera("pInstalacion_id", InstalacionSeleccionada.INSTALACION_ID.ToString());
                 ConsultaReagendar.ReemplazarCabecera("pUsuClave", logInInstalador.USUCLAVE);
                 ConsultaReagendar.ConsultaHeadersPost();
@@ -1410,7 +1428,7 @@ public class AdminInstalador : MonoBehaviour {
         }
         public void ReagendarPopUp(Calendario calendario)
         {
-            ConsultaReagendar.ReemplazarCabecera("pFecha", calendario.FechaSeleccionada.ToString("dd/MM/yyyy") + " " + ((scrollHora.IndiceHijoActivo < 9) ? "0" : string.Empty) + ((scrollHora.IndiceHijoActivo >= 23) ? 0 : scrollHora.IndiceHijoActivo + 1) + ":" + ((scrollMinuto.IndiceHijoActivo < 10) ? "0" : string.Empty) + ((scrollMinuto.IndiceHijoActivo == 60) ? 59 : scrollMinuto.IndiceHijoActivo) + ":00");
+            ConsultaReagendar.ReemplazarCabecera("pFecha", calendario.FechaSeleccionada.ToString("dd/MM/yyyy") + " " + ((scrollHora.IndiceHijoActivo < 9 || scrollHora.IndiceHijoActivo >= 23) ? "0" : string.Empty) + ((scrollHora.IndiceHijoActivo >= 23) ? 0 : scrollHora.IndiceHijoActivo + 1) + ":" + ((scrollMinuto.IndiceHijoActivo < 10) ? "0" : string.Empty) + ((scrollMinuto.IndiceHijoActivo == 60) ? 59 : scrollMinuto.IndiceHijoActivo) + ":00");
             ConsultaReagendar.ReemplazarCabecera("pInstalacion_id", instalacionSeleccionadaPopUp.INSTALACION_ID.ToString());
             ConsultaReagendar.ReemplazarCabecera("pUsuClave", logInInstalador.USUCLAVE);
             ConsultaReagendar.ConsultaHeadersPost();
@@ -1722,7 +1740,7 @@ public class AdminInstalador : MonoBehaviour {
                     }
                     BotonAvanzarFoto.interactable = false;
                     BotonAtrasFoto.interactable = false;
-                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ScriptFotos.texturaAuxiliar.width / (float)ScriptFotos.texturaAuxiliar.height);
+                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
                     break;
                 case 1:
                     if (ScriptFotosDurante.ImagenesAsignar[ImagenTarget].texture.Equals(TexturaDefault))
@@ -1752,7 +1770,7 @@ public class AdminInstalador : MonoBehaviour {
                     }
                     BotonAvanzarFoto.interactable = false;
                     BotonAtrasFoto.interactable = false;
-                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ScriptFotosDurante.texturaAuxiliar.width / (float)ScriptFotosDurante.texturaAuxiliar.height);
+                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
                     break;
                 case 2:
                     if (ScriptFotosDespues.ImagenesAsignar[ImagenTarget].texture.Equals(TexturaDefault))
@@ -1782,7 +1800,7 @@ public class AdminInstalador : MonoBehaviour {
                     }
                     BotonAvanzarFoto.interactable = false;
                     BotonAtrasFoto.interactable = false;
-                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ScriptFotosDespues.texturaAuxiliar.width / (float)ScriptFotosDespues.texturaAuxiliar.height);
+                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
                     break;
             }
         }
@@ -1791,18 +1809,21 @@ public class AdminInstalador : MonoBehaviour {
             switch (IndiceTipoFotosCapturando)
             {
                 case 0:
+                    Destroy(ScriptFotos.FotosGuardadas[IndiceFoto]);
                     ScriptFotos.FotosGuardadas.RemoveAt(IndiceFoto);
                     _viewManager.hidePopUp();
                     ScriptFotos.RecalcularAtlas();
                     LlenarConFotosCapturadas();
                     break;
                 case 1:
+                    Destroy(ScriptFotosDurante.FotosGuardadas[IndiceFoto]);
                     ScriptFotosDurante.FotosGuardadas.RemoveAt(IndiceFoto);
                     _viewManager.hidePopUp();
                     ScriptFotosDurante.RecalcularAtlas();
                     LlenarConFotosCapturadas();
                     break;
                 case 2:
+                    Destroy(ScriptFotosDespues.FotosGuardadas[IndiceFoto]);
                     ScriptFotosDespues.FotosGuardadas.RemoveAt(IndiceFoto);
                     _viewManager.hidePopUp();
                     ScriptFotosDespues.RecalcularAtlas();
@@ -2497,7 +2518,7 @@ public class AdminInstalador : MonoBehaviour {
         }
         public void VerFotoDescargadaDurante(int Indice)
         {
-            if (DescargadasDurante[Indice].texture.width > 512)
+            if (string.IsNullOrEmpty(DescargadasDurante[Indice].texture.name))
             {
                 IndiceFoto = Indice;
                 IndiceTipoFotosCapturando = 1;
@@ -2524,7 +2545,7 @@ public class AdminInstalador : MonoBehaviour {
         }
         public void VerFotoDescargadaDespues(int Indice)
         {
-            if (DescargadasDespues[Indice].texture.width > 512)
+            if (string.IsNullOrEmpty(DescargadasDespues[Indice].texture.name))
             {
                 IndiceFoto = Indice;
                 IndiceTipoFotosCapturando = 2;

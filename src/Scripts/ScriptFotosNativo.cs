@@ -57,7 +57,10 @@ public class ScriptFotosNativo : MonoBehaviour
         foto.SetPixels32(camara.GetPixels32());
         foto.Apply();
         if (!guardar)
+        {
+            Destroy(foto);
             return;
+        }
         string ruta = Path.Combine(Application.persistentDataPath, "foto_" + Etapa + "_" + System.DateTime.Now.Ticks + ".jpg");
         File.WriteAllBytes(ruta, foto.EncodeToJPG());
         rutaDeFoto[foto] = ruta;
@@ -67,7 +70,7 @@ public class ScriptFotosNativo : MonoBehaviour
     }
 
     /// <summary>
-    /// Borra la foto y su archivo.
+    /// Borra la foto, su textura y su archivo.
     /// </summary>
     public void BorrarFoto(int indice)
     {
@@ -75,6 +78,7 @@ public class ScriptFotosNativo : MonoBehaviour
         File.Delete(rutaDeFoto[foto]);
         rutaDeFoto.Remove(foto);
         FotosGuardadas.RemoveAt(indice);
+        Destroy(foto);
         RecalcularAtlas();
     }
 
