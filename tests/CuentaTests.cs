@@ -32,6 +32,7 @@ public class CuentaTests : PruebaDeApp
         var nuevo = Servidor.Datos.CLIENTES.Single(c => c.EMAIL == "marta.rios@correo.mx");
         Assert.Equal((14, 39, "Marta2025!"), (nuevo.ESTADO, nuevo.MUNICIPIO, nuevo.PASSWORD));
         Assert.Contains("\"CONTACTO_ID\": " + nuevo.CONTACTO_ID, UsuarioLocal);
+        Assert.DoesNotContain("Marta2025!", UsuarioLocal);
         var alta = DateTime.ParseExact(Regex.Match(UsuarioLocal, "\"FECHAALTA\": \"(.*)\"").Groups[1].Value, "dd/MM/yyyy", null);
         Assert.Equal(DateTime.Today, alta, TimeSpan.FromDays(1));
 
@@ -101,14 +102,19 @@ public class CuentaTests : PruebaDeApp
     [Fact]
     public void C6_EditarGuardaElPerfilEnElServidorYEnUsrJson()
     {
+        ((Newtonsoft.Json.Linq.JArray)Servidor.Datos.CATALOGOS["COLONIAS"]).Add(new Newtonsoft.Json.Linq.JObject
+            { ["PAIS"] = "1", ["ESTADO"] = "9", ["CIUDAD"] = "15", ["COLONIA"] = "9", ["NOMBRE"] = "Hipódromo", ["CP"] = "06700" });
         Entrar();
+        Assert.DoesNotContain("Clave2024!", UsuarioLocal);
         var ver = Hacer("tocar BotonPerfil", "tocar TogEditarCuenta");
         Assert.StartsWith("Pantalla: 14", ver);
         Assert.Contains("EditorEstado: <Ciudad de México>", ver);
 
         Hacer("escribir InputTelefono 5599887766", "tocar BotonGuardarEdicion");
         var ana = Servidor.Datos.ClientePorId(1001);
-        Assert.Equal(("5599887766", "2", "06700"), (ana.CELULAR, ana.LOCALIDAD, ana.CP));
+        Assert.Equal(("5599887766", "2", "06700", "Clave2024!"), (ana.CELULAR, ana.LOCALIDAD, ana.CP, ana.PASSWORD));
+        // Al volver a llegar las colonias queda elegida la guardada, por su posición en la lista
+        Assert.Contains("EditorColonia: <Roma Norte>", Hacer("escribir InputCP 06700"));
         Hacer("escribir EditorEstado 1", "tocar BotonGuardarEdicion");
         Assert.Equal((14, 39), (ana.ESTADO, ana.MUNICIPIO));
         Assert.Contains("\"CELULAR\":\"5599887766\"", UsuarioLocal);

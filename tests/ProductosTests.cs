@@ -33,6 +33,10 @@ public class ProductosTests : PruebaDeApp
 
         Hacer("tocar AppQR.ComenzarEscanerQR");
         Assert.Contains("DECODED TEXT FROM QR: https://facturas.syrorel.mx/consulta?tipo=CO&id=70001", Registro.ToString());
+
+        // El id puede venir en la dirección misma, antes de los demás parámetros
+        Environment.SetEnvironmentVariable("UNITY_CAMARA", Path.Combine(AppContext.BaseDirectory, "datos", "qr-factura-70002.png"));
+        Assert.Contains("InputFactura: [70002]", AbrirEnProductos("tocar BotonEscanearQR", "esperar 1.5"));
     }
 
     [Fact]
@@ -101,6 +105,10 @@ public class ProductosTests : PruebaDeApp
     public void C13_ElUltimoNivelSeAgregaConSuBotonYReiniciarVaciaLaCuenta()
     {
         var ver = AbrirEnProductos("tocar BotonCatalogo", "tocar 0001", "tocar 60", "tocar 6060", "tocar \"Porcelanato Madera\"");
+        Assert.DoesNotContain("LabelCantidadProductosEnCarrito", ver);
+        // En la forma anterior (CrearProductosDesdeToggle), eliminar el producto lo saca también del carrito
+        ver = Hacer("tocar ConsultadorProductos.CrearProductosDesdeToggle \"Porcelanato Madera\"", "tocar Pantallas.goToIndexNoMov 4",
+            "tocar PadreInstanciaListadoProductos/1/BotonEliminar", "tocar BotonAtras");
         Assert.DoesNotContain("LabelCantidadProductosEnCarrito", ver);
         ver = Hacer("tocar BotonAgregarProducto");
         Assert.DoesNotContain("PopUp:", ver);

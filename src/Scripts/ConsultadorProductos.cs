@@ -623,18 +623,19 @@ public class ConsultadorProductos : MonoBehaviour
 
     public void CrearProductosDesdeToggle(Toggle TogActivado)
     {
-        TituloPorProducto = TituloPorProducto + TogActivado.GetComponentInChildren<Text>().text;
-        //Se instancia el titulo en la lista
+        string TituloProducto = TituloPorProducto + TogActivado.GetComponentInChildren<Text>().text;
+        //Se instancia el titulo en la lista, con el nombre del toggle con que entra al carrito
         GameObject TituloPivote = Instantiate(InstanciaTituloListadoProductos);
-        TituloPivote.GetComponentInChildren<Text>().text = TituloPorProducto;
+        TituloPivote.name = TogActivado.name;
+        TituloPivote.GetComponentInChildren<Text>().text = TituloProducto;
         TituloPivote.transform.SetParent(PadreInstanciaListadoProductos, false);
 
         GameObject DescripcionPivote = Instantiate(InstanciaDescripcionListadoProductos);
         DescripcionPivote.transform.SetParent(PadreInstanciaListadoProductos, false);
         Text[] TextosDescripcion = DescripcionPivote.GetComponentsInChildren<Text>();
         TextosDescripcion[0].text = "<color=#E13A2BFF> Tipo </color>" + InfoProductoPorProducto[0];
-        TextosDescripcion[1].text = "<color=#E13A2BFF> " + (GruposToggle[1].GetComponentInChildren<Text>().text.Contains("Medidas") ? "Medida" : "Grupo") + " </color>" + InfoProductoPorProducto[1];
-        TextosDescripcion[2].text = "<color=#E13A2BFF> Línea </color>" + InfoProductoPorProducto[1];
+        TextosDescripcion[1].text = "<color=#E13A2BFF> " + (GruposToggle[1].GetComponentInChildren<Text>().text.Contains("Medida") ? "Medida" : "Grupo") + " </color>" + InfoProductoPorProducto[1];
+        TextosDescripcion[2].text = "<color=#E13A2BFF> Línea </color>" + InfoProductoPorProducto[2];
 
         TituloPivote.GetComponentInChildren<Button>().onClick.AddListener(delegate { MostrarOcultarInfoListaProductos(DescripcionPivote, TituloPivote.GetComponentInChildren<Image>().rectTransform); });
         GameObject LiniaPivote = Instantiate(InstanciaLinia);
@@ -838,7 +839,8 @@ public class ConsultadorProductos : MonoBehaviour
         Destroy(LiniaAdorno);
         Destroy(TituloProduct);
         Destroy(ElementoLista);
-        ListaInfosProductos.Remove(TituloProduct.GetComponentInChildren<Text>().text);
+        CantidadProductosEnCarrito.Remove(TituloProduct.name);
+        ActualizarCarritoCompras();
         ActualizarBotonCarrito();
     }
 

@@ -39,7 +39,8 @@ namespace ServidorAPI
         static string SinAcentos(string texto) =>
             new string(texto.Normalize(NormalizationForm.FormD).Where(c => CharUnicodeInfo.GetUnicodeCategory(c) != UnicodeCategory.NonSpacingMark).ToArray()).ToLowerInvariant();
 
-        /// <summary>Las direcciones del archivo de datos que llevan todas las palabras buscadas.</summary>
+        /// <summary>Las direcciones del archivo de datos que llevan todas las palabras buscadas, con la forma de la respuesta de
+        /// Google: las partes de la dirección como sus componentes y los tipos en listas de textos.</summary>
         object Geocodificar(Peticion p)
         {
             var palabras = SinAcentos(p.Consulta.TryGetValue("address", out var a) ? a : "").Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
@@ -47,8 +48,11 @@ namespace ServidorAPI
                 .Where(d => palabras.Length > 0 && palabras.All(w => SinAcentos((string)d["formatted_address"]).Contains(w)))
                 .Select(d => new JObject
                 {
+                    ["address_components"] = new JArray(((string)d["formatted_address"]).Split(", ")
+                        .Select(parte => new JObject { ["long_name"] = parte, ["short_name"] = parte, ["types"] = new JArray("political") })),
                     ["formatted_address"] = d["formatted_address"],
                     ["geometry"] = new JObject { ["location"] = new JObject { ["lat"] = d["lat"], ["lng"] = d["lng"] } },
+                    ["types"] = new JArray("street_address"),
                 }).ToList();
             return new JObject { ["results"] = new JArray(resultados), ["status"] = resultados.Count > 0 ? "OK" : "ZERO_RESULTS" };
         }

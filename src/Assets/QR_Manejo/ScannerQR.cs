@@ -41,7 +41,9 @@ public class ScannerQR : MonoBehaviour {
 
 		float videoRatio = (float) camTexture.width / (float)camTexture.height;
 		fitterRawImage.aspectRatio = videoRatio;
-		camTexture.Stop();
+		if(_view.activeView != 16){//no detiene la cámara de un escaneo que ya empezó
+			camTexture.Stop();
+		}
 	}
 
 	private void OnEnable() 
@@ -79,7 +81,7 @@ public class ScannerQR : MonoBehaviour {
 		for (int i = 0; i < res.Length; i++)
 		{
 			if(res[i].Contains("id=")){
-				InputFactura.text = res[i].Remove(0,3);
+				InputFactura.text = res[i].Substring(res[i].IndexOf("id=") + 3);
 				DetenerEscaneoQR();
 				_view.goBack();
 			}

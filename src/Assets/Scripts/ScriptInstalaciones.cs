@@ -171,7 +171,7 @@ public class ScriptInstalaciones : MonoBehaviour
         BodyPeticionInstalacion _body = new BodyPeticionInstalacion();
         _body.usuclave = ScriptBuscadorinstaladores.InstanciaGuardada.ReferenciaInstalaciones.USUCLAVE;
         _body.direccion = Admin.BusquedaDirecciones.text;
-        _body.coordenadas = Admin.LatitudObjetivo + "," + Admin.LongitudObjetivo;
+        _body.coordenadas = Admin.LatitudObjetivo.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Admin.LongitudObjetivo.ToString(System.Globalization.CultureInfo.InvariantCulture);
         _body.contacto_id = scriptRegistro.Id_User;
         _body.numint = CampoNumInt.text;
         _body.numext = CampoNumExt.text;

@@ -445,7 +445,7 @@ public class ScriptRegistro : MonoBehaviour
         }
         EditorColonia.AddOptions(listaAuxiliar);
         DropColonias.AddOptions(listaAuxiliar);
-        EditorColonia.value = Editar.Elementos[10].Entero;
+        EditorColonia.value = ListaColonias.IndexOf(Editar.Elementos[10].Entero.ToString());
         DropColonias.value = 0;
     }
 
@@ -695,7 +695,7 @@ public class ScriptRegistro : MonoBehaviour
         result.ACEPTAPUBLICIDADMAIL = ToggleRecibirPorMail.isOn ? 1 : 0;
         result.ACEPTAPUBLICIDADSMS = ToggleRecibirPorSMS.isOn ? 1 : 0;
         result.PREFIERECONTACTO = "C";
-        result.PASSWORD = Registrar.Elementos[13].CadenaEntrada.text;
+        result.PASSWORD = string.Empty;
         result.TERMINOS_CONDICIONES = 1;
         result.CONDICIONES_COMERCIALES = 1;
         result.ID_FACEBOOK = ID_FB;
@@ -781,7 +781,7 @@ public class ScriptRegistro : MonoBehaviour
 
         //Llenado de día 
         List<string> lista = new List<string>();
-        for (int i = 1; i <= DateTime.DaysInMonth(NumAni, NumMes); i++)
+        for (int i = 1; i <= DateTime.DaysInMonth(FechaNacim.Year, NumMes); i++)
         {
             lista.Add(i.ToString());
         }
@@ -897,7 +897,7 @@ public class ScriptRegistro : MonoBehaviour
         result.ACEPTAPUBLICIDADMAIL = EditorAceptarMail.isOn ? 1 : 0;
         result.ACEPTAPUBLICIDADSMS = EditorAceptarSMS.isOn ? 1 : 0;
         result.PREFIERECONTACTO = "C";
-        result.PASSWORD = Editar.Elementos[14].CadenaEntrada.text;
+        result.PASSWORD = string.Empty;
         result.TERMINOS_CONDICIONES = 1;
         result.CONDICIONES_COMERCIALES = 1;
         result.ID_FACEBOOK = ID_FB;
@@ -948,7 +948,7 @@ public class ScriptRegistro : MonoBehaviour
     {
         ResultadoLogin result = new ResultadoLogin();
         result = JsonUtility.FromJson<ResultadoLogin>(ConsultaLogin.Resultado);
-        result.PASSWORD = ConsultaLogin.Elementos[1].CadenaEntrada.text;
+        result.PASSWORD = string.Empty;
         result.REGISTRADO = false;
         File.WriteAllText(Application.persistentDataPath + "/usr.json", JsonUtility.ToJson(result, true));
         Renmero.Log("Archivo guardado exitosamente en: " + Application.persistentDataPath + "/usr.json");
@@ -1136,6 +1136,8 @@ public class ScriptRegistro : MonoBehaviour
         }
         catch
         {
+            NotificacionEmergenteOlvidada.SetActive(true);
+            TextoNotificacionOlvidado.text = "Error de conexión, intenta de nuevo más tarde.";
             return;
         }
         NotificacionEmergenteOlvidada.SetActive(true);

@@ -2,7 +2,7 @@
 public class Address_Components{
 	public string long_name;
 	public string short_name;
-	public Types types;        
+	public string[] types;        
 }
 
 [System.Serializable]
@@ -44,12 +44,12 @@ public class Types{
 
 [System.Serializable]
 public class Results{
-    public Address_Components address_components;
+    public Address_Components[] address_components;
     public string formatted_address; 
     public Geometry geometry; 
     public bool partial_match; 
     public string place_id; 
-    public Types[] types;    
+    public string[] types;    
 }
 
 [System.Serializable]

@@ -34,7 +34,7 @@ public class Administrador : MonoBehaviour
 
     IEnumerator RutinaBuscarDireccion(string direccion)
     {
-        UnityWebRequest www = UnityWebRequest.Get(ServicioGeocodificacion + System.Uri.EscapeDataString(direccion));
+        using UnityWebRequest www = UnityWebRequest.Get(ServicioGeocodificacion + System.Uri.EscapeDataString(direccion));
         yield return www.SendWebRequest();
         if (www.error != null)
         {

@@ -31,7 +31,7 @@ public class Pluginero : MonoBehaviour
 		try
 		{
 			Debug.Log("Intentara hacer la llamada");
-			AndroidJavaClass jc = new AndroidJavaClass("android.location.LocationManager");
+			AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 			AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
 		}
 		catch(System.Exception e)

@@ -63,7 +63,7 @@ namespace PluginImagenes
         }
 
         /// <summary>
-        /// Descarga las fotos una por una; tras cada una empaca todas en TexturaAtlas y lanza el evento.
+        /// Descarga las fotos una por una; tras cada una las empaca todas en el TexturaAtlas de esta descarga y lanza el evento.
         /// </summary>
         public void DescargaFotosConAtlas(string[] direcciones, UnityEvent alTerminar)
         {
@@ -80,11 +80,11 @@ namespace PluginImagenes
             {
                 descargadas.Add(TexturasBase[i]);
             }
+            TexturaAtlas = new Texture2D(1, 1);
+            TexturaAtlas.name = "Atlas";
             for (int i = 0; i < direcciones.Length; i++)
             {
                 yield return Descargar(direcciones[i], TexturasBase[i], false);
-                TexturaAtlas = new Texture2D(1, 1);
-                TexturaAtlas.name = "Atlas";
                 CoordenadasUV = TexturaAtlas.PackTextures(descargadas.ToArray(), 0, 4096);
                 alTerminar.Invoke();
             }
@@ -92,7 +92,7 @@ namespace PluginImagenes
 
         IEnumerator Descargar(string direccion, Texture2D destino, bool avisar)
         {
-            UnityWebRequest www = UnityWebRequest.Get(direccion);
+            using UnityWebRequest www = UnityWebRequest.Get(direccion);
             UnityWebRequestAsyncOperation operacion = www.SendWebRequest();
             while (!operacion.isDone)
             {

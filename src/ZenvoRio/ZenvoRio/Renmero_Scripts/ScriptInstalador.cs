@@ -83,7 +83,7 @@ public class ScriptInstalador : MonoBehaviour
 
         BodyInstaladores BodyBusquedaInstaladores = new BodyInstaladores();
 
-        BodyBusquedaInstaladores.coordenadas = Admin.LatitudObjetivo.ToString() + "," + Admin.LongitudObjetivo.ToString();
+        BodyBusquedaInstaladores.coordenadas = Admin.LatitudObjetivo.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Admin.LongitudObjetivo.ToString(System.Globalization.CultureInfo.InvariantCulture);
         BodyBusquedaInstaladores.direccion = Admin.direccionEncontrada;
         BodyBusquedaInstaladores.productos = _scriptProductos.ProductosConfirmados.ToArray();
 
@@ -151,12 +151,13 @@ public class ScriptInstalador : MonoBehaviour
 
                 for (int j = 0; j < DeserializadorInstaladoresCercanos.INSTALACIONES[i].PRODUCTOS.Length; j++)
                 {
-                    textoFinal = DeserializadorInstaladoresCercanos.INSTALACIONES[i].PRODUCTOS[j].ARTNUM_NOMBRE.Trim().Equals(string.Empty) ? DeserializadorInstaladoresCercanos.INSTALACIONES[i].PRODUCTOS[j].TIPO_NOMBRE + " " + DeserializadorInstaladoresCercanos.INSTALACIONES[i].PRODUCTOS[j].MEDIDA_NOMBRE + "\n" : DeserializadorInstaladoresCercanos.INSTALACIONES[i].PRODUCTOS[j].ARTNUM_NOMBRE;
+                    textoFinal = DeserializadorInstaladoresCercanos.INSTALACIONES[i].PRODUCTOS[j].ARTNUM_NOMBRE.Trim().Equals(string.Empty) ? DeserializadorInstaladoresCercanos.INSTALACIONES[i].PRODUCTOS[j].TIPO_NOMBRE + " " + DeserializadorInstaladoresCercanos.INSTALACIONES[i].PRODUCTOS[j].MEDIDA_NOMBRE : DeserializadorInstaladoresCercanos.INSTALACIONES[i].PRODUCTOS[j].ARTNUM_NOMBRE;
 
                     if (textoFinal.Length > 20)
                     {
                         textoFinal = textoFinal.Remove(20);
                     }
+                    textoFinal = textoFinal + "\n";
 
 
                     if (DestintoAnterior)
@@ -424,7 +425,7 @@ public class ScriptInstalador : MonoBehaviour
         BodyPeticionInstalacion.direccion = InputDireccion.text + "\n Número exterior: " + InputNumeroExterior.text;
         BodyPeticionInstalacion.numint = InputNumeroInterior.text;
         BodyPeticionInstalacion.numext = InputNumeroExterior.text;
-        BodyPeticionInstalacion.coordenadas = Admin.LatitudObjetivo.ToString() + "," + Admin.LongitudObjetivo.ToString();
+        BodyPeticionInstalacion.coordenadas = Admin.LatitudObjetivo.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Admin.LongitudObjetivo.ToString(System.Globalization.CultureInfo.InvariantCulture);
         BodyPeticionInstalacion.contacto_id = _scriptRegistro.Id_User;
         BodyPeticionInstalacion.descripcion = InstanciaGuardada.NombreInstalacion.text;
         Producs[] arrayFinal = new Producs[InstanciaGuardada.ProductosDeEstaInstalacion.Length];
