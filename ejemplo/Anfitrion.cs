@@ -81,6 +81,7 @@ namespace Ejemplo
                 case "ver":
                     return Ver();
                 case "esperar":
+                    if (partes.Count < 2) throw new ArgumentException("uso: esperar <segundos>");
                     Esperar(float.Parse(partes[1], CultureInfo.InvariantCulture));
                     return null;
                 default:

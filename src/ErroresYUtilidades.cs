@@ -21,7 +21,7 @@ public class ErroresYUtilidades : MonoBehaviour
 	/// <param name="objetoPanel">Objeto panel al que se le va a poner o quitar el comportamiento del panel</param>
 	public void ActivarDesactivarPanel(GameObject objetoPanel)
 	{
-		objetoPanel.SetActive(!objetoPanel.activeInHierarchy);
+		objetoPanel.SetActive(!objetoPanel.activeSelf);
 	}
 
 	/// <summary>

@@ -69,6 +69,7 @@ public class CalendarioTests : PruebaConEscena
         Assert.True(calendario.BotonAtras.interactable);
         var primero = new DateTime(hoy.Year + 1, hoy.Month, 1);
         Assert.Equal("1", Dia((int)primero.DayOfWeek));
+        Assert.True(calendario.BotonesCalendario[(int)primero.DayOfWeek].interactable);
 
         calendario.MoverFechas(false);
         Assert.Equal(hoy.AddMonths(11).Month, calendario.MesActual);

@@ -130,7 +130,7 @@ public class InstalacionesTests : PruebaDeApp
     [Fact]
     public void C28_AgendaMarcaLaRetrasadaDeHoyYLaAgendadaDelMesSiguiente()
     {
-        var siguiente = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 15).AddMonths(1);
+        var siguiente = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 5).AddMonths(1);
         Servidor.Datos.InstalacionPorId(3002).FECHAAGENDADA = Fecha(siguiente.AddHours(10));
         Servidor.Datos.InstalacionPorId(3001).STATUS = "AG";
         Servidor.Datos.InstalacionPorId(3001).FECHAAGENDADA = Fecha(DateTime.Today);
@@ -152,8 +152,17 @@ public class InstalacionesTests : PruebaDeApp
         Assert.StartsWith("Pantalla: 13", Hacer("tocar BotonCentral", "tocar TogAgenda"));
 
         Hacer("tocar AgendaCliente/BotonAdelante");
-        Assert.True(Marcado(15));
+        Assert.True(Marcado(5));
         Assert.Equal(1, agenda.BotonesCalendario.Count(b => b.transform.GetChild(0).gameObject.activeSelf));
+        // ScriptInstalaciones marca el mes igual con la fecha y hora del servidor ("05/…/aaaa hh:mm:ss")
+        Hacer("tocar ConsultaInstalacionesAGRE.ConsultaConHeaders");
+        Assert.True(Marcado(5));
+
+        // Su detalle (ConsultarDia) quita los documentos del que se abrió antes
+        int cinco = Array.FindIndex(agenda.BotonesCalendario, b => b.transform.GetChild(0).gameObject.activeSelf);
+        Hacer("tocar ScriptInstalaciones.VerPopUpInstalacion " + cinco, "tocar ScriptInstalaciones.ConsultarDia", "tocar ScriptInstalaciones.ConsultarDia");
+        var padre = UnityEngine.Object.FindObjectOfType<ScriptInstalaciones>().PadreProductos.transform.parent;
+        Assert.Single(padre.GetComponentsInChildren<Text>(true), t => t.text == "Factura 70002");
     }
 
     [Fact]

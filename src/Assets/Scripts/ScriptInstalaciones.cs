@@ -410,7 +410,7 @@ public class ScriptInstalaciones : MonoBehaviour
         for (int i = 0; i < ResultadoAgenda.AGENDADAS.Length; i++)
         {
             string[] Data = ResultadoAgenda.AGENDADAS[i].FECHAAGENDADA.Split('/');
-            if (AgendaCliente.AnioActual == int.Parse(Data[2]) && AgendaCliente.MesActual == int.Parse(Data[1]))
+            if (AgendaCliente.AnioActual == int.Parse(Data[2].Remove(4)) && AgendaCliente.MesActual == int.Parse(Data[1]))
             {
                 bool NoHay = true;
                 for (int j = 0; j < AgendaCliente.BotonesCalendario.Length; j++)
@@ -421,7 +421,7 @@ public class ScriptInstalaciones : MonoBehaviour
                     }
                     if (NoHay) continue;
 
-                    if (Data[0].Equals(AgendaCliente.BotonesCalendario[j].GetComponent<Text>().text))
+                    if (int.Parse(Data[0]).ToString().Equals(AgendaCliente.BotonesCalendario[j].GetComponent<Text>().text))
                     {
                         AgendaCliente.BotonesCalendario[j].GetComponentInChildren<Image>(true).gameObject.SetActive(true);
                         AgendaCliente.BotonesCalendario[j].GetComponentInChildren<Image>(true).color = ColorAgendado;
@@ -434,7 +434,7 @@ public class ScriptInstalaciones : MonoBehaviour
         for (int i = 0; i < ResultadoAgenda.RETRASADAS.Length; i++)
         {
             string[] Data = ResultadoAgenda.RETRASADAS[i].FECHAAGENDADA.Split('/');
-            if (AgendaCliente.AnioActual == int.Parse(Data[2]) && AgendaCliente.MesActual == int.Parse(Data[1]))
+            if (AgendaCliente.AnioActual == int.Parse(Data[2].Remove(4)) && AgendaCliente.MesActual == int.Parse(Data[1]))
             {
                 bool NoHay = true;
                 for (int j = 0; j < AgendaCliente.BotonesCalendario.Length; j++)
@@ -445,7 +445,7 @@ public class ScriptInstalaciones : MonoBehaviour
                     }
                     if (NoHay) continue;
 
-                    if (Data[0].Equals(AgendaCliente.BotonesCalendario[j].GetComponent<Text>().text))
+                    if (int.Parse(Data[0]).ToString().Equals(AgendaCliente.BotonesCalendario[j].GetComponent<Text>().text))
                     {
                         AgendaCliente.BotonesCalendario[j].GetComponentInChildren<Image>(true).gameObject.SetActive(true);
                         AgendaCliente.BotonesCalendario[j].GetComponentInChildren<Image>(true).color = ColorRetrasado;
@@ -997,7 +997,7 @@ public class ScriptInstalaciones : MonoBehaviour
                 break;
         }
 
-        Text[] Textos = PadreProductos.GetComponentsInChildren<Text>();
+        Text[] Textos = PadreProductos.transform.parent.GetComponentsInChildren<Text>();
         for (int i = 0; i < Textos.Length; i++)
         {
             Destroy(Textos[i].gameObject);
@@ -1076,6 +1076,7 @@ public class ScriptInstalaciones : MonoBehaviour
         {
             Renmero.Log(www.error);
         }
+        www.Dispose();
     }
 
     public enum EnumEstadoInstalacion

@@ -241,7 +241,7 @@ public class Calendario : MonoBehaviour
 
             //Desactivar si no es hoy
             //Estamos comparando por el mes ya que comparar toda la fecha es muy complicado
-            if (i < Hoy.Day && Ahora.Month == Hoy.Month)
+            if (i < Hoy.Day && Ahora.Month == Hoy.Month && Ahora.Year == Hoy.Year)
             {
                 BotonesCalendario[DiaPrimeroMesActual + i].interactable = false;
             }

@@ -86,11 +86,14 @@ public class ConsultasAPI : MonoBehaviour
     }
 
     /// <summary>
-    /// Descarga la imagen de DireccionAPI en texturaResultado; wwwImagen guarda la petición (progreso y datos).
+    /// Descarga la imagen de DireccionAPI en texturaResultado; wwwImagen guarda la petición (progreso y datos) hasta que la
+    /// siguiente descarga la libera.
     /// </summary>
     public void ConsultaImagenHeadersPost()
     {
         texturaResultado = null;
+        if (wwwImagen != null && wwwImagen.isDone)
+            wwwImagen.Dispose();
         wwwImagen = new UnityWebRequest(DireccionAPI, "POST", new DownloadHandlerTexture(), null);
         PonerCabeceras(wwwImagen);
         StartCoroutine(Responder(wwwImagen, true));
@@ -104,7 +107,7 @@ public class ConsultasAPI : MonoBehaviour
             subida = new UploadHandlerRaw(cuerpo);
             subida.contentType = tipo;
         }
-        UnityWebRequest www = new UnityWebRequest(DireccionAPI, metodo, new DownloadHandlerBuffer(), subida);
+        using UnityWebRequest www = new UnityWebRequest(DireccionAPI, metodo, new DownloadHandlerBuffer(), subida);
         PonerCabeceras(www);
         yield return Responder(www, false);
     }

@@ -719,7 +719,7 @@ public class GestorInstalaciones : MonoBehaviour
 		for (int i = 0; i < InstalacionSeleccionada.PRODUCTOS.Length; i++)
 		{
 			GameObject nuevoElemento = Instantiate(PrefabProducto,PadreProductos.GetComponentInChildren<VerticalLayoutGroup>(true).transform,false) as GameObject;
-			nuevoElemento.GetComponent<Text>().text = InstalacionSeleccionada.PRODUCTOS[i].ARTNUM_NOMBRE.ToString();
+			nuevoElemento.GetComponent<Text>().text = string.IsNullOrEmpty(InstalacionSeleccionada.PRODUCTOS[i].ARTNUM_NOMBRE) ? InstalacionSeleccionada.PRODUCTOS[i].TIPO_NOMBRE : InstalacionSeleccionada.PRODUCTOS[i].ARTNUM_NOMBRE;
 			if(!string.IsNullOrEmpty(InstalacionSeleccionada.PRODUCTOS[i].DOCUMENTO))
 			{
 				GameObject nuevoDocumento = Instantiate(PrefabDocumento,PadreProductos.transform.parent,false) as GameObject;
@@ -833,6 +833,7 @@ public class GestorInstalaciones : MonoBehaviour
 		{
 			//Oculta la pantalla de carga una vez que se descarga completamente la imagen
 			ObjetoCargandoImagen.SetActive(false);
+			Destroy(ImagenMapa);
 			ImagenMapa = ((DownloadHandlerTexture)www.downloadHandler).texture as Texture2D;
 			ImagenMapaInstalacion.texture = ImagenMapa;
 			cargadoCorrectamente = true;
@@ -842,6 +843,7 @@ public class GestorInstalaciones : MonoBehaviour
 			Debug.Log(www.error);
 		}
 		Debug.Log(www.downloadHandler.text);
+		www.Dispose();
 		//Por si nada funcionó se intenta otra vez
 		if (!cargadoCorrectamente) {
 			intentosDescargaMapa++;
@@ -1051,6 +1053,7 @@ public class GestorInstalaciones : MonoBehaviour
 		if(ConsultaDescargaFoto.texturaResultado == null)
 		{
 			Debug.Log("Aqui fue nulo");
+			DescargaActual++;
 			DescargarFotos();
 			return;
 		}
