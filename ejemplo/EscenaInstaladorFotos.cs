@@ -11,8 +11,8 @@ namespace Ejemplo
         /// <summary>Cinco casillas de foto: su imagen, su marca de "cargando" y su botón, que llama al método con su índice.</summary>
         RawImage[] Casillas(string nombre, Transform padre, Component objetivo, string metodo)
         {
-            var casillas = new RawImage[5];
-            for (int i = 0; i < 5; i++)
+            var casillas = new RawImage[ScriptFotosNativo.MaximoFotos];
+            for (int i = 0; i < ScriptFotosNativo.MaximoFotos; i++)
             {
                 casillas[i] = Nuevo(nombre + i, padre).AddComponent<RawImage>();
                 Nuevo("Cargando", casillas[i].transform).AddComponent<Image>().gameObject.SetActive(false);
@@ -31,7 +31,7 @@ namespace Ejemplo
                 (Casillas("DescargadasAntes", Pantalla(6), admin, "VerFotoDescargadaAntes"), Casillas("DescargadasDurante", Pantalla(6), admin, "VerFotoDescargadaDurante"),
                  Casillas("DescargadasDespues", Pantalla(6), admin, "VerFotoDescargadaDespues"));
             Ubicar(Pantalla(6), "BotonBorrarAceptadas", "BotonBorrarDurantes", "BotonBorrarDespeus");
-            foreach (var n in new[] { "BotonBorrarAceptadas", "BotonBorrarDurantes", "BotonBorrarDespeus", "ImagenesAsignar" }) Tamanios[n] = 5;
+            foreach (var n in new[] { "BotonBorrarAceptadas", "BotonBorrarDurantes", "BotonBorrarDespeus", "ImagenesAsignar" }) Tamanios[n] = ScriptFotosNativo.MaximoFotos;
             Ubicar(Pantalla(8), "ScriptFotos", "ScriptFotosDurante", "ScriptFotosDespues");
             Ubicar(PopUp(22), "BotonAvanzarFoto", "BotonAtrasFoto");
             Ubicar(PopUp(20), "BotonAvanzarFotoDescargada", "BotonAtrasFotoDescargada");
@@ -53,7 +53,7 @@ namespace Ejemplo
                 camara.Etapa = etapa;
                 camara.TexturaDefault = admin.TexturaDefault;
                 Conectar(camara.BotonCaptura.onClick, admin, "TomarFoto");
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < ScriptFotosNativo.MaximoFotos; i++)
                 {
                     Conectar(camara.ImagenesAsignar[i].gameObject.AddComponent<Button>().onClick, admin, "VerFotoDesdeGaleria", i);
                     Conectar(borrar[i].onClick, admin, metodo, i);

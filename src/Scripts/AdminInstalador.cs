@@ -73,10 +73,10 @@ public class AdminInstalador : MonoBehaviour {
         ConsultaToken.Valores.Add("APP_KEY_PLACEHOLDER");
         ConsultaToken.Valores.Add("Basic BASIC_AUTH_PLACEHOLDER");
         ConsultaToken.ConsultaConHeaders();
-        arregloFotosAntes = new Texture2D[5];
-        arregloFotosDurante = new Texture2D[5];
-        arregloFotosDespues = new Texture2D[5];
-       for(int i = 0; i < 5; i++)
+        arregloFotosAntes = new Texture2D[ScriptFotosNativo.MaximoFotos];
+        arregloFotosDurante = new Texture2D[ScriptFotosNativo.MaximoFotos];
+        arregloFotosDespues = new Texture2D[ScriptFotosNativo.MaximoFotos];
+       for(int i = 0; i < ScriptFotosNativo.MaximoFotos; i++)
         {
             arregloFotosAntes[i] = new Texture2D(1, 1);
             arregloFotosDurante[i] = new Texture2D(1, 1);
@@ -317,8 +317,8 @@ public class AdminInstalador : MonoBehaviour {
         PlayerPrefs.SetString("PasswordActual", PassActual);
         File.WriteAllText(Application.persistentDataPath + "/instalador.json", JsonUtility.ToJson(logInInstalador, true));
         ConsultaAgendaInstalador.ReemplazarCabecera("pUsuClave", logInInstalador.USUCLAVE);
-        RenmeroScripts.Renmero.Log(ConsultaLogin.Resultado);
-        RenmeroScripts.Renmero.Log("Archivo escrito exitosamente en: " + Application.persistentDataPath + "/instalador.json");
+        Debug.Log(ConsultaLogin.Resultado);
+        Debug.Log("Archivo escrito exitosamente en: " + Application.persistentDataPath + "/instalador.json");
         PantallaLogin.SetActive(false);
         ConsultarCadaInstalacion();
 
@@ -1457,7 +1457,7 @@ public class AdminInstalador : MonoBehaviour {
             {
                 _view.goToIndexNoMov(8);
                 ScriptFotos.IniciarCamara();
-                if (ScriptFotos.FotosGuardadas.Count < 5)
+                if (ScriptFotos.FotosGuardadas.Count < ScriptFotosNativo.MaximoFotos)
                 {
                     ScriptFotos.BotonCaptura.interactable = true;
                 }
@@ -1482,7 +1482,7 @@ public class AdminInstalador : MonoBehaviour {
                 if (ImagenesAceptadas[Indice].uvRect.width > 0.98f && string.IsNullOrEmpty(ImagenesAceptadas[Indice].texture.name))
                 {
                     ImagenPreview.texture = ImagenesAceptadas[Indice].texture;
-                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
+                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreview.texture.width / ImagenPreview.texture.height;
                     ImagenPreview.uvRect = ImagenesAceptadas[Indice].uvRect;
                 }
                 else
@@ -1498,7 +1498,7 @@ public class AdminInstalador : MonoBehaviour {
                     ScriptFotos.texturaAuxiliar.LoadImage(File.ReadAllBytes(ScriptFotos.RutasGuardadas[Incrementador]));
                     ImagenPreview.texture = ScriptFotos.texturaAuxiliar;
                     ImagenPreview.uvRect = new Rect(0, 0, 1, 1);
-                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
+                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreview.texture.width / ImagenPreview.texture.height;
                 }
                 if (Indice == 0)
                 {
@@ -1523,7 +1523,7 @@ public class AdminInstalador : MonoBehaviour {
             if (PuedeTomarFotos && ImagenesDuranteInstalacion[Indice].texture.Equals(TexturaDefault))
             {
                 _view.goToIndexNoMov(8);
-                if (ScriptFotosDurante.FotosGuardadas.Count < 5)
+                if (ScriptFotosDurante.FotosGuardadas.Count < ScriptFotosNativo.MaximoFotos)
                 {
                     ScriptFotosDurante.BotonCaptura.interactable = true;
                 }
@@ -1549,7 +1549,7 @@ public class AdminInstalador : MonoBehaviour {
                 if (ImagenesDuranteInstalacion[Indice].uvRect.width > 0.98f && string.IsNullOrEmpty(ImagenesDuranteInstalacion[Indice].texture.name))
                 {
                     ImagenPreview.texture = ImagenesDuranteInstalacion[Indice].texture;
-                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
+                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreview.texture.width / ImagenPreview.texture.height;
                     ImagenPreview.uvRect = ImagenesDuranteInstalacion[Indice].uvRect;
                 }
                 else
@@ -1565,7 +1565,7 @@ public class AdminInstalador : MonoBehaviour {
                     ScriptFotosDurante.texturaAuxiliar.LoadImage(File.ReadAllBytes(ScriptFotosDurante.RutasGuardadas[Incrementador]));
                     ImagenPreview.texture = ScriptFotosDurante.texturaAuxiliar;
                     ImagenPreview.uvRect = new Rect(0, 0, 1, 1);
-                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
+                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreview.texture.width / ImagenPreview.texture.height;
                 }
                 if (Indice == 0)
                 {
@@ -1590,7 +1590,7 @@ public class AdminInstalador : MonoBehaviour {
             if (PuedeTomarFotos && ImagenesDespuesInstalacion[Indice].texture.Equals(TexturaDefault))
             {
                 _view.goToIndexNoMov(8);
-                if (ScriptFotosDespues.FotosGuardadas.Count < 5)
+                if (ScriptFotosDespues.FotosGuardadas.Count < ScriptFotosNativo.MaximoFotos)
                 {
                     ScriptFotosDespues.BotonCaptura.interactable = true;
                 }
@@ -1616,7 +1616,7 @@ public class AdminInstalador : MonoBehaviour {
                 if (ImagenesDespuesInstalacion[Indice].uvRect.width > 0.98f && string.IsNullOrEmpty(ImagenesDespuesInstalacion[Indice].texture.name))
                 {
                     ImagenPreview.texture = ImagenesDespuesInstalacion[Indice].texture;
-                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
+                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreview.texture.width / ImagenPreview.texture.height;
                     ImagenPreview.uvRect = ImagenesDespuesInstalacion[Indice].uvRect;
                 }
                 else
@@ -1632,7 +1632,7 @@ public class AdminInstalador : MonoBehaviour {
                     ScriptFotosDespues.texturaAuxiliar.LoadImage(File.ReadAllBytes(ScriptFotosDespues.RutasGuardadas[Incrementador]));
                     ImagenPreview.texture = ScriptFotosDespues.texturaAuxiliar;
                     ImagenPreview.uvRect = new Rect(0, 0, 1, 1);
-                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
+                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreview.texture.width / ImagenPreview.texture.height;
                 }
                 if (Indice == 0)
                 {
@@ -1740,7 +1740,7 @@ public class AdminInstalador : MonoBehaviour {
                     }
                     BotonAvanzarFoto.interactable = false;
                     BotonAtrasFoto.interactable = false;
-                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
+                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreview.texture.width / ImagenPreview.texture.height;
                     break;
                 case 1:
                     if (ScriptFotosDurante.ImagenesAsignar[ImagenTarget].texture.Equals(TexturaDefault))
@@ -1770,7 +1770,7 @@ public class AdminInstalador : MonoBehaviour {
                     }
                     BotonAvanzarFoto.interactable = false;
                     BotonAtrasFoto.interactable = false;
-                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
+                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreview.texture.width / ImagenPreview.texture.height;
                     break;
                 case 2:
                     if (ScriptFotosDespues.ImagenesAsignar[ImagenTarget].texture.Equals(TexturaDefault))
@@ -1800,7 +1800,7 @@ public class AdminInstalador : MonoBehaviour {
                     }
                     BotonAvanzarFoto.interactable = false;
                     BotonAtrasFoto.interactable = false;
-                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
+                    ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreview.texture.width / ImagenPreview.texture.height;
                     break;
             }
         }
@@ -1923,7 +1923,7 @@ public class AdminInstalador : MonoBehaviour {
                 {
                     case 0:
                         ImagenPreview.texture = ImagenesAceptadas[IndiceFoto + 1].texture;
-                        ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
+                        ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreview.texture.width / ImagenPreview.texture.height;
                         ImagenPreview.uvRect = ImagenesAceptadas[IndiceFoto + 1].uvRect;
                         IndiceFoto++;
                         BotonAtrasFoto.interactable = true;
@@ -1938,7 +1938,7 @@ public class AdminInstalador : MonoBehaviour {
                         break;
                     case 1:
                         ImagenPreview.texture = ImagenesDuranteInstalacion[IndiceFoto + 1].texture;
-                        ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
+                        ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreview.texture.width / ImagenPreview.texture.height;
                         ImagenPreview.uvRect = ImagenesDuranteInstalacion[IndiceFoto + 1].uvRect;
                         IndiceFoto++;
                         BotonAtrasFoto.interactable = true;
@@ -1953,7 +1953,7 @@ public class AdminInstalador : MonoBehaviour {
                         break;
                     case 2:
                         ImagenPreview.texture = ImagenesDespuesInstalacion[IndiceFoto + 1].texture;
-                        ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
+                        ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreview.texture.width / ImagenPreview.texture.height;
                         ImagenPreview.uvRect = ImagenesDespuesInstalacion[IndiceFoto + 1].uvRect;
                         IndiceFoto++;
                         BotonAtrasFoto.interactable = true;
@@ -1974,7 +1974,7 @@ public class AdminInstalador : MonoBehaviour {
                 {
                     case 0:
                         ImagenPreview.texture = ImagenesAceptadas[IndiceFoto - 1].texture;
-                        ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
+                        ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreview.texture.width / ImagenPreview.texture.height;
                         ImagenPreview.uvRect = ImagenesAceptadas[IndiceFoto - 1].uvRect;
                         IndiceFoto--;
                         if (IndiceFoto <= 0)
@@ -1985,7 +1985,7 @@ public class AdminInstalador : MonoBehaviour {
                         break;
                     case 1:
                         ImagenPreview.texture = ImagenesDuranteInstalacion[IndiceFoto - 1].texture;
-                        ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
+                        ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreview.texture.width / ImagenPreview.texture.height;
                         ImagenPreview.uvRect = ImagenesDuranteInstalacion[IndiceFoto - 1].uvRect;
                         IndiceFoto--;
                         if (IndiceFoto <= 0)
@@ -1996,7 +1996,7 @@ public class AdminInstalador : MonoBehaviour {
                         break;
                     case 2:
                         ImagenPreview.texture = ImagenesDespuesInstalacion[IndiceFoto - 1].texture;
-                        ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreview.texture.width / (float)ImagenPreview.texture.height);
+                        ImagenPreview.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreview.texture.width / ImagenPreview.texture.height;
                         ImagenPreview.uvRect = ImagenesDespuesInstalacion[IndiceFoto - 1].uvRect;
                         IndiceFoto--;
                         if (IndiceFoto <= 0)
@@ -2197,7 +2197,7 @@ public class AdminInstalador : MonoBehaviour {
             ScriptFotosDurante.FotosGuardadas.Clear();
             ScriptFotosDespues.FotosGuardadas.Clear();
             Resources.UnloadUnusedAssets();
-            for(int i = 0; i < 5; i++)
+            for(int i = 0; i < ScriptFotosNativo.MaximoFotos; i++)
             {
                 arregloFotosAntes[i].LoadImage(new byte[1]);
                 arregloFotosDurante[i].LoadImage(new byte[1]);
@@ -2402,7 +2402,7 @@ public class AdminInstalador : MonoBehaviour {
                 {
                     case 0:
                         ImagenPreviewDescargadas.texture = DescargadasAntes[IndiceFoto + 1].texture;
-                        ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreviewDescargadas.texture.width / (float)ImagenPreviewDescargadas.texture.height);
+                        ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreviewDescargadas.texture.width / ImagenPreviewDescargadas.texture.height;
                         ImagenPreviewDescargadas.uvRect = DescargadasAntes[IndiceFoto + 1].uvRect;
                         IndiceFoto++;
                         BotonAtrasFotoDescargada.interactable = true;
@@ -2417,7 +2417,7 @@ public class AdminInstalador : MonoBehaviour {
                         break;
                     case 1:
                         ImagenPreviewDescargadas.texture = DescargadasDurante[IndiceFoto + 1].texture;
-                        ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreviewDescargadas.texture.width / (float)ImagenPreviewDescargadas.texture.height);
+                        ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreviewDescargadas.texture.width / ImagenPreviewDescargadas.texture.height;
                         ImagenPreviewDescargadas.uvRect = DescargadasDurante[IndiceFoto + 1].uvRect;
                         IndiceFoto++;
                         BotonAtrasFotoDescargada.interactable = true;
@@ -2432,7 +2432,7 @@ public class AdminInstalador : MonoBehaviour {
                         break;
                     case 2:
                         ImagenPreviewDescargadas.texture = DescargadasDespues[IndiceFoto + 1].texture;
-                        ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreviewDescargadas.texture.width / (float)ImagenPreviewDescargadas.texture.height);
+                        ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreviewDescargadas.texture.width / ImagenPreviewDescargadas.texture.height;
                         ImagenPreviewDescargadas.uvRect = DescargadasDespues[IndiceFoto + 1].uvRect;
                         IndiceFoto++;
                         BotonAtrasFotoDescargada.interactable = true;
@@ -2453,7 +2453,7 @@ public class AdminInstalador : MonoBehaviour {
                 {
                     case 0:
                         ImagenPreviewDescargadas.texture = DescargadasAntes[IndiceFoto - 1].texture;
-                        ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreviewDescargadas.texture.width / (float)ImagenPreviewDescargadas.texture.height);
+                        ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreviewDescargadas.texture.width / ImagenPreviewDescargadas.texture.height;
                         ImagenPreviewDescargadas.uvRect = DescargadasAntes[IndiceFoto - 1].uvRect;
                         IndiceFoto--;
                         if (IndiceFoto <= 0)
@@ -2464,7 +2464,7 @@ public class AdminInstalador : MonoBehaviour {
                         break;
                     case 1:
                         ImagenPreviewDescargadas.texture = DescargadasDurante[IndiceFoto - 1].texture;
-                        ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreviewDescargadas.texture.width / (float)ImagenPreviewDescargadas.texture.height);
+                        ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreviewDescargadas.texture.width / ImagenPreviewDescargadas.texture.height;
                         ImagenPreviewDescargadas.uvRect = DescargadasDurante[IndiceFoto - 1].uvRect;
                         IndiceFoto--;
                         if (IndiceFoto <= 0)
@@ -2475,7 +2475,7 @@ public class AdminInstalador : MonoBehaviour {
                         break;
                     case 2:
                         ImagenPreviewDescargadas.texture = DescargadasDespues[IndiceFoto - 1].texture;
-                        ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreviewDescargadas.texture.width / (float)ImagenPreviewDescargadas.texture.height);
+                        ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreviewDescargadas.texture.width / ImagenPreviewDescargadas.texture.height;
                         ImagenPreviewDescargadas.uvRect = DescargadasDespues[IndiceFoto - 1].uvRect;
                         IndiceFoto--;
                         if (IndiceFoto <= 0)
@@ -2496,7 +2496,7 @@ public class AdminInstalador : MonoBehaviour {
                 IndiceTipoFotosCapturando = 0;
                 _viewManager.showPopUp(20);
                 ImagenPreviewDescargadas.texture = DescargadasAntes[Indice].texture;
-                ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreviewDescargadas.texture.width / (float)ImagenPreviewDescargadas.texture.height);
+                ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreviewDescargadas.texture.width / ImagenPreviewDescargadas.texture.height;
                 ImagenPreviewDescargadas.uvRect = DescargadasAntes[Indice].uvRect;
 
                 if (Indice == 0)
@@ -2524,7 +2524,7 @@ public class AdminInstalador : MonoBehaviour {
                 IndiceTipoFotosCapturando = 1;
                 _viewManager.showPopUp(20);
                 ImagenPreviewDescargadas.texture = DescargadasDurante[Indice].texture;
-                ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreviewDescargadas.texture.width / (float)ImagenPreviewDescargadas.texture.height);
+                ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreviewDescargadas.texture.width / ImagenPreviewDescargadas.texture.height;
                 ImagenPreviewDescargadas.uvRect = DescargadasDurante[Indice].uvRect;
                 if (Indice == 0)
                 {
@@ -2551,7 +2551,7 @@ public class AdminInstalador : MonoBehaviour {
                 IndiceTipoFotosCapturando = 2;
                 _viewManager.showPopUp(20);
                 ImagenPreviewDescargadas.texture = DescargadasDespues[Indice].texture;
-                ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)((float)ImagenPreviewDescargadas.texture.width / (float)ImagenPreviewDescargadas.texture.height);
+                ImagenPreviewDescargadas.GetComponent<AspectRatioFitter>().aspectRatio = (float)ImagenPreviewDescargadas.texture.width / ImagenPreviewDescargadas.texture.height;
                 ImagenPreviewDescargadas.uvRect = DescargadasDespues[Indice].uvRect;
                 if (Indice == 0)
                 {

@@ -95,7 +95,7 @@ public class ScriptFotosNativo : MonoBehaviour
         CoordenadasAtlas = TexturaAtlas.PackTextures(FotosGuardadas.ToArray(), 0, 4096);
         for (int i = 0; i < ImagenesAsignar.Length; i++)
         {
-            ImagenesAsignar[i].texture = i < FotosGuardadas.Count ? (Texture)TexturaAtlas : TexturaDefault;
+            ImagenesAsignar[i].texture = i < FotosGuardadas.Count ? TexturaAtlas : TexturaDefault;
             ImagenesAsignar[i].uvRect = i < FotosGuardadas.Count ? CoordenadasAtlas[i] : new Rect(0, 0, 1, 1);
         }
         BotonCaptura.interactable = FotosGuardadas.Count < MaximoFotos;
