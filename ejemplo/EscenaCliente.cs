@@ -31,7 +31,6 @@ namespace Ejemplo
         {
             Esqueleto(17, 45, Mensajes);
 
-            // Pantalla de inicio de sesión (encima de todo) y menú principal (pantalla 0)
             // Encabezado con el nombre del usuario, inicio de sesión (encima de todo), menú principal (pantalla 0)
             // y nueva instalación (pantalla 2, la que abre un usuario sin instalaciones)
             Ubicar(Contenedor("Encabezado", Canvas), "LabelNombreUsuario");

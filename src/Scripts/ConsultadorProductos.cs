@@ -11,7 +11,7 @@ public class ConsultadorProductos : MonoBehaviour
     public ConsultasAPI ConsultaFormasPago;
     private ViewsManager ManejadorPopUps;
     private Toggle ToggleActivoProducto;
-    private ProductosFactura ProductFacture;
+    private ProductosFactura FacturaConsultada;
     public GameObject Pantalla3;
     public Transform Pantalla32, Pantalla4;
 
@@ -96,7 +96,6 @@ public class ConsultadorProductos : MonoBehaviour
 
     public void AgregarElementosInputAConsulta(RectTransform ContenidoScroll)
     {
-        int FacturasIngresadas = 0;
         CamposCapturados.Clear();
         ValoresFranquicias.Clear();
         ValoresModoPago.Clear();
@@ -132,7 +131,6 @@ public class ConsultadorProductos : MonoBehaviour
             }
 
             CamposCapturados.Add(CampoEntradaFactura.text);
-            FacturasIngresadas++;
         }
 
         ConsultarCadaFacturaIngresada();
@@ -177,10 +175,10 @@ public class ConsultadorProductos : MonoBehaviour
 
     public void GenerarElementosDesdeFactura()
     {
-        ProductFacture = new ProductosFactura();
-        ProductFacture = JsonUtility.FromJson<ProductosFactura>(ConsultaFacturas.Resultado);
+        FacturaConsultada = new ProductosFactura();
+        FacturaConsultada = JsonUtility.FromJson<ProductosFactura>(ConsultaFacturas.Resultado);
 
-        if (ProductFacture.PARTIDAS == null)
+        if (FacturaConsultada.PARTIDAS == null)
             return;
 
         if (ListaTitulosFacturasIngresadas.Contains(ConsultaFacturas.Valores[0]))
@@ -191,18 +189,18 @@ public class ConsultadorProductos : MonoBehaviour
         PivoteInstancia.GetComponentInChildren<Text>().text = "Documento " + ConsultaFacturas.Valores[0];
         ListaTitulosFacturasIngresadas.Add(ConsultaFacturas.Valores[0]);
 
-        for (int a = 0; a < ProductFacture.PARTIDAS.Length; a++)
+        for (int a = 0; a < FacturaConsultada.PARTIDAS.Length; a++)
         {
-            ListaProductosFactura.Add(ProductFacture.PARTIDAS[a]);
+            ListaProductosFactura.Add(FacturaConsultada.PARTIDAS[a]);
             GameObject PivoteInstanciaBoton = Instantiate(InstanciaProductoFactura);
             Button BotonPivote = PivoteInstanciaBoton.GetComponentInChildren<Button>();
             Toggle TogglePivote = PivoteInstanciaBoton.GetComponentInChildren<Toggle>();
             PivoteInstanciaBoton.transform.SetParent(PadreInstanciasProductoFactura, false);
-            PivoteInstanciaBoton.GetComponentInChildren<Text>().text = ProductFacture.PARTIDAS[a].DESCRIPCION;
-            TogglePivote.name = ProductFacture.PARTIDAS[a].ARTCLAVE;
+            PivoteInstanciaBoton.GetComponentInChildren<Text>().text = FacturaConsultada.PARTIDAS[a].DESCRIPCION;
+            TogglePivote.name = FacturaConsultada.PARTIDAS[a].ARTCLAVE;
             InstanciasProductos IPPivote = PivoteInstanciaBoton.GetComponent<InstanciasProductos>();
             IPPivote.IndiceLista = a;
-            IPPivote.PPF = ProductFacture.PARTIDAS[a];
+            IPPivote.PPF = FacturaConsultada.PARTIDAS[a];
             BotonPivote.onClick.AddListener(delegate { ConsultarInfoProductoFactura(IPPivote.PPF, TogglePivote); });
         }
         ActualizarCarritoCompras();
@@ -752,7 +750,7 @@ public class ConsultadorProductos : MonoBehaviour
         {
             BotonVerCarrito2.interactable = false;
             LabelCantidadProductosEnCarrito2.transform.parent.gameObject.SetActive(false);
-            if (Pantalla4.gameObject.activeInHierarchy && !Pantalla3.gameObject.activeInHierarchy)
+            if (Pantalla4.gameObject.activeInHierarchy && !Pantalla3.activeInHierarchy)
             {
                 V.goBack();
             }
@@ -933,7 +931,6 @@ public class ConsultadorProductos : MonoBehaviour
         yield return new WaitForSeconds(0.1f);
         Vector3 PosInicial = ScrollPantala33.content.localPosition;
         float TiempoInicial = 0;
-        float PosicionDestino = ScrollPantala33.content.sizeDelta.y < 760 ? 430 : 180 * Objeto;
 
         while (TiempoInicial < 0.5f)
         {
@@ -949,7 +946,7 @@ public class ConsultadorProductos : MonoBehaviour
 
         for (int a = 0; a < BotonesFiltros.Length; a++)
         {
-            if (BotonesFiltros[a].GetComponent<Button>().interactable)
+            if (BotonesFiltros[a].interactable)
                 Posibles++;
             else
                 break;

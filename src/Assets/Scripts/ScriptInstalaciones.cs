@@ -1,4 +1,3 @@
-using RenmeroScripts;
 using PluginImagenes;
 using System;
 using System.Collections;
@@ -176,7 +175,7 @@ public class ScriptInstalaciones : MonoBehaviour
         _body.numint = CampoNumInt.text;
         _body.numext = CampoNumExt.text;
 
-        Renmero.Log("EL JSON  de instalacion es: " + JsonUtility.ToJson(_body, true));
+        Debug.Log("EL JSON  de instalacion es: " + JsonUtility.ToJson(_body, true));
 
         ConsultaInstalacionPendiente.ConsultaHeadersYBody(JsonUtility.ToJson(_body));
     }
@@ -804,7 +803,7 @@ public class ScriptInstalaciones : MonoBehaviour
 
     public void CancelarInstalacion()
     {
-        Renmero.Log("Cancenaldno instalacion: " + Id_InstalacionActiva);
+        Debug.Log("Cancenaldno instalacion: " + Id_InstalacionActiva);
         ConsultaCancelarInstalacion.ReemplazarCabecera("pMotivo", CampoComentarios.text);
         ConsultaCancelarInstalacion.ReemplazarCabecera("pInstalacion_id", Id_InstalacionActiva);
         ConsultaCancelarInstalacion.ConsultaHeadersPost();
@@ -1060,7 +1059,7 @@ public class ScriptInstalaciones : MonoBehaviour
     {
         objetoCargando.SetActive(true);
         objetoCargandoPoUp.SetActive(true);
-        Renmero.Log("https://maps.googleapis.com/maps/api/staticmap?center=" + LongitudInstalacion + "," + LatitudInstalacion + "&zoom=18&size=512x512&markers=color:red|" + LongitudInstalacion + "," + LatitudInstalacion);
+        Debug.Log("https://maps.googleapis.com/maps/api/staticmap?center=" + LongitudInstalacion + "," + LatitudInstalacion + "&zoom=18&size=512x512&markers=color:red|" + LongitudInstalacion + "," + LatitudInstalacion);
         UnityWebRequest www = UnityWebRequest.GetTexture("https://maps.googleapis.com/maps/api/staticmap?center=" + LongitudInstalacion + "," + LatitudInstalacion + "&zoom=18&size=512x512&markers=color:red|" + LongitudInstalacion + "," + LatitudInstalacion);
         yield return www.Send();
 
@@ -1074,7 +1073,7 @@ public class ScriptInstalaciones : MonoBehaviour
         }
         else
         {
-            Renmero.Log(www.error);
+            Debug.Log(www.error);
         }
         www.Dispose();
     }

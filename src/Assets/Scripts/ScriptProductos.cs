@@ -321,32 +321,32 @@ public class ScriptProductos : MonoBehaviour
 
     public void ResultadoLineaXMedida()
     {
-        FiltroLineas ListaMedidas = new FiltroLineas();
-        ListaMedidas = JsonUtility.FromJson<FiltroLineas>(ConsultaFiltroLineasXMedida.Resultado);
-        for (int i = 0; i < ListaMedidas.LINEAS.Length; i++)
+        FiltroLineas ListaLineas = new FiltroLineas();
+        ListaLineas = JsonUtility.FromJson<FiltroLineas>(ConsultaFiltroLineasXMedida.Resultado);
+        for (int i = 0; i < ListaLineas.LINEAS.Length; i++)
         {
             GameObject Obj = (GameObject)Instantiate(PrefabToggleCatalogo, PadreCatalogoLineas, false);
             Obj.GetComponentInChildren<Toggle>().group = GrupoTogleCatalogoLineaXMedida;
             ScriptTipoProducto components = Obj.GetComponent<ScriptTipoProducto>();
-            components.TextoToggle.text = ListaMedidas.LINEAS[i].LINEA;
+            components.TextoToggle.text = ListaLineas.LINEAS[i].LINEA;
             components.TipoProducto = ConsultadorProductos.EnumTiposProductos.LineaMedida;
-            components.Id_Clave = ListaMedidas.LINEAS[i].LINCLAVE;
+            components.Id_Clave = ListaLineas.LINEAS[i].LINCLAVE;
         }
         ScrollFiltros.updatePage(2);
     }
 
     public void ResultadoLineaXGrupos()
     {
-        FiltroLineas ListaMedidas = new FiltroLineas();
-        ListaMedidas = JsonUtility.FromJson<FiltroLineas>(ConsultaFiltroLineasXGrupo.Resultado);
-        for (int i = 0; i < ListaMedidas.LINEAS.Length; i++)
+        FiltroLineas ListaLineas = new FiltroLineas();
+        ListaLineas = JsonUtility.FromJson<FiltroLineas>(ConsultaFiltroLineasXGrupo.Resultado);
+        for (int i = 0; i < ListaLineas.LINEAS.Length; i++)
         {
             GameObject Obj = (GameObject)Instantiate(PrefabToggleCatalogo, PadreCatalogoLineas, false);
             Obj.GetComponentInChildren<Toggle>().group = GrupoTogleCatalogoLineaXMedida;
             ScriptTipoProducto components = Obj.GetComponent<ScriptTipoProducto>();
-            components.TextoToggle.text = ListaMedidas.LINEAS[i].LINEA;
+            components.TextoToggle.text = ListaLineas.LINEAS[i].LINEA;
             components.TipoProducto = ConsultadorProductos.EnumTiposProductos.LineaGrupo;
-            components.Id_Clave = ListaMedidas.LINEAS[i].LINCLAVE;
+            components.Id_Clave = ListaLineas.LINEAS[i].LINCLAVE;
         }
         ScrollFiltros.updatePage(2);
     }

@@ -1,4 +1,3 @@
-using RenmeroScripts;
 using PluginImagenes;
 using System.Collections.Generic;
 using System.Linq;
@@ -87,7 +86,7 @@ public class ScriptInstalador : MonoBehaviour
         BodyBusquedaInstaladores.direccion = Admin.direccionEncontrada;
         BodyBusquedaInstaladores.productos = _scriptProductos.ProductosConfirmados.ToArray();
 
-        Renmero.Log("El JSON quedo: " + JsonUtility.ToJson(BodyBusquedaInstaladores, true));
+        Debug.Log("El JSON quedo: " + JsonUtility.ToJson(BodyBusquedaInstaladores, true));
 
         ConsultaInstaladoresCercanos.ConsultaHeadersYBody(JsonUtility.ToJson(BodyBusquedaInstaladores));
     }
@@ -202,7 +201,7 @@ public class ScriptInstalador : MonoBehaviour
         _view.goToIndexNoMov(6);
     }
 
-    public void PoblarProductosConInstalacion(InstanciaElementosInstaladores IndiceProducto)
+    public void PoblarProductosConInstalacion(InstanciaElementosInstaladores InstanciaInstalacion)
     {
         ReferenciaProducto[] ProductosInstanciados = PadrePrefabProductos.GetComponentsInChildren<ReferenciaProducto>();
         for (int i = 0; i < ProductosInstanciados.Length; i++)
@@ -210,22 +209,22 @@ public class ScriptInstalador : MonoBehaviour
             Destroy(ProductosInstanciados[i].gameObject);
         }
 
-        TituloInstalacion.text = IndiceProducto.NombreInstalacion.text;
-        ColumaProductos1.text = IndiceProducto.ProductosColumna1.text;
-        ColumaProductos2.text = IndiceProducto.ProductosColumna2.text;
-        for (int i = 0; i < IndiceProducto.ProductosDeEstaInstalacion.Length; i++)
+        TituloInstalacion.text = InstanciaInstalacion.NombreInstalacion.text;
+        ColumaProductos1.text = InstanciaInstalacion.ProductosColumna1.text;
+        ColumaProductos2.text = InstanciaInstalacion.ProductosColumna2.text;
+        for (int i = 0; i < InstanciaInstalacion.ProductosDeEstaInstalacion.Length; i++)
         {
             GameObject ObjetoProductoInstalacion = Instantiate(PrefabProductos, PadrePrefabProductos, false);
-            ReferenciaProducto ExtraerReferenciasProductosInstalacion = ObjetoProductoInstalacion.GetComponent<ReferenciaProducto>().GetComponent<ReferenciaProducto>();
-            ExtraerReferenciasProductosInstalacion.TextoTitulo.text = IndiceProducto.ProductosDeEstaInstalacion[i].ARTNUM_NOMBRE.Trim().Equals(string.Empty) ? IndiceProducto.ProductosDeEstaInstalacion[i].MEDIDA_NOMBRE.Trim().Equals(string.Empty) ? IndiceProducto.ProductosDeEstaInstalacion[i].GRUPO_NOMBRE : IndiceProducto.ProductosDeEstaInstalacion[i].TIPO_NOMBRE + " " + IndiceProducto.ProductosDeEstaInstalacion[i].MEDIDA_NOMBRE : IndiceProducto.ProductosDeEstaInstalacion[i].ARTNUM_NOMBRE;
-            ExtraerReferenciasProductosInstalacion.TextoTipo.text = "<color=#ff0000>Tipo </color>" + IndiceProducto.ProductosDeEstaInstalacion[i].TIPO_NOMBRE;
-            ExtraerReferenciasProductosInstalacion.Descripcion.text = IndiceProducto.ProductosDeEstaInstalacion[i].DOCUMENTO;
-            ExtraerReferenciasProductosInstalacion.TextoMedidaGrupo.text = (IndiceProducto.ProductosDeEstaInstalacion[i].MEDIDA_NOMBRE.Trim().ToString().Equals(string.Empty)) ? "<color=#ff0000>Grupo</color> " + IndiceProducto.ProductosDeEstaInstalacion[i].GRUPO_NOMBRE : "<color=#ff0000>Medida</color> " + IndiceProducto.ProductosDeEstaInstalacion[i].MEDIDA_NOMBRE;
-            ExtraerReferenciasProductosInstalacion.ProductoAsociado = IndiceProducto.ProductosDeEstaInstalacion[i];
+            ReferenciaProducto ExtraerReferenciasProductosInstalacion = ObjetoProductoInstalacion.GetComponent<ReferenciaProducto>();
+            ExtraerReferenciasProductosInstalacion.TextoTitulo.text = InstanciaInstalacion.ProductosDeEstaInstalacion[i].ARTNUM_NOMBRE.Trim().Equals(string.Empty) ? InstanciaInstalacion.ProductosDeEstaInstalacion[i].MEDIDA_NOMBRE.Trim().Equals(string.Empty) ? InstanciaInstalacion.ProductosDeEstaInstalacion[i].GRUPO_NOMBRE : InstanciaInstalacion.ProductosDeEstaInstalacion[i].TIPO_NOMBRE + " " + InstanciaInstalacion.ProductosDeEstaInstalacion[i].MEDIDA_NOMBRE : InstanciaInstalacion.ProductosDeEstaInstalacion[i].ARTNUM_NOMBRE;
+            ExtraerReferenciasProductosInstalacion.TextoTipo.text = "<color=#ff0000>Tipo </color>" + InstanciaInstalacion.ProductosDeEstaInstalacion[i].TIPO_NOMBRE;
+            ExtraerReferenciasProductosInstalacion.Descripcion.text = InstanciaInstalacion.ProductosDeEstaInstalacion[i].DOCUMENTO;
+            ExtraerReferenciasProductosInstalacion.TextoMedidaGrupo.text = (InstanciaInstalacion.ProductosDeEstaInstalacion[i].MEDIDA_NOMBRE.Trim().Equals(string.Empty)) ? "<color=#ff0000>Grupo</color> " + InstanciaInstalacion.ProductosDeEstaInstalacion[i].GRUPO_NOMBRE : "<color=#ff0000>Medida</color> " + InstanciaInstalacion.ProductosDeEstaInstalacion[i].MEDIDA_NOMBRE;
+            ExtraerReferenciasProductosInstalacion.ProductoAsociado = InstanciaInstalacion.ProductosDeEstaInstalacion[i];
 
         }
 
-        InstanciaGuardada = IndiceProducto;
+        InstanciaGuardada = InstanciaInstalacion;
         _view.goToIndexNoMov(7);
 
     }
@@ -263,34 +262,34 @@ public class ScriptInstalador : MonoBehaviour
 
     }
 
-    public void PoblarInstaladores(InstanciaElementosInstaladores IndiceProducto)
+    public void PoblarInstaladores(InstanciaElementosInstaladores InstanciaInstalacion)
     {
         LayoutElement[] ObjetosInstanciados = PadrePrefabInstalador.GetComponentsInChildren<LayoutElement>();
         for (int i = 0; i < ObjetosInstanciados.Length; i++)
         {
             Destroy(ObjetosInstanciados[i].gameObject);
         }
-        for (int i = 0; i < IndiceProducto.InstaladoresDeEstaInstalacion.Count; i++)
+        for (int i = 0; i < InstanciaInstalacion.InstaladoresDeEstaInstalacion.Count; i++)
         {
             //Crear prefab
             GameObject ObjetoPrefab = Instantiate(PrefabInstalador, PadrePrefabInstalador, false);
             ReferenciaInstalador ExtraerReferenciasInstalador = ObjetoPrefab.GetComponent<ReferenciaInstalador>();
-            ExtraerReferenciasInstalador.GaleriaInstalador = IndiceProducto.InstaladoresDeEstaInstalacion[i].GaleriaInstalador;
-            ExtraerReferenciasInstalador.NombreInstalador.text = IndiceProducto.InstaladoresDeEstaInstalacion[i].NombreInstalador;
-            ExtraerReferenciasInstalador.CalificacionInstalador.text = "Calificación " + IndiceProducto.InstaladoresDeEstaInstalacion[i].CalificacionInstalador.ToString();
+            ExtraerReferenciasInstalador.GaleriaInstalador = InstanciaInstalacion.InstaladoresDeEstaInstalacion[i].GaleriaInstalador;
+            ExtraerReferenciasInstalador.NombreInstalador.text = InstanciaInstalacion.InstaladoresDeEstaInstalacion[i].NombreInstalador;
+            ExtraerReferenciasInstalador.CalificacionInstalador.text = "Calificación " + InstanciaInstalacion.InstaladoresDeEstaInstalacion[i].CalificacionInstalador.ToString();
             ExtraerReferenciasInstalador.TogInstalador.group = PadrePrefabInstalador.GetComponent<ToggleGroup>();
-            ExtraerReferenciasInstalador.InstaladorSeleccionado = IndiceProducto.InstaladoresDeEstaInstalacion[i];
-            ObjetoPrefab.GetComponentInChildren<Button>().interactable = (IndiceProducto.InstaladoresDeEstaInstalacion[i].GaleriaInstalador.Length == 0) ? false : true;
+            ExtraerReferenciasInstalador.InstaladorSeleccionado = InstanciaInstalacion.InstaladoresDeEstaInstalacion[i];
+            ObjetoPrefab.GetComponentInChildren<Button>().interactable = (InstanciaInstalacion.InstaladoresDeEstaInstalacion[i].GaleriaInstalador.Length == 0) ? false : true;
 
 
-            if (i < IndiceProducto.InstaladoresDeEstaInstalacion.Count - 1)
+            if (i < InstanciaInstalacion.InstaladoresDeEstaInstalacion.Count - 1)
             {
                 //Completar pantalla
                 Instantiate(SeparadorPantalla8, PadrePrefabInstalador, false);
             }
         }
 
-        InstanciaGuardada = IndiceProducto;
+        InstanciaGuardada = InstanciaInstalacion;
         _view.goToIndexNoMov(8);
         _viewsManager.showPopUp(36);
         inputNombreUsuarioPopUp.text = InstanciaGuardada.NombreInstalacion.text;
@@ -442,7 +441,7 @@ public class ScriptInstalador : MonoBehaviour
             arrayFinal[i] = producto;
         }
         BodyPeticionInstalacion.productos = arrayFinal;
-        Renmero.Log("EL JSON " + " de instalacion es: " + JsonUtility.ToJson(BodyPeticionInstalacion, true));
+        Debug.Log("EL JSON " + " de instalacion es: " + JsonUtility.ToJson(BodyPeticionInstalacion, true));
         ConsultaGenerarInstalacion.ReemplazarCabecera("pContacto_id", _scriptRegistro.Id_User.ToString());
         ConsultaGenerarInstalacion.ConsultaHeadersYBody(JsonUtility.ToJson(BodyPeticionInstalacion));
         idInstaladorActivo = Referencia.InstaladorSeleccionado.ClaveInstalador;

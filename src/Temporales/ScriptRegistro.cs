@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using RenmeroScripts;
 using System;
 using System.Text.RegularExpressions;
 using Facebook.Unity;
@@ -171,7 +170,7 @@ public class ScriptRegistro : MonoBehaviour
             PantallaLogin.SetActive(false);
             PantallaMenuPrincipal.SetActive(true);
             LlenarDatosUsuario();
-            Renmero.Log(Application.persistentDataPath);
+            Debug.Log(Application.persistentDataPath);
         }
         else
         {
@@ -631,7 +630,7 @@ public class ScriptRegistro : MonoBehaviour
 
 
         /*-------------------ACTULIZACIÓN -----------------------*/
-        Editar.Elementos[7].Cadena = (ListaPaises[EditorPais.value]).ToString();
+        Editar.Elementos[7].Cadena = ListaPaises[EditorPais.value];
         Editar.Elementos[8].Entero = int.Parse(ListaEstados[EditorEstado.value]);
         Editar.Elementos[9].Entero = int.Parse(ListaCiudades[EditorCiudad.value]);
         Editar.Elementos[10].Entero = int.Parse(ListaColonias.Count > 0 ? ListaColonias[EditorColonia.value] : "-1");
@@ -642,7 +641,7 @@ public class ScriptRegistro : MonoBehaviour
     /// </summary>
     public void InterpretarErrores()
     {
-        Renmero.Log(name + "Error encontrado");
+        Debug.Log(name + "Error encontrado");
         Errores er = new Errores();
 
         try
@@ -702,7 +701,7 @@ public class ScriptRegistro : MonoBehaviour
         result.REGISTRADO = false;
 
         File.WriteAllText(Application.persistentDataPath + "/usr.json", JsonUtility.ToJson(result, true));
-        Renmero.Log("Archivo escrito exitosamente en: " + Application.persistentDataPath + "/usr.json");
+        Debug.Log("Archivo escrito exitosamente en: " + Application.persistentDataPath + "/usr.json");
         VM.showPopUp(16);
         LabelNombreUsuario.text = TextoNombreCompleto.text;
         Registrado = true;
@@ -729,9 +728,9 @@ public class ScriptRegistro : MonoBehaviour
     /// </summary>
     public void LlenarDatosUsuario()
     {
-        string EsCorrecto = File.ReadAllText(Application.persistentDataPath + "/usr.json");
+        string ContenidoUsuario = File.ReadAllText(Application.persistentDataPath + "/usr.json");
         ResultadoLogin data = new ResultadoLogin();
-        data = JsonUtility.FromJson<ResultadoLogin>(EsCorrecto);
+        data = JsonUtility.FromJson<ResultadoLogin>(ContenidoUsuario);
         Id_User = data.CONTACTO_ID;
         NombreCompletoCliente = data.NOMBRECOMPLETO;
         if (Id_User == 0)
@@ -853,7 +852,7 @@ public class ScriptRegistro : MonoBehaviour
     /// </summary>
     public void InterpretarErroresEdicion()
     {
-        Renmero.Log(name + ":" + "Error encontrado");
+        Debug.Log(name + ":" + "Error encontrado");
         Errores er = new Errores();
         try
         {
@@ -903,7 +902,7 @@ public class ScriptRegistro : MonoBehaviour
         result.ID_FACEBOOK = ID_FB;
 
         File.WriteAllText(Application.persistentDataPath + "/usr.json", JsonUtility.ToJson(result));
-        Renmero.Log("Archivo sobreescrito exitosamente en: " + Application.persistentDataPath + "/usr.json");
+        Debug.Log("Archivo sobreescrito exitosamente en: " + Application.persistentDataPath + "/usr.json");
     }
 
     /// <summary>
@@ -951,7 +950,7 @@ public class ScriptRegistro : MonoBehaviour
         result.PASSWORD = string.Empty;
         result.REGISTRADO = false;
         File.WriteAllText(Application.persistentDataPath + "/usr.json", JsonUtility.ToJson(result, true));
-        Renmero.Log("Archivo guardado exitosamente en: " + Application.persistentDataPath + "/usr.json");
+        Debug.Log("Archivo guardado exitosamente en: " + Application.persistentDataPath + "/usr.json");
         Registrado = true;
         LlenarDatosUsuario();
     }
