@@ -207,8 +207,7 @@ namespace Ejemplo
         {
             var s = new StringBuilder();
             var vista = Escena.Vista;
-            var emergentes = Escena.Emergentes;
-            int popup = Array.FindIndex(emergentes.PopUps, p => p.activeSelf);
+            int popup = Array.FindIndex(Escena.Emergentes.PopUps, p => p.activeSelf);
             s.AppendLine("Pantalla: " + vista.activeView + (popup >= 0 ? "   PopUp: " + popup : ""));
             foreach (Transform hijo in Escena.Canvas)
                 if (hijo == vista.transform) Mostrar(vista.childrenViews[vista.activeView].transform, "", s);

@@ -232,7 +232,7 @@ namespace Ejemplo
         {
             if (propio == null && creados.TryGetValue(campo, out var ya))
             {
-                var existente = ya is GameObject g ? (tipo == typeof(GameObject) ? g : (Object)g.GetComponent(tipo)) : ya is Component c ? (Object)c.GetComponent(tipo) : null;
+                var existente = ya is GameObject g ? (tipo == typeof(GameObject) ? g : (Object)g.GetComponent(tipo)) : ya is Component c ? c.GetComponent(tipo) : null;
                 if (existente) return existente;
             }
             if (typeof(MonoBehaviour).IsAssignableFrom(tipo) && !PorCampo.Contains(tipo) && tipo.Assembly == typeof(ScriptRegistro).Assembly)

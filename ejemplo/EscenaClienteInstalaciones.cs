@@ -46,7 +46,7 @@ namespace Ejemplo
             Ubicar(PopUp(31), "toggleCalificacion", "inputComentariosCalificacion", "botonEnviarCalificacion");
             Ubicar(Pantalla(13), "AgendaCliente");
             Ubicar(Pantalla(15), "imagenesCargandoAntes", "imagenesCargandoDurante", "imagenesCargandoDespues", "objetosFotosDespues");
-            foreach (var n in new[] { "imagenesCargandoAntes", "imagenesCargandoDurante", "imagenesCargandoDespues" }) Tamanios[n] = 5;
+            foreach (var n in new[] { "imagenesCargandoAntes", "imagenesCargandoDurante", "imagenesCargandoDespues" }) Tamanios[n] = ScriptFotosNativo.MaximoFotos;
             Tamanios["objetosFotosDespues"] = 1;
             gestor.imagenFotosIndividual = Nuevo("imagenFotosIndividual", PopUp(18)).AddComponent<RawImage>();
             gestor.imagenFotosIndividual.gameObject.AddComponent<AspectRatioFitter>();
@@ -55,8 +55,8 @@ namespace Ejemplo
             string[] momentos = { "Antes", "Durante", "Despues" };
             foreach (var m in momentos)
             {
-                var fotos = new RawImage[5];
-                for (int i = 0; i < 5; i++)
+                var fotos = new RawImage[ScriptFotosNativo.MaximoFotos];
+                for (int i = 0; i < ScriptFotosNativo.MaximoFotos; i++)
                 {
                     fotos[i] = Nuevo("Descargadas" + m + i, Pantalla(15)).AddComponent<RawImage>();
                     Nuevo("Cargando", fotos[i].transform).AddComponent<Image>();

@@ -536,7 +536,7 @@ public class ScriptInstalaciones : MonoBehaviour
 
     public void ColocarFotosAceptadas()
     {
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < ScriptFotosNativo.MaximoFotos; i++)
         {
             if (i < EvidenciasAceptadas.Count)
             {

@@ -108,7 +108,7 @@ public class GestorInstalaciones : MonoBehaviour
 
 	public RawImage imagenFotosIndividual;
 	private int IndiceFotosPermitidas;
-	private string indiceFotoIndividual;
+	private string idFotoIndividual;
 	public ArregloEvidencias[] arregloPivote;
 	public Text textoProgresoFotoIndividual;
 	private int progresoDescargaFotoIndividual;
@@ -155,10 +155,10 @@ public class GestorInstalaciones : MonoBehaviour
 		tiempoActualizacion = Time.time;
 		descargandoFoto = false;
 		progresoDescargaFotoIndividual = 0;
-		arregloFotosAntes = new Texture2D[5];
-		arregloFotosDurante = new Texture2D[5];
-		arregloFotosDespues = new Texture2D[5];
-		for (int i = 0; i < 5; i++) {
+		arregloFotosAntes = new Texture2D[ScriptFotosNativo.MaximoFotos];
+		arregloFotosDurante = new Texture2D[ScriptFotosNativo.MaximoFotos];
+		arregloFotosDespues = new Texture2D[ScriptFotosNativo.MaximoFotos];
+		for (int i = 0; i < ScriptFotosNativo.MaximoFotos; i++) {
 			arregloFotosAntes [i] = new Texture2D (1,1);
 			arregloFotosDurante [i] = new Texture2D (1, 1);
 			arregloFotosDespues [i] = new Texture2D (1, 1);
@@ -834,7 +834,7 @@ public class GestorInstalaciones : MonoBehaviour
 			//Oculta la pantalla de carga una vez que se descarga completamente la imagen
 			ObjetoCargandoImagen.SetActive(false);
 			Destroy(ImagenMapa);
-			ImagenMapa = ((DownloadHandlerTexture)www.downloadHandler).texture as Texture2D;
+			ImagenMapa = ((DownloadHandlerTexture)www.downloadHandler).texture;
 			ImagenMapaInstalacion.texture = ImagenMapa;
 			cargadoCorrectamente = true;
 		}
@@ -877,7 +877,7 @@ public class GestorInstalaciones : MonoBehaviour
 					textoDescargaStatusImagen.text = "Imágen enviada por el instalador \n Después de la instalación";
 				}
 				_view.ActivarPantallaBloqueo ("Cargando imagen...");
-				indiceFotoIndividual = arregloPivote [i].IMAGEN_ID;
+				idFotoIndividual = arregloPivote [i].IMAGEN_ID;
 				return;
 			}
 		}
@@ -907,7 +907,7 @@ public class GestorInstalaciones : MonoBehaviour
 	public void AutorizarFoto(bool autorizar)
 	{
 		for (int i = 0; i < InstalacionSeleccionada.EVIDENCIA.Length; i++) {
-			if(arregloPivote[i].IMAGEN_ID.Equals(indiceFotoIndividual))
+			if(arregloPivote[i].IMAGEN_ID.Equals(idFotoIndividual))
 			{
 				arregloPivote [i].STATUS = autorizar ? "AU" : "NA";
 				ConsultaAutorizarFoto.ReemplazarCabecera ("pInstalacion_id", InstalacionSeleccionada.INSTALACION_ID.ToString ());
@@ -977,7 +977,7 @@ public class GestorInstalaciones : MonoBehaviour
 
 		// los arreglos de texturas regresan a su estado default
 		Resources.UnloadUnusedAssets();
-		for (int i = 0; i < 5; i++) {
+		for (int i = 0; i < ScriptFotosNativo.MaximoFotos; i++) {
 			arregloFotosAntes [i].LoadImage (new byte[1]);
 			arregloFotosDurante [i].LoadImage (new byte[1]);
 			arregloFotosDespues [i].LoadImage (new byte[1]);
